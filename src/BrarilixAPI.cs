@@ -1,0 +1,254 @@
+using UnityEngine;
+using System.Collections;
+using Pathfinding.Serialization.JsonFx;
+using System.Security.Cryptography;
+using System.Text;
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// Asks once for consent to location offers, remembers the answer, and queries the offer search
+/// service by postcode or GPS.
+/// </summary>
+public class BrarilixAPI : MonoBehaviour
+{
+		public ApplicationServers.Servers urlApi;
+		public string login;
+		public string password;
+		public string apiKey;
+		
+		public bool searchDone;
+
+		public BrarilixSearchResult res;
+
+		public TextAsset NotificationSubscribeTitle;
+
+		public TextAsset NotificationSubscribeText;
+
+		public BrarilixGps brarilixGps;
+
+		public GotoNextBehaviour gotoStart;
+
+		public int notificationRepeatDayDelay = 7;
+
+		void Start ()
+		{	
+				if (ShouldAskForNotification ()) {
+						EtceteraAndroidManager.alertButtonClickedEvent += HandleEtceteraManageralertButtonClickedEvent;
+						// The handler compares against the button label, so the "Accepter" text
+						// here and in the handler must match.
+						Etcetera.ShowAlert (NotificationSubscribeTitle.text, NotificationSubscribeText.text, "Accepter", "Refuser");
+				} else {
+						if (ActiveNotifications ()) {
+								brarilixGps.enabled = true;
+								gotoStart.Next ();
+						} else {
+								gotoStart.Next ();
+						}
+				}
+		}
+
+		void HandleEtceteraManageralertButtonClickedEvent (string obj)
+		{
+				if (obj == "Accepter") {
+						brarilixGps.enabled = true;
+						WriteUserResponse (true);
+				} else {
+						WriteUserResponse (false);
+						brarilixGps.enabled = false;
+				}
+
+				// Unsubscribed after the first answer so later alerts do not trigger it again.
+				EtceteraAndroidManager.alertButtonClickedEvent -= HandleEtceteraManageralertButtonClickedEvent;
+
+				gotoStart.Next ();
+		}
+			
+		private Dictionary<string, string> getBaseQuery ()
+		{
+				return getBaseQuery (login, password, apiKey);
+		}
+
+		/// <summary>
+		/// Each request carries a fresh token: md5 of password{apiKey} as lowercase hex, then
+		/// timestamp and apiKey appended and SHA-1 hashed, escaped for use in a URL.
+		/// </summary>
+		private Dictionary<string, string> getBaseQuery ( string login, string password, string apiKey )
+		{
+				// Generate timestamp
+				TimeSpan span = (DateTime.UtcNow - new DateTime (1970, 1, 1));
+				// Seconds since the Unix epoch in UTC; the server presumably checks it against the
+				// token.
+				int timestamp = (int)span.TotalSeconds;
+		
+				// Convert timestamp to string
+				string formatted_ts = timestamp.ToString ();
+		
+				// Generate session salt
+				string raw = password + "{" + apiKey + "}";
+				string saltHash = BitConverter.ToString (CryptographyMD5.EncryptStringToByte (raw));
+				saltHash = saltHash.Replace ("-", String.Empty).ToLower ();
+		
+				// Generate token
+				string tokenRaw = saltHash + formatted_ts + apiKey;
+				string token = System.Uri.EscapeDataString (CryptographySHA1.EncryptStringToString (tokenRaw));
+
+				Dictionary<string, string> curServicePath = new Dictionary<string, string> ();
+				curServicePath.Add ("ts", formatted_ts);
+				curServicePath.Add ("login", login);
+				curServicePath.Add ("token", token);
+
+				return curServicePath;
+		}
+
+		public WWW GetSearchCityWWW ( int postalCode )
+		{
+				Dictionary<string, string> curServicePath = getBaseQuery ();
+				curServicePath.Add ("cp", postalCode.ToString ());
+				string url = ApplicationServers.GetServer (urlApi) + "search?" + Dict2String (curServicePath);
+				WWW curWWW = new WWW (url);
+				Debug.Log ("Starting acces : " + curWWW.url);
+				return curWWW;
+		}
+
+		public WWW GetSearchGpsWWW ( float lat, float lon, int diameter )
+		{
+				Dictionary<string, string> curServicePath = getBaseQuery ();
+				curServicePath.Add ("lat", lat.ToString ("F8"));
+				curServicePath.Add ("lon", lon.ToString ("F8"));
+				curServicePath.Add ("diameter", diameter.ToString ());
+				string url = ApplicationServers.GetServer (urlApi) + "search?" + Dict2String (curServicePath);
+				// Escapes the login's @ so it survives in the query string.
+				WWW curWWW = new WWW (url.Replace ("@", "%40"));
+				Debug.Log ("Starting acces : " + curWWW.url);
+				return curWWW;
+		}
+
+		public WWWForm Dict2WWWForm ( Dictionary<string, string> _dict )
+		{
+				WWWForm post = new WWWForm ();
+				foreach (var paramDict in _dict) {
+
+						post.AddField (paramDict.Key, paramDict.Value);
+				}
+				return post;
+		}
+
+		public string Dict2String ( Dictionary<string, string> _dict )
+		{
+				string postString = string.Empty;
+				foreach (var paramDict in _dict) {
+				
+						postString += paramDict.Key + "=" + paramDict.Value + "&";
+				}
+				// Drops the trailing &; an empty dictionary makes Length - 1 equal -1 and Remove
+				// throws.
+				postString = postString.Remove (postString.Length - 1);
+				return postString;
+		}
+
+		public IEnumerator TestCoroutine ()
+		{
+				WWW curWWW = GetSearchCityWWW (35000);
+				yield return curWWW;
+		
+				if (curWWW.isDone) {
+						if (!string.IsNullOrEmpty (curWWW.error)) {
+								Debug.LogError ("Api Access Error");
+								Debug.LogError (curWWW.error);
+						} else {
+								Debug.Log ("Api Access Sucessed");
+								Debug.Log (curWWW.text);
+
+								try {
+
+										String jsonText = curWWW.text;
+										// A key named "0" is renamed so JsonFx can map it to a
+										// field called zero.
+										jsonText = jsonText.Replace ("\"0\":{", "\"zero\":{");
+										res = JsonReader.Deserialize<BrarilixSearchResult> (jsonText);
+								} catch ( Exception e ) {
+										Debug.Log ("Error : " + e.Message);
+								}		
+						}
+				}		
+		}
+	
+		public IEnumerator BrarilixRequestCoroutine ( WWW curWWW )
+		{
+				yield return curWWW;
+		
+				if (curWWW.isDone) {
+						if (!string.IsNullOrEmpty (curWWW.error)) {
+								Debug.LogError ("Api Access Error");
+								Debug.LogError (curWWW.error);
+						} else {
+								Debug.Log ("Api Access Sucessed");
+								Debug.Log (curWWW.text);
+							 
+								try {
+
+										String jsonText = curWWW.text;
+										jsonText = jsonText.Replace ("\"0\":{", "\"zero\":{");
+										res = JsonReader.Deserialize<BrarilixSearchResult> (jsonText);
+								} catch ( Exception e ) {
+										Debug.Log ("Error : " + e.Message);
+								}	
+						}
+				}		
+
+				// Set even on error so callers polling searchDone never wait forever; res then
+				// keeps its previous value.
+				searchDone = true;
+		}
+	
+		public void GetOfferByLocation ( float lat, float lon, int diameter )
+		{
+				searchDone = false;
+				StartCoroutine (BrarilixRequestCoroutine (GetSearchGpsWWW (lat, lon, diameter)));
+		}
+
+		/// <summary>
+		/// Ask when no answer is stored, never again after acceptance, and after a refusal only
+		/// when more than notificationRepeatDayDelay whole days have passed, e.g. 8 days with the
+		/// default 7.
+		/// </summary>
+		public bool ShouldAskForNotification ()
+		{
+				bool isUserManagementEnabled = false;
+				if (PlayerPrefs.HasKey ("USER_NOTIFICATION_RESPOSE")) {
+						isUserManagementEnabled = PlayerPrefs.GetInt ("USER_NOTIFICATION_RESPOSE") == 1 ? true : false;
+				} else {
+						return true;
+				}
+		
+				if (isUserManagementEnabled)
+						return false;
+		
+				if (PlayerPrefs.HasKey ("LAST_NOTIFICATION_REQUEST")) {
+						// The date is stored and parsed with the current culture, so a culture
+						// change between runs can make this parse fail.
+						DateTime lastRequestDate = DateTime.Parse (PlayerPrefs.GetString ("LAST_NOTIFICATION_REQUEST"));
+						int days = (int)(DateTime.Now - lastRequestDate).TotalDays;
+			
+						if (days > notificationRepeatDayDelay)
+								return true;
+						else
+								return false;
+				} else {
+						return true;
+				}
+		}
+
+		public bool ActiveNotifications ()
+		{
+				// A missing key reads as 0, so no stored answer counts as refused.
+				return PlayerPrefs.GetInt ("USER_NOTIFICATION_RESPOSE") == 1 ? true : false;
+		}
+	
+		public void WriteUserResponse ( bool userRes )
+		{
+				PlayerPrefs.SetInt ("USER_NOTIFICATION_RESPOSE", userRes ? 1 : 0);
+				PlayerPrefs.SetString ("LAST_NOTIFICATION_REQUEST", DateTime.Now.ToString ());
+		}
+}
