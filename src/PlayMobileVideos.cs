@@ -52,13 +52,17 @@ public class PlayMobileVideos : MonoBehaviour
 
     #region PLAY
     /// <summary>
-    /// Only the id range is checked here.
+    /// Plays paths[id] as PlayCustomVideo does; an id out of range only logs.
     /// </summary>
     public void PlayVideoById(int id)
     {
         if ((id >= paths.Length) || (id < 0))
         {
             Debug.Log("Video Id does not exist");
+        }
+        else
+        {
+            PlayCustomVideo(paths[id]);
         }
     }
 

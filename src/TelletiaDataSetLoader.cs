@@ -82,10 +82,10 @@ public class TelletiaDataSetLoader : MonoBehaviour
 		}
 		if (this.sendMessageAfterLoading)
 		{
-			array = this.loadingDoneMsg;
-			for (int i = 0; i < array.Length; i++)
+			SendMessageObject[] msgs = this.loadingDoneMsg;
+			for (int i = 0; i < msgs.Length; i++)
 			{
-				SendMessageObject msg = array[i];
+				SendMessageObject msg = msgs[i];
 				msg.Send();
 			}
 		}

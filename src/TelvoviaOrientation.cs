@@ -44,7 +44,7 @@ public class TelvoviaOrientationItem
 			}
 			else if (isAllowedOrientation (ScreenOrientation.PortraitUpsideDown))
 			{
-				Screen.orientation = ScreenOrientation.Portrait; 
+				Screen.orientation = ScreenOrientation.PortraitUpsideDown; 
 			}
 			else
 			{ 

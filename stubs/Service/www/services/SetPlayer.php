@@ -1,0 +1,1 @@
+{"success":"Player registered"}

@@ -1,0 +1,66 @@
+// Stand-in for UnityEngine's Animator, AnimatorStateInfo and AvatarIKGoal (Unity engine, not available here):
+// there is no controller or avatar; it keeps the parameters, speed, IK goals and weights as they are set, and
+// the current state is the one the host's part names with Play. No transitions run, so a trigger stays set
+// until ResetTrigger and IsInTransition is false.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum AvatarIKGoal { LeftFoot = 0, RightFoot = 1, LeftHand = 2, RightHand = 3 }
+
+	public struct AnimatorStateInfo
+	{
+		internal string stateName;
+		public bool IsName(string name) { return stateName != null && (name == stateName || name == "Base Layer." + stateName); }
+	}
+
+	public class Animator : Behaviour
+	{
+		Dictionary<string, float> engineFloats = new Dictionary<string, float>();
+		Dictionary<string, bool> engineBools = new Dictionary<string, bool>();
+		Vector3[] ikPositions = new Vector3[4];
+		Quaternion[] ikRotations = new Quaternion[4];
+		float[] ikPositionWeights = new float[4], ikRotationWeights = new float[4];
+		string state;
+
+		public float speed { get; set; } = 1f;
+		public float leftFeetBottomHeight { get { return 0f; } }
+		public float rightFeetBottomHeight { get { return 0f; } }
+
+		public float GetFloat(string name) { float v; return engineFloats.TryGetValue(name, out v) ? v : 0f; }
+		public void SetFloat(string name, float value) { engineFloats[name] = value; }
+		/// <summary>Moves the value toward the target, covering about 63% of the gap every dampTime seconds.</summary>
+		public void SetFloat(string name, float value, float dampTime, float deltaTime)
+		{
+			float current = GetFloat(name);
+			float k = dampTime > 0f ? 1f - (float)Math.Exp(-deltaTime / dampTime) : 1f;
+			engineFloats[name] = current + (value - current) * k;
+		}
+		public bool GetBool(string name) { bool v; return engineBools.TryGetValue(name, out v) && v; }
+		public void SetBool(string name, bool value) { engineBools[name] = value; }
+		public void SetTrigger(string name) { engineBools[name] = true; }
+		public void ResetTrigger(string name) { engineBools[name] = false; }
+
+		/// <summary>Enters the named state (the host's part stands in for the controller).</summary>
+		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { state = stateName; }
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { stateName = state }; }
+		public bool IsInTransition(int layerIndex) { return false; }
+
+		public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) { ikPositions[(int)goal] = goalPosition; }
+		public void SetIKRotation(AvatarIKGoal goal, Quaternion goalRotation) { ikRotations[(int)goal] = goalRotation; }
+		public void SetIKPositionWeight(AvatarIKGoal goal, float value) { ikPositionWeights[(int)goal] = value; }
+		public void SetIKRotationWeight(AvatarIKGoal goal, float value) { ikRotationWeights[(int)goal] = value; }
+		public Vector3 GetIKPosition(AvatarIKGoal goal) { return ikPositions[(int)goal]; }
+		public Quaternion GetIKRotation(AvatarIKGoal goal) { return ikRotations[(int)goal]; }
+		public float GetIKPositionWeight(AvatarIKGoal goal) { return ikPositionWeights[(int)goal]; }
+		public float GetIKRotationWeight(AvatarIKGoal goal) { return ikRotationWeights[(int)goal]; }
+
+		internal override void ResetEngineState(GameObject go)
+		{
+			base.ResetEngineState(go);
+			engineFloats = new Dictionary<string, float>(engineFloats);
+			engineBools = new Dictionary<string, bool>(engineBools);
+		}
+	}
+}

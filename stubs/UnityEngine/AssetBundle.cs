@@ -1,0 +1,87 @@
+// Stand-in for UnityEngine.AssetBundle and AssetBundleCreateRequest (Unity engine, not available here). A bundle's
+// bytes are UTF-8 text in this stand-in's own form, one entry a line (blank lines and lines starting with # skipped):
+//   model <name>               the main asset: a GameObject of that name (first line)
+//   clip <name> <seconds>      an Animation on the model holding a clip of that length (the name may hold spaces)
+//   component <Type>           a component of that class on the model
+//   child <name> [<Type> ...]  a child of the model carrying components of those classes
+// e.g. "model Bear\nclip Take 001 4\ncomponent AudioSource\nchild VideoPlane MeshRenderer TextureVideoPlayer".
+// The model is an asset, outside the scene (no frames) until instantiated. Bytes in another form give no bundle.
+using System;
+using System.Globalization;
+using System.Text;
+
+namespace UnityEngine
+{
+	public class AssetBundleCreateRequest : AsyncOperation
+	{
+		public AssetBundle assetBundle { get; internal set; }
+	}
+
+	public sealed class AssetBundle : Object
+	{
+		public Object mainAsset { get; private set; }
+
+		public static AssetBundleCreateRequest CreateFromMemory(byte[] binary)
+		{
+			return new AssetBundleCreateRequest { assetBundle = CreateFromMemoryImmediate(binary), isDone = true, progress = 1f };
+		}
+
+		public static AssetBundle CreateFromMemoryImmediate(byte[] binary)
+		{
+			GameObject model = null;
+			try
+			{
+				foreach (var raw in Encoding.UTF8.GetString(binary ?? new byte[0]).Split('\n'))
+				{
+					var line = raw.Trim();
+					if (line.Length == 0 || line.StartsWith("#")) continue;
+					var words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+					if (words[0] == "model" && model == null && words.Length == 2)
+					{
+						model = new GameObject(words[1]);
+						continue;
+					}
+					if (model == null) throw new FormatException(line);
+					if (words[0] == "clip" && words.Length >= 3)
+					{
+						var clip = new AnimationClip();
+						clip.name = string.Join(" ", words, 1, words.Length - 2);
+						clip.length = float.Parse(words[words.Length - 1], CultureInfo.InvariantCulture);
+						var anim = model.GetComponent<Animation>() ?? model.AddComponent<Animation>();
+						anim.AddClip(clip, clip.name);
+						if (anim.clip == null) anim.clip = clip;
+					}
+					else if (words[0] == "component" && words.Length == 2) Add(model, words[1]);
+					else if (words[0] == "child" && words.Length >= 2)
+					{
+						var child = new GameObject(words[1]);
+						child.transform.parent = model.transform;
+						for (int i = 2; i < words.Length; i++) Add(child, words[i]);
+					}
+					else throw new FormatException(line);
+				}
+				if (model == null) throw new FormatException("no model");
+			}
+			catch (FormatException e)
+			{
+				Debug.LogError("AssetBundle: unreadable bundle data (" + e.Message + ")");
+				if (model != null) DestroyImmediate(model);
+				return null;
+			}
+			foreach (var t in model.GetComponentsInChildren<Transform>(true)) Host.Objects.Remove(t.gameObject);
+			return new AssetBundle { mainAsset = model, name = model.name };
+		}
+
+		static void Add(GameObject go, string type)
+		{
+			if (go.AddComponent(type) == null) throw new FormatException("no component " + type);
+		}
+
+		public void Unload(bool unloadAllLoadedObjects)
+		{
+			if (unloadAllLoadedObjects) DestroyImmediate(mainAsset);
+			mainAsset = null;
+			DestroyNow();
+		}
+	}
+}

@@ -1,0 +1,75 @@
+// Stand-in for iTween (iTween plug-in, not available here): MoveTo moves a GameObject in a straight line to
+// "position" at "speed" units a second (or over "time" seconds), in local space with "islocal", facing its
+// way with "orienttopath", then sends "oncomplete" to "oncompletetarget" (the moved object by default). The
+// move is run by this component on the moved object; a new MoveTo there replaces the running one. Pause and
+// Resume hold and release every move. PathLength measures the curve iTween draws through points.
+using System.Collections;
+using UnityEngine;
+
+public class iTween : MonoBehaviour
+{
+	Vector3 from, to;
+	float duration, elapsed;
+	bool isLocal, orientToPath, running;
+	string onComplete;
+	object onCompleteParams;
+	GameObject onCompleteTarget;
+
+	public static void MoveTo(GameObject target, Hashtable args)
+	{
+		var tween = target.GetComponent<iTween>() ?? target.AddComponent<iTween>();
+		tween.isLocal = args.ContainsKey("islocal") && (bool)args["islocal"];
+		tween.orientToPath = args.ContainsKey("orienttopath") && (bool)args["orienttopath"];
+		tween.from = tween.isLocal ? target.transform.localPosition : target.transform.position;
+		tween.to = (Vector3)args["position"];
+		tween.duration = args.ContainsKey("speed") ? Vector3.Distance(tween.from, tween.to) / (float)args["speed"]
+			: args.ContainsKey("time") ? (float)args["time"] : 1f;
+		tween.onComplete = args["oncomplete"] as string;
+		tween.onCompleteParams = args["oncompleteparams"];
+		tween.onCompleteTarget = args["oncompletetarget"] as GameObject ?? target;
+		tween.elapsed = 0f;
+		tween.running = true;
+		tween.enabled = true;
+	}
+
+	public static void Pause() { foreach (var t in FindObjectsOfType<iTween>()) t.enabled = false; }
+	public static void Resume() { foreach (var t in FindObjectsOfType<iTween>()) t.enabled = true; }
+
+	/// <summary>Length of the Catmull-Rom curve through the points, its ends extended straight.</summary>
+	public static float PathLength(Transform[] path)
+	{
+		int n = path.Length;
+		if (n < 2) return 0f;
+		var p = new Vector3[n + 2];
+		for (int i = 0; i < n; i++) p[i + 1] = path[i].position;
+		p[0] = 2f * p[1] - p[2];
+		p[n + 1] = 2f * p[n] - p[n - 1];
+		float length = 0f;
+		Vector3 prev = p[1];
+		for (int s = 0; s < n - 1; s++)
+			for (int k = 1; k <= 20; k++)
+			{
+				float u = k / 20f;
+				Vector3 q = 0.5f * (2f * p[s + 1] + (p[s + 2] - p[s]) * u + (2f * p[s] - 5f * p[s + 1] + 4f * p[s + 2] - p[s + 3]) * (u * u)
+					+ (3f * p[s + 1] - p[s] - 3f * p[s + 2] + p[s + 3]) * (u * u * u));
+				length += Vector3.Distance(prev, q);
+				prev = q;
+			}
+		return length;
+	}
+
+	void Update()
+	{
+		if (!running) return;
+		elapsed += Time.deltaTime;
+		float t = duration > 0f ? Mathf.Clamp01(elapsed / duration) : 1f;
+		Vector3 before = transform.position;
+		if (isLocal) transform.localPosition = Vector3.Lerp(from, to, t);
+		else transform.position = Vector3.Lerp(from, to, t);
+		if (orientToPath && transform.position != before) transform.rotation = Quaternion.LookRotation(transform.position - before);
+		if (t < 1f) return;
+		running = false;
+		if (!string.IsNullOrEmpty(onComplete) && onCompleteTarget != null)
+			onCompleteTarget.SendMessage(onComplete, onCompleteParams, SendMessageOptions.DontRequireReceiver);
+	}
+}
