@@ -128,13 +128,13 @@ public class MainMenuItem
 	
 	public void OpenImmediate()
 	{
-		isFadingIn = false;
+		isFadingOut = false;
 		currentAlpha = 1.0f;
 	}
 	
 	public void CloseImmediate()
 	{
-		isFadingOut = false;
+		isFadingIn = false;
 		currentAlpha = 0.0f;
 	}
 	

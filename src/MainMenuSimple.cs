@@ -431,7 +431,7 @@ public class MainMenuSimple : MonoBehaviour
 		float tempMax = this.menuRect.height;	
 		int tempLength = verticalItems.Length;
 		
-		Vector2 tempPos = verticalItems[tempLength-1].GetCurrentOffset() + (new Vector2(0, this.itemSize.x+ spacing)*tempLength) + new Vector2(0,tempMax+spacing);
+		Vector2 tempPos = verticalItems[tempLength-1].GetCurrentOffset() + (new Vector2(0, this.itemSize.y+ spacing)*tempLength) + new Vector2(0,tempMax+spacing);
 		
 		return tempPos;
 	}

@@ -272,7 +272,7 @@ public class CoreTests : EngineTest
 		Host.Frame();
 
 		int added = 0, refused = 0;
-		System.Func<bool> allowed = () => !Geometrizer.instance.isNumberMaxShapeReached();
+		System.Func<bool> allowed = () => !geometrizer.isNumberMaxShapeReached();
 		geometrizer.AddShape("small_cube", allowed, () => added++, () => refused++);
 		var shape = anamorphosis.transform.GetChild(0);
 		Assert.Equal(new Vector3(0f, 0f, 5.8f), shape.position);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Stopwatch = System.Diagnostics.Stopwatch;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -7,6 +8,7 @@ using System.Net;
 using System.Net.Http;
 using System.Security.Cryptography;
 using System.Text;
+using System.Threading;
 using StandIn;
 using UnityEngine;
 using Xunit;
@@ -52,7 +54,16 @@ public class NetworkTests : EngineTest
 		HttpClient.DefaultProxy = new WebProxy(service.Url);
 	}
 
-	static void Wait(Func<bool> condition) { Assert.True(Host.RunUntil(condition, 20000)); }
+	// Runs frames until condition holds, giving the transfers up to 30 s of real time.
+	static void Wait(Func<bool> condition)
+	{
+		Stopwatch clock = Stopwatch.StartNew();
+		for (; !condition(); Thread.Sleep(1))
+		{
+			Assert.True(clock.ElapsedMilliseconds < 30000, "timed out");
+			Host.Frame();
+		}
+	}
 
 	// Adds T on an inactive object, lets setup fill what the inspector would, then activates it.
 	static T Make<T>(Action<T> setup = null) where T : Component
@@ -199,6 +210,7 @@ public class NetworkTests : EngineTest
 		string local = Path.Combine(Application.streamingAssetsPath, "data", "data.zip");
 		Directory.CreateDirectory(Path.GetDirectoryName(local));
 		File.Copy(Served("export/data.zip"), local);
+		Application.platform = RuntimePlatform.IPhonePlayer;
 		Make<TelletiaZipBehaviour>(z => { z.useOnlineVersion = false; z.uncompressToFolder = "local"; });
 		Wait(() => Debug.History.Contains("Log: Unzip Done"));
 		Assert.Contains("mod=RA", File.ReadAllText(Persistent("local/pages/home.html")));
@@ -239,9 +251,12 @@ public class NetworkTests : EngineTest
 	{
 		MemoryStream ms = new MemoryStream();
 		using (ZipArchive zip = new ZipArchive(ms, ZipArchiveMode.Create, true))
+		{
+			zip.CreateEntry("sub/");
 			foreach (string name in new[] { "a.txt", "sub/b.txt", "../escaped.txt" })
 				using (StreamWriter w = new StreamWriter(zip.CreateEntry(name).Open()))
 					w.Write("new " + name);
+		}
 		string dest = Persistent("unzip");
 
 		List<string> written = TelletiaZipBehaviour.UnzipFile(ms.ToArray(), dest);

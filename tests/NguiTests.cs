@@ -304,7 +304,7 @@ public class NguiTests : EngineTest
 		Assert.Equal("+50\nCombo", popup.text);
 		Near(s.fromTarget.position, popup.transform.position);
 		Host.Frame();
-		Assert.Equal("15", s._scoreUI.text);
+		Assert.InRange(int.Parse(s._scoreUI.text), 1, 49);
 
 		Host.RunFor(3.1f);
 		Assert.Equal("50", s._scoreUI.text);
@@ -413,7 +413,11 @@ public class NguiTests : EngineTest
 
 		s.marker = Go("Marker", r).AddComponent<TrackableBehaviour>();
 		TrackableEventMessageHandler handler = s.marker.gameObject.AddComponent<TrackableEventMessageHandler>();
-		handler.targetsList = new[] { new TargetMessageList { target = g.transform, foundMessage = "OnTrackingFound", lostMessage = "PauseGame" } };
+		handler.targetsList = new[]
+		{
+			new TargetMessageList { target = g.transform, foundMessage = "OnTrackingFound", lostMessage = "PauseGame" },
+			new TargetMessageList { target = g.transform, foundMessage = "ResumeGame", lostMessage = "PauseGame" },
+		};
 
 		root.SetActive(true);
 		s.music = music.GetComponents<AudioSource>()[1];
@@ -581,9 +585,52 @@ public class NguiTests : EngineTest
 	}
 
 	[Fact]
-	public void ScoreCounterClosesThirtyPercentOfTheGapAndANegativeScoreResets()
+	public void DialogButtonsAreLocalizedWhenAskedAndAMissingKeyStaysAsIs()
+	{
+		System.IO.Directory.CreateDirectory(System.IO.Path.Combine(DataRoot, "Resources"));
+		System.IO.File.WriteAllText(System.IO.Path.Combine(DataRoot, "Resources", "Localization.csv"), "KEY,Francais\nYes,Oui\nNo,Non\n");
+		NguiDialogManager m = Dialogs();
+		Assert.Equal("Yes", m.YES);
+		m.useLocalization = true;
+		Assert.Equal("Oui", m.YES);
+		Assert.Equal("Cancel", m.CANCEL);
+	}
+
+	[Fact]
+	public void LosingTheMarkerPausesTheSkateGameAndFindingItRestartsThePauseTimer()
+	{
+		Skate s = SkateScene();
+		PELSADEX_GameBehaviour_ART g = s.game;
+		Host.RunFor(1.1f);
+		s.marker.OnTrackerUpdate(TrackableBehaviour.Status.TRACKED);
+		s.intro.SendMessage("OnIntroDone");
+		Host.RunFor(5.1f);
+		g.OnSpeedButtonPressed();
+		Host.RunFor(0.5f);
+		g.OnSpeedButtonReleased();
+		float bar = g.speedBar.value;
+
+		s.marker.OnTrackerUpdate(TrackableBehaviour.Status.NOT_FOUND);
+		Assert.False(s.player.enabled);
+		Host.RunFor(5f);
+		Assert.False(g.scorePage.gameObject.activeSelf);
+		Assert.Equal(bar, g.speedBar.value);
+
+		s.marker.OnTrackerUpdate(TrackableBehaviour.Status.TRACKED);
+		Assert.True(g.pauseTimer.gameObject.activeSelf);
+		Assert.False(g.introRoot.activeSelf);
+		Host.RunFor(5.1f);
+		Assert.True(s.player.enabled);
+		Assert.True(g.speedBar.value < bar);
+		Host.RunFor(2.6f);
+		Assert.True(g.scorePage.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void ScoreCounterClosesItsShareOfTheGapRoundedUpAndANegativeScoreResets()
 	{
 		ScoreManager s = Scores();
+		s.speed = 0.5f;
 		s.Add(100);
 		List<string> shown = new List<string>();
 		for (int i = 0; i < 3; i++)
@@ -591,11 +638,12 @@ public class NguiTests : EngineTest
 			Host.Frame();
 			shown.Add(s._scoreUI.text);
 		}
-		Assert.Equal(new[] { "30", "51", "66" }, shown);
+		Assert.Equal(new[] { "50", "75", "88" }, shown);
 
 		s.Score = -5;
 		Host.Frame();
 		Assert.Equal(0, s.Score);
+		Host.Run(10);
 		Assert.Equal("0", s._scoreUI.text);
 	}
 

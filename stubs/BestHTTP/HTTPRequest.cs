@@ -53,11 +53,11 @@ namespace BestHTTP
 		public HTTPRequest Send()
 		{
 			int gen = generation;
-			Task.Run(() =>
+			Task.Run(async () =>
 			{
 				HTTPResponse response = null;
 				Exception failure = null;
-				try { response = Fetch(gen); }
+				try { response = await Fetch(gen); }
 				catch (Exception e) { failure = e.GetBaseException(); }
 				Host.Post(() =>
 				{
@@ -71,7 +71,7 @@ namespace BestHTTP
 			return this;
 		}
 
-		HTTPResponse Fetch(int gen)
+		async Task<HTTPResponse> Fetch(int gen)
 		{
 			HttpMethod verb = method == HTTPMethods.Head ? HttpMethod.Head : method == HTTPMethods.Post ? HttpMethod.Post : HttpMethod.Get;
 			using (HttpClient client = new HttpClient())
@@ -83,8 +83,8 @@ namespace BestHTTP
 					request.Headers.Authorization = new AuthenticationHeaderValue("Basic",
 						Convert.ToBase64String(Encoding.UTF8.GetBytes(Credentials.UserName + ":" + Credentials.Password)));
 
-				using (HttpResponseMessage message = client.Send(request, HttpCompletionOption.ResponseHeadersRead))
-				using (Stream stream = message.Content.ReadAsStream())
+				using (HttpResponseMessage message = await client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead))
+				using (Stream stream = await message.Content.ReadAsStreamAsync())
 				{
 					HTTPResponse response = new HTTPResponse();
 					foreach (KeyValuePair<string, IEnumerable<string>> h in message.Headers)
@@ -95,7 +95,7 @@ namespace BestHTTP
 					int total = (int)(message.Content.Headers.ContentLength ?? -1);
 					MemoryStream data = new MemoryStream();
 					byte[] buffer = new byte[16384];
-					for (int n; (n = stream.Read(buffer, 0, buffer.Length)) > 0; )
+					for (int n; (n = await stream.ReadAsync(buffer, 0, buffer.Length)) > 0; )
 					{
 						data.Write(buffer, 0, n);
 						int downloaded = (int)data.Length;

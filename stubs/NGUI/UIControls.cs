@@ -37,8 +37,6 @@ public class UIButton : UIButtonColor
 
 public class UIToggle : MonoBehaviour
 {
-	public static UIToggle current;
-
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 	[SerializeField] bool mIsActive;
 
@@ -49,10 +47,7 @@ public class UIToggle : MonoBehaviour
 		{
 			if (value == mIsActive) return;
 			mIsActive = value;
-			UIToggle previous = current;
-			current = this;
 			EventDelegate.Execute(onChange);
-			current = previous;
 		}
 	}
 
@@ -68,8 +63,8 @@ public class UIProgressBar : MonoBehaviour
 
 public class UIInput : MonoBehaviour
 {
-	public enum KeyboardType { Default, ASCIICapable, NumbersAndPunctuation, URL, NumberPad, PhonePad, NamePhonePad, EmailAddress }
-	public enum Validation { None, Integer, Float, Alphanumeric, Username, Name }
+	public enum KeyboardType { Default, NumberPad }
+	public enum Validation { None, Integer }
 
 	/// The input that has the focus (set by the host's part when the user selects one), or null.
 	public static UIInput selection;

@@ -38,7 +38,6 @@ public class UIGrid : MonoBehaviour
 	public int maxPerLine = 0;
 	public float cellWidth = 200f;
 	public float cellHeight = 200f;
-	public bool hideInactive = true;
 	/// Set to lay the grid out again at its next Update.
 	public bool repositionNow = false;
 
@@ -49,13 +48,13 @@ public class UIGrid : MonoBehaviour
 		Reposition();
 	}
 
-	/// Places the children in their order, line by line: x to the right, y downwards.
+	/// Places the active children in their order, line by line: x to the right, y downwards.
 	public void Reposition()
 	{
 		int x = 0, y = 0;
 		foreach (Transform t in transform)
 		{
-			if (hideInactive && !t.gameObject.activeSelf) continue;
+			if (!t.gameObject.activeSelf) continue;
 			float z = t.localPosition.z;
 			t.localPosition = arrangement == Arrangement.Horizontal
 				? new Vector3(cellWidth * x, -cellHeight * y, z)

@@ -11,6 +11,7 @@ using System.Net.Http;
 using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace StandIn
@@ -92,7 +93,7 @@ namespace StandIn
 				TcpClient client;
 				try { client = await listener.AcceptTcpClientAsync(); }
 				catch (Exception) { return; }
-				_ = Task.Run(() => Serve(client));
+				new Thread(() => Serve(client)) { IsBackground = true }.Start();
 			}
 		}
 

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's legacy Animation, AnimationState, AnimationClip and WrapMode (Unity engine, not
-// available here): no curves are evaluated; a playing state's time advances each frame by deltaTime × speed,
+// available here): no curves are evaluated; a playing state's time advances each frame by deltaTime,
 // a Once (or Default) state stops and rewinds at the clip's end, Loop, PingPong and ClampForever keep playing.
 using System.Collections.Generic;
 
@@ -11,19 +11,17 @@ namespace UnityEngine
 	{
 		/// <summary>Seconds. Settable here: the stand-in has no curves to measure it from.</summary>
 		public float length { get; set; }
-		public WrapMode wrapMode { get; set; }
 	}
 
 	public sealed class AnimationState
 	{
-		public string name { get; internal set; }
-		public AnimationClip clip { get; internal set; }
+		internal string name;
+		internal AnimationClip clip;
 		public bool enabled { get; set; }
 		public float time { get; set; }
-		public float speed { get; set; } = 1f;
 		public float weight { get; set; }
 		public WrapMode wrapMode { get; set; }
-		public float length { get { return clip.length; } }
+		float length { get { return clip.length; } }
 		public float normalizedTime
 		{
 			get { return length > 0f ? time / length : 0f; }
@@ -42,17 +40,15 @@ namespace UnityEngine
 		public void AddClip(AnimationClip clip, string newName)
 		{
 			engineStates.RemoveAll(s => s.name == newName);
-			engineStates.Add(new AnimationState { name = newName, clip = clip, wrapMode = clip.wrapMode });
+			engineStates.Add(new AnimationState { name = newName, clip = clip });
 		}
 
-		public bool isPlaying { get { return engineStates.Exists(s => s.enabled); } }
 		public bool IsPlaying(string name)
 		{
 			var s = this[name];
 			return s != null && s.enabled;
 		}
 
-		public bool Play() { return clip != null && Play(clip.name); }
 		public bool Play(string name)
 		{
 			var state = this[name];
@@ -67,14 +63,13 @@ namespace UnityEngine
 			return true;
 		}
 
-		public void Stop() { foreach (var s in engineStates) { s.enabled = false; s.time = 0f; } }
 		public void Stop(string name)
 		{
 			var s = this[name];
 			if (s != null) { s.enabled = false; s.time = 0f; }
 		}
 
-		/// <summary>Poses the object at the engineStates' current times: nothing to pose without curves.</summary>
+		/// <summary>Poses the object at the states' current times: nothing to pose without curves.</summary>
 		public void Sample() { }
 
 		void Update()
@@ -82,8 +77,8 @@ namespace UnityEngine
 			foreach (var s in engineStates)
 			{
 				if (!s.enabled) continue;
-				s.time += Time.deltaTime * s.speed;
-				if ((s.wrapMode == WrapMode.Once || s.wrapMode == WrapMode.Default) && s.time >= s.length)
+				s.time += Time.deltaTime;
+				if ((s.wrapMode == WrapMode.Once || s.wrapMode == WrapMode.Default) && s.normalizedTime >= 1f)
 				{
 					s.enabled = false;
 					s.time = 0f;
@@ -97,7 +92,7 @@ namespace UnityEngine
 			var old = engineStates;
 			engineStates = new List<AnimationState>();
 			foreach (var s in old)
-				engineStates.Add(new AnimationState { name = s.name, clip = s.clip, enabled = s.enabled, time = s.time, speed = s.speed, weight = s.weight, wrapMode = s.wrapMode });
+				engineStates.Add(new AnimationState { name = s.name, clip = s.clip, enabled = s.enabled, time = s.time, weight = s.weight, wrapMode = s.wrapMode });
 		}
 	}
 }

@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine's Animator, AnimatorStateInfo and AvatarIKGoal (Unity engine, not available here):
 // there is no controller or avatar; it keeps the parameters, speed, IK goals and weights as they are set, and
 // the current state is the one the host's part names with Play. No transitions run, so a trigger stays set
-// until ResetTrigger and IsInTransition is false.
+// and IsInTransition is false.
 using System;
 using System.Collections.Generic;
 
@@ -40,7 +40,6 @@ namespace UnityEngine
 		public bool GetBool(string name) { bool v; return engineBools.TryGetValue(name, out v) && v; }
 		public void SetBool(string name, bool value) { engineBools[name] = value; }
 		public void SetTrigger(string name) { engineBools[name] = true; }
-		public void ResetTrigger(string name) { engineBools[name] = false; }
 
 		/// <summary>Enters the named state (the host's part stands in for the controller).</summary>
 		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { state = stateName; }

@@ -7,7 +7,7 @@ using System.IO;
 
 namespace UnityEngine
 {
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+	public enum RuntimePlatform { WindowsEditor = 7, IPhonePlayer = 8, Android = 11 }
 
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
@@ -42,7 +42,6 @@ namespace UnityEngine
 		public static string persistentDataPath { get { return Folder("persistent"); } }
 		public static string temporaryCachePath { get { return Folder("cache"); } }
 		public static string streamingAssetsPath { get { return Folder("StreamingAssets"); } }
-		public static string dataPath { get { return Folder("Data"); } }
 		static string Folder(string name)
 		{
 			string p = Path.Combine(DataRoot, name);

@@ -2,9 +2,9 @@
 // bytes are UTF-8 text in this stand-in's own form, one entry a line (blank lines and lines starting with # skipped):
 //   model <name>               the main asset: a GameObject of that name (first line)
 //   clip <name> <seconds>      an Animation on the model holding a clip of that length (the name may hold spaces)
-//   component <Type>           a component of that class on the model
+//   audio <name> <seconds>     an AudioSource on the model holding a clip of that length
 //   child <name> [<Type> ...]  a child of the model carrying components of those classes
-// e.g. "model Bear\nclip Take 001 4\ncomponent AudioSource\nchild VideoPlane MeshRenderer TextureVideoPlayer".
+// e.g. "model Bear\nclip Take 001 4\naudio Roar 4\nchild VideoPlane MeshRenderer TextureVideoPlayer".
 // The model is an asset, outside the scene (no frames) until instantiated. Bytes in another form give no bundle.
 using System;
 using System.Globalization;
@@ -51,12 +51,17 @@ namespace UnityEngine
 						anim.AddClip(clip, clip.name);
 						if (anim.clip == null) anim.clip = clip;
 					}
-					else if (words[0] == "component" && words.Length == 2) Add(model, words[1]);
+					else if (words[0] == "audio" && words.Length == 3)
+					{
+						float seconds = float.Parse(words[2], CultureInfo.InvariantCulture);
+						model.AddComponent<AudioSource>().clip = AudioClip.Create(words[1], (int)(seconds * 44100), 1, 44100, false, false);
+					}
 					else if (words[0] == "child" && words.Length >= 2)
 					{
 						var child = new GameObject(words[1]);
 						child.transform.parent = model.transform;
-						for (int i = 2; i < words.Length; i++) Add(child, words[i]);
+						for (int i = 2; i < words.Length; i++)
+							if (child.AddComponent(words[i]) == null) throw new FormatException("no component " + words[i]);
 					}
 					else throw new FormatException(line);
 				}
@@ -70,11 +75,6 @@ namespace UnityEngine
 			}
 			foreach (var t in model.GetComponentsInChildren<Transform>(true)) Host.Objects.Remove(t.gameObject);
 			return new AssetBundle { mainAsset = model, name = model.name };
-		}
-
-		static void Add(GameObject go, string type)
-		{
-			if (go.AddComponent(type) == null) throw new FormatException("no component " + type);
 		}
 
 		public void Unload(bool unloadAllLoadedObjects)

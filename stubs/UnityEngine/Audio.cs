@@ -1,18 +1,15 @@
 // Stand-in for UnityEngine's AudioSource and AudioClip (Unity engine, not available here): no sound is made;
-// a source plays its clip for the clip's length (scaled by pitch, after any PlayDelayed delay), then stops
+// a source plays its clip for the clip's length (after any PlayDelayed delay), then stops
 // or, with loop, starts over.
 namespace UnityEngine
 {
 	public sealed class AudioClip : Object
 	{
-		public float length { get { return frequency > 0 ? (float)samples / frequency : 0f; } }
-		public int samples { get; private set; }
-		public int channels { get; private set; }
-		public int frequency { get; private set; }
+		public float length { get; private set; }
 
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool _3D, bool stream)
 		{
-			return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+			return new AudioClip { name = name, length = (float)lengthSamples / frequency };
 		}
 	}
 
@@ -22,7 +19,6 @@ namespace UnityEngine
 
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1f;
-		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
 		public bool isPlaying { get; private set; }
 		public float time { get; set; }
@@ -49,7 +45,7 @@ namespace UnityEngine
 				dt = -delay;
 				delay = 0f;
 			}
-			time += dt * pitch;
+			time += dt;
 			if (time < clip.length) return;
 			if (loop && clip.length > 0f) time %= clip.length;
 			else Stop();

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine's Camera (Unity engine, not available here): a perspective camera that renders
 // nothing; it keeps its settings, finds the main camera by the "MainCamera" tag and turns screen points into
-// rays from its pose, field of view and the part of the screen its rect covers.
+// rays from its pose, its field of view and the screen's size.
 using System.Linq;
 
 namespace UnityEngine
@@ -11,9 +11,6 @@ namespace UnityEngine
 		public float fov { get { return fieldOfView; } set { fieldOfView = value; } }
 		public float nearClipPlane { get; set; } = 0.3f;
 		public float farClipPlane { get; set; } = 1000f;
-		public float depth { get; set; }
-		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
-		public RenderTexture targetTexture { get; set; }
 		/// <summary>Kept as set; rays are cast from the field of view.</summary>
 		public Matrix4x4 projectionMatrix { get; set; }
 
@@ -28,13 +25,9 @@ namespace UnityEngine
 
 		public Ray ScreenPointToRay(Vector3 position)
 		{
-			float w = targetTexture != null ? targetTexture.width : Screen.width;
-			float h = targetTexture != null ? targetTexture.height : Screen.height;
-			float pw = rect.width * w, ph = rect.height * h;
-			float nx = (position.x - rect.x * w) / pw * 2f - 1f;
-			float ny = (position.y - rect.y * h) / ph * 2f - 1f;
+			float w = Screen.width, h = Screen.height;
 			float tan = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
-			var local = new Vector3(nx * tan * pw / ph, ny * tan, 1f);
+			var local = new Vector3((position.x / w * 2f - 1f) * tan * w / h, (position.y / h * 2f - 1f) * tan, 1f);
 			return new Ray(transform.position + transform.rotation * (local * nearClipPlane), transform.rotation * local);
 		}
 	}

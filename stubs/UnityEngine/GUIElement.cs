@@ -1,11 +1,11 @@
 // Stand-in for UnityEngine's GUIElement, GUIText and GUITexture (Unity engine, not available here): nothing is
-// drawn; they keep their text, texture, colour and pixel inset. A GUITexture covers the screen rect given by
-// its transform in viewport units (position the centre, localScale the size) plus the pixel inset.
+// drawn; GUIText keeps its text. A GUITexture covers the screen rect given by its transform in viewport units
+// (position the centre, localScale the size) plus the pixel inset; HitTest tells whether a point is inside.
 namespace UnityEngine
 {
 	public class GUIElement : Behaviour
 	{
-		public virtual Rect GetScreenRect() { return new Rect(0f, 0f, 0f, 0f); }
+		internal virtual Rect GetScreenRect() { return new Rect(0f, 0f, 0f, 0f); }
 		public bool HitTest(Vector3 screenPosition) { return GetScreenRect().Contains(screenPosition); }
 	}
 
@@ -16,11 +16,9 @@ namespace UnityEngine
 
 	public sealed class GUITexture : GUIElement
 	{
-		public Texture texture { get; set; }
-		public Color color { get; set; } = new Color(0.5f, 0.5f, 0.5f, 0.5f);
 		public Rect pixelInset { get; set; }
 
-		public override Rect GetScreenRect()
+		internal override Rect GetScreenRect()
 		{
 			Vector3 p = transform.position, s = transform.localScale;
 			float w = s.x * Screen.width, h = s.y * Screen.height;

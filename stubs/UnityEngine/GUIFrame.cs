@@ -12,7 +12,7 @@ namespace UnityEngine
 		/// <summary>
 		/// One thing a Repaint drew. kind: Label, Button, RepeatButton, Toggle, Texture or Window; rect: on screen,
 		/// after GUI.matrix, groups, areas and scroll views (GUILayout items, laid out by no engine here, get the
-		/// rect of the area or window holding them).
+		/// rect of the area or window holding them); color: GUI.color when it was drawn.
 		/// </summary>
 		public sealed class Drawing
 		{
@@ -21,8 +21,6 @@ namespace UnityEngine
 			public string text;
 			public Texture texture;
 			public Color color;
-			public bool enabled;
-			public int depth;
 			public override string ToString() { return kind + " " + rect + " " + (text ?? (texture != null ? texture.name : "")); }
 		}
 
@@ -190,7 +188,7 @@ namespace UnityEngine
 		internal static void Record(string kind, Rect screen, string text, Texture texture)
 		{
 			if (drawing != null && Event.current != null && Event.current.type == EventType.Repaint)
-				drawing.Add(new Drawing { kind = kind, rect = screen, text = text, texture = texture, color = GUI.color, enabled = GUI.enabled, depth = GUI.depth });
+				drawing.Add(new Drawing { kind = kind, rect = screen, text = text, texture = texture, color = GUI.color });
 		}
 
 		/// <summary>

@@ -7,14 +7,13 @@ namespace UnityEngine
 {
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
-	public enum KeyCode { None = 0, Escape = 27, P = 112, R = 114 }
+	public enum KeyCode { Escape = 27, P = 112, R = 114 }
 
 	public struct Touch
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
 		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
 		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
@@ -48,15 +47,12 @@ namespace UnityEngine
 		// Mouse
 		public static Vector3 mousePosition { get; set; }
 		public static void SetMouseButton(int button, bool pressed) { Set(mouse, mouseChanged, button, pressed); }
-		public static bool GetMouseButton(int button) { return Held(mouse, button); }
 		public static bool GetMouseButtonDown(int button) { return Held(mouse, button) && ChangedNow(mouseChanged, button); }
 		public static bool GetMouseButtonUp(int button) { return !Held(mouse, button) && ChangedNow(mouseChanged, button); }
 
 		// Keys
 		public static void SetKey(KeyCode key, bool pressed) { Set(keys, keyChanged, key, pressed); }
-		public static bool GetKey(KeyCode key) { return Held(keys, key); }
 		public static bool GetKeyDown(KeyCode key) { return Held(keys, key) && ChangedNow(keyChanged, key); }
-		public static bool GetKeyUp(KeyCode key) { return !Held(keys, key) && ChangedNow(keyChanged, key); }
 
 		// Axes ("Mouse X", "Horizontal", ...)
 		public static void SetAxis(string name, float value) { axes[name] = value; }

@@ -1,15 +1,14 @@
 // Stand-in for UnityEngine's Physics.Raycast, RaycastHit and the colliders (Unity engine, not available here):
 // there is no physics step; a ray is tested against every enabled collider on an active object whose layer is
-// in the mask, each taken as its box in the object's space (a BoxCollider's center and size; a sphere, capsule
-// or character controller as the box around it), scaled, turned and moved by the transform.
-// The nearest hit within the distance wins.
+// in the mask, each taken as its box in the object's space (a BoxCollider's center and size; the primitive
+// sphere and capsule and a character controller as the box around them), scaled, turned and moved by the
+// transform. The nearest hit within the distance wins; a ray starting inside a box does not hit it.
 namespace UnityEngine
 {
 	public struct RaycastHit
 	{
-		public Vector3 point { get; set; }
-		public Vector3 normal { get; set; }
-		public float distance { get; set; }
+		public Vector3 point { get; internal set; }
+		public float distance { get; internal set; }
 		public Collider collider { get; internal set; }
 		public Transform transform { get { return collider == null ? null : collider.transform; } }
 	}
@@ -18,111 +17,85 @@ namespace UnityEngine
 	{
 		public bool enabled { get; set; } = true;
 		public bool isTrigger { get; set; }
-		internal abstract void LocalBox(out Vector3 center, out Vector3 size);
+		internal abstract Vector3 BoxCenter { get; }
+		internal abstract Vector3 BoxSize { get; }
 	}
 
 	public class BoxCollider : Collider
 	{
 		public Vector3 center { get; set; }
 		public Vector3 size { get; set; } = Vector3.one;
-		internal override void LocalBox(out Vector3 c, out Vector3 s) { c = center; s = size; }
+		internal override Vector3 BoxCenter { get { return center; } }
+		internal override Vector3 BoxSize { get { return size; } }
 	}
 
 	public class SphereCollider : Collider
 	{
-		public Vector3 center { get; set; }
-		public float radius { get; set; } = 0.5f;
-		internal override void LocalBox(out Vector3 c, out Vector3 s) { c = center; s = Vector3.one * (2f * radius); }
+		internal override Vector3 BoxCenter { get { return Vector3.zero; } }
+		internal override Vector3 BoxSize { get { return Vector3.one; } }
 	}
 
 	public class CapsuleCollider : Collider
 	{
-		public Vector3 center { get; set; }
-		public float radius { get; set; } = 0.5f;
-		public float height { get; set; } = 2f;
-		/// <summary>The axis the capsule runs along: 0 x, 1 y, 2 z.</summary>
-		public int direction { get; set; } = 1;
-		internal override void LocalBox(out Vector3 c, out Vector3 s)
-		{
-			c = center;
-			s = Vector3.one * (2f * radius);
-			float length = Mathf.Max(height, 2f * radius);
-			if (direction == 0) s.x = length; else if (direction == 1) s.y = length; else s.z = length;
-		}
+		internal override Vector3 BoxCenter { get { return Vector3.zero; } }
+		internal override Vector3 BoxSize { get { return new Vector3(1f, 2f, 1f); } }
 	}
 
 	public class CharacterController : Collider
 	{
 		public Vector3 center { get; set; }
-		public float radius { get; set; } = 0.5f;
-		public float height { get; set; } = 2f;
-		internal override void LocalBox(out Vector3 c, out Vector3 s)
-		{
-			c = center;
-			s = new Vector3(2f * radius, Mathf.Max(height, 2f * radius), 2f * radius);
-		}
+		internal override Vector3 BoxCenter { get { return center; } }
+		internal override Vector3 BoxSize { get { return new Vector3(1f, 2f, 1f); } }
 	}
 
 	public static class Physics
 	{
-		public const int DefaultRaycastLayers = ~(1 << 2);
+		const int DefaultRaycastLayers = ~(1 << 2);
 
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray.origin, ray.direction, out hitInfo, Mathf.Infinity, DefaultRaycastLayers); }
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { return Raycast(ray.origin, ray.direction, out hitInfo, distance, DefaultRaycastLayers); }
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask) { return Raycast(ray.origin, ray.direction, out hitInfo, distance, layerMask); }
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance) { return Raycast(origin, direction, out hitInfo, distance, DefaultRaycastLayers); }
 
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask)
+		static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask)
 		{
 			hitInfo = new RaycastHit();
 			direction = direction.normalized;
 			bool found = false;
 			foreach (Collider c in Object.FindObjectsOfType(typeof(Collider)))
 			{
-				if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
 				float t;
-				Vector3 normal;
-				if (HitBox(c, origin, direction, out t, out normal) && t <= distance && (!found || t < hitInfo.distance))
+				if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0 || !HitBox(c, origin, direction, out t)) continue;
+				if (t <= distance && (!found || t < hitInfo.distance))
 				{
-					hitInfo = new RaycastHit { point = origin + direction * t, normal = normal, distance = t, collider = c };
+					hitInfo = new RaycastHit { point = origin + direction * t, distance = t, collider = c };
 					found = true;
 				}
 			}
 			return found;
 		}
 
-		// Slab test in the collider's space; the ray's parameter is kept, so t stays a world distance. A ray that
-		// starts inside a box does not hit it, as in Unity.
-		static bool HitBox(Collider c, Vector3 origin, Vector3 direction, out float t, out Vector3 normal)
+		// Slab test in the collider's space; the ray's parameter is kept, so t stays a world distance.
+		static bool HitBox(Collider c, Vector3 origin, Vector3 direction, out float t)
 		{
-			Vector3 center, size;
-			c.LocalBox(out center, out size);
 			var tr = c.transform;
-			Vector3 lo = tr.InverseTransformPoint(origin);
-			float[] o = { lo.x, lo.y, lo.z }, d = new float[3], mid = { center.x, center.y, center.z }, half = { size.x / 2f, size.y / 2f, size.z / 2f };
-			Vector3 ld = tr.InverseTransformPoint(origin + direction) - lo;
-			d[0] = ld.x; d[1] = ld.y; d[2] = ld.z;
+			Vector3 lo = tr.InverseTransformPoint(origin), ld = tr.InverseTransformPoint(origin + direction) - lo;
+			Vector3 min = c.BoxCenter - c.BoxSize * 0.5f, max = c.BoxCenter + c.BoxSize * 0.5f;
+			float[] o = { lo.x, lo.y, lo.z }, d = { ld.x, ld.y, ld.z }, a = { min.x, min.y, min.z }, b = { max.x, max.y, max.z };
 			float near = float.NegativeInfinity, far = float.PositiveInfinity;
-			int axis = 0;
 			t = 0f;
-			normal = Vector3.zero;
 			for (int i = 0; i < 3; i++)
 			{
-				float min = mid[i] - half[i], max = mid[i] + half[i];
 				if (Mathf.Abs(d[i]) < 1e-9f)
 				{
-					if (o[i] < min || o[i] > max) return false;
+					if (o[i] < a[i] || o[i] > b[i]) return false;
 					continue;
 				}
-				float t1 = (min - o[i]) / d[i], t2 = (max - o[i]) / d[i];
-				if (Mathf.Min(t1, t2) > near) { near = Mathf.Min(t1, t2); axis = i; }
+				float t1 = (a[i] - o[i]) / d[i], t2 = (b[i] - o[i]) / d[i];
+				near = Mathf.Max(near, Mathf.Min(t1, t2));
 				far = Mathf.Min(far, Mathf.Max(t1, t2));
 			}
-			if (near < 0f || near > far) return false;
 			t = near;
-			float sign = d[axis] > 0f ? -1f : 1f;
-			normal = tr.TransformDirection(new Vector3(axis == 0 ? sign : 0f, axis == 1 ? sign : 0f, axis == 2 ? sign : 0f));
-			return true;
+			return near >= 0f && near <= far;
 		}
 	}
 }

@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine's rendering components and assets (Unity engine, not available here): Renderer,
 // MeshRenderer, TrailRenderer, MeshFilter, Material, Shader, Texture, Texture2D, RenderTexture, Light,
-// ParticleSystem, GL and Gizmos. Nothing is drawn; each keeps the state it is given. Renderer.material(s)
-// hands out per-renderer copies named "<name> (Instance)", made on first use, as Unity does.
+// ParticleSystem, GL and Gizmos. Nothing is drawn; each keeps the state it is given. A cloned renderer shares
+// its original's materials until material(s) is read, which hands out its own copies named "<name> (Instance)",
+// as Unity does.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -19,16 +20,14 @@ namespace UnityEngine
 		Dictionary<string, Color> engineColors = new Dictionary<string, Color> { { "_Color", Color.white } };
 		Dictionary<string, Texture> engineTextures = new Dictionary<string, Texture> { { "_MainTex", null } };
 
-		public Material(Shader shader) { this.shader = shader; name = shader == null ? "" : shader.name; }
+		public Material(Shader shader) { name = shader == null ? "" : shader.name; }
 		public Material(Material source)
 		{
-			shader = source.shader;
 			name = source.name;
 			engineColors = new Dictionary<string, Color>(source.engineColors);
 			engineTextures = new Dictionary<string, Texture>(source.engineTextures);
 		}
 
-		public Shader shader { get; set; }
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return engineTextures["_MainTex"]; } set { engineTextures["_MainTex"] = value; } }
 
@@ -90,20 +89,10 @@ namespace UnityEngine
 
 		public bool enabled { get; set; } = true;
 
-		public Material sharedMaterial
-		{
-			get { return engineMaterials.Length > 0 ? engineMaterials[0] : null; }
-			set { sharedMaterials = new[] { value }; }
-		}
-		public Material[] sharedMaterials
-		{
-			get { return (Material[])engineMaterials.Clone(); }
-			set { engineMaterials = (Material[])value.Clone(); engineInstanced = new bool[value.Length]; }
-		}
 		public Material material
 		{
 			get { return engineMaterials.Length > 0 ? Instance(0) : null; }
-			set { sharedMaterial = value; engineInstanced[0] = true; }
+			set { materials = new[] { value }; }
 		}
 		public Material[] materials
 		{
@@ -112,7 +101,7 @@ namespace UnityEngine
 				for (int i = 0; i < engineMaterials.Length; i++) Instance(i);
 				return (Material[])engineMaterials.Clone();
 			}
-			set { sharedMaterials = value; for (int i = 0; i < value.Length; i++) engineInstanced[i] = true; }
+			set { engineMaterials = (Material[])value.Clone(); engineInstanced = new bool[value.Length]; for (int i = 0; i < value.Length; i++) engineInstanced[i] = true; }
 		}
 
 		Material Instance(int i)
@@ -143,7 +132,6 @@ namespace UnityEngine
 	public sealed class Light : Behaviour
 	{
 		public float intensity { get; set; } = 1f;
-		public Color color { get; set; } = Color.white;
 	}
 
 	/// <summary>No particles are simulated: the system keeps whether it plays and its emission rate.</summary>

@@ -35,11 +35,11 @@ namespace UnityEngine
 		{
 			this.url = url;
 			int gen = generation;
-			Task.Run(() =>
+			Task.Run(async () =>
 			{
 				byte[] data = new byte[0];
 				string err = null;
-				try { data = Fetch(form, out err); }
+				try { (data, err) = await Fetch(form); }
 				catch (Exception e) { err = e.GetBaseException().Message; }
 				Host.Post(() =>
 				{
@@ -76,33 +76,31 @@ namespace UnityEngine
 
 		protected internal override bool keepWaiting { get { return !isDone; } }
 
-		byte[] Fetch(WWWForm form, out string err)
+		async Task<(byte[], string)> Fetch(WWWForm form)
 		{
-			err = null;
 			Uri uri = new Uri(url);
 			if (uri.IsFile)
-				return File.ReadAllBytes(uri.LocalPath);
+				return (File.ReadAllBytes(uri.LocalPath), null);
 
 			using (HttpClient client = new HttpClient())
 			using (HttpRequestMessage request = new HttpRequestMessage(form == null ? HttpMethod.Get : HttpMethod.Post, uri))
 			{
 				if (form != null)
 					request.Content = new FormUrlEncodedContent(form.fields);
-				using (HttpResponseMessage response = client.Send(request, HttpCompletionOption.ResponseHeadersRead))
-				using (Stream stream = response.Content.ReadAsStream())
+				using (HttpResponseMessage response = await client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead))
+				using (Stream stream = await response.Content.ReadAsStreamAsync())
 				{
 					long total = response.Content.Headers.ContentLength ?? -1;
 					MemoryStream data = new MemoryStream();
 					byte[] buffer = new byte[16384];
-					for (int n; (n = stream.Read(buffer, 0, buffer.Length)) > 0; )
+					for (int n; (n = await stream.ReadAsync(buffer, 0, buffer.Length)) > 0; )
 					{
 						data.Write(buffer, 0, n);
 						if (total > 0)
 							received = Math.Min(0.99f, (float)data.Length / total);
 					}
-					if (!response.IsSuccessStatusCode)
-						err = (int)response.StatusCode + " " + response.ReasonPhrase;
-					return data.ToArray();
+					string err = response.IsSuccessStatusCode ? null : (int)response.StatusCode + " " + response.ReasonPhrase;
+					return (data.ToArray(), err);
 				}
 			}
 		}

@@ -1,5 +1,5 @@
 // Stand-in for iTween (iTween plug-in, not available here): MoveTo moves a GameObject in a straight line to
-// "position" at "speed" units a second (or over "time" seconds), in local space with "islocal", facing its
+// "position" at "speed" units a second (no easing), in local space with "islocal", facing its
 // way with "orienttopath", then sends "oncomplete" to "oncompletetarget" (the moved object by default). The
 // move is run by this component on the moved object; a new MoveTo there replaces the running one. Pause and
 // Resume hold and release every move. PathLength measures the curve iTween draws through points.
@@ -12,7 +12,6 @@ public class iTween : MonoBehaviour
 	float duration, elapsed;
 	bool isLocal, orientToPath, running;
 	string onComplete;
-	object onCompleteParams;
 	GameObject onCompleteTarget;
 
 	public static void MoveTo(GameObject target, Hashtable args)
@@ -22,10 +21,8 @@ public class iTween : MonoBehaviour
 		tween.orientToPath = args.ContainsKey("orienttopath") && (bool)args["orienttopath"];
 		tween.from = tween.isLocal ? target.transform.localPosition : target.transform.position;
 		tween.to = (Vector3)args["position"];
-		tween.duration = args.ContainsKey("speed") ? Vector3.Distance(tween.from, tween.to) / (float)args["speed"]
-			: args.ContainsKey("time") ? (float)args["time"] : 1f;
+		tween.duration = Vector3.Distance(tween.from, tween.to) / (float)args["speed"];
 		tween.onComplete = args["oncomplete"] as string;
-		tween.onCompleteParams = args["oncompleteparams"];
 		tween.onCompleteTarget = args["oncompletetarget"] as GameObject ?? target;
 		tween.elapsed = 0f;
 		tween.running = true;
@@ -70,6 +67,6 @@ public class iTween : MonoBehaviour
 		if (t < 1f) return;
 		running = false;
 		if (!string.IsNullOrEmpty(onComplete) && onCompleteTarget != null)
-			onCompleteTarget.SendMessage(onComplete, onCompleteParams, SendMessageOptions.DontRequireReceiver);
+			onCompleteTarget.SendMessage(onComplete, SendMessageOptions.DontRequireReceiver);
 	}
 }
