@@ -90,6 +90,7 @@ public class ImguiTests : EngineTest
 	[Fact]
 	public void AndroidExit_EscapeAsksAndNoKeepsTheAppButYesQuits()
 	{
+		Make<MyGuiWindowManager>();
 		var exit = Make<AndroidExitBehaviour>();
 		exit.askForConfirmation = true;
 		exit.windowTitle = new TextAsset("Quit?");
@@ -125,6 +126,7 @@ public class ImguiTests : EngineTest
 		using (var service = new StandInService(folder))
 		{
 			service.Start();
+			Make<MyGuiWindowManager>();
 			var updater = Make<TelletiaUpdater>();
 			updater.currentVersion = 7;
 			updater.updateUrl = service.Url + "version.txt";
@@ -472,6 +474,7 @@ public class ImguiTests : EngineTest
 	{
 		var geometrizer = Make<Geometrizer>();
 		geometrizer.m_Anamorphosis = Make<Anamorphosis>();
+		Make<MyGuiWindowManager>();
 		var listener = Make<GeometrizerListenerGUI>();
 		listener.m_CameraForRayCast = Make<Camera>();
 		Host.Frame();

@@ -31,7 +31,11 @@ namespace UnityEngine
 
 		public static void Reset()
 		{
-			foreach (var go in Objects) go.destroyed = true;
+			foreach (var go in Objects)
+			{
+				go.destroyed = true;
+				foreach (var c in go.components) c.destroyed = true;
+			}
 			Objects.Clear();
 			coroutines.Clear();
 			invokes.Clear();
