@@ -59,16 +59,6 @@ public class ArTests : EngineTest
 	string Served(string path) { return Path.Combine(www, "raV2", path); }
 	static void Wait(Func<bool> condition) { Assert.True(Host.RunUntil(condition, 20000)); }
 
-	static T Make<T>(Action<T> setup = null, bool active = true) where T : Component
-	{
-		GameObject go = new GameObject(typeof(T).Name);
-		go.SetActive(false);
-		T c = go.AddComponent<T>();
-		if (setup != null) setup(c);
-		go.SetActive(active);
-		return c;
-	}
-
 	static TrackableBehaviour Target(string name)
 	{
 		TrackableBehaviour tb = new GameObject(name).AddComponent<TrackableBehaviour>();
@@ -78,38 +68,9 @@ public class ArTests : EngineTest
 
 	static SendMessageObject Msg(Component to, string message) { return new SendMessageObject { target = to.transform, message = message }; }
 	static ArReceiver Receiver() { return new GameObject("receiver").AddComponent<ArReceiver>(); }
-	static UILabel Label(string name) { return new GameObject(name).AddComponent<UILabel>(); }
-
 	static void Near(Vector3 expected, Vector3 actual)
 	{
 		Assert.True((expected - actual).magnitude < 1e-3f, "expected " + expected + " got " + actual);
-	}
-
-	static LoadingGui Loading()
-	{
-		return Make<LoadingGui>(l =>
-		{
-			l.panelPage = new GameObject("panel").AddComponent<UIPanel>();
-			l.wheelSprite = new GameObject("wheel").AddComponent<UISprite>();
-			l.progressBar = new GameObject("bar").AddComponent<UIProgressBar>();
-			l.loadInfoLabel = Label("info");
-			l.displayPercentLabel = Label("percent");
-		});
-	}
-
-	static NguiDialogManager Dialogs()
-	{
-		GameObject button = new GameObject("button");
-		button.AddComponent<UIButton>();
-		button.AddComponent<UILabel>();
-		return Make<NguiDialogManager>(d =>
-		{
-			d.panel = new GameObject("dialog").AddComponent<UIPanel>();
-			d.title = Label("title");
-			d.textContent = Label("text");
-			d.buttonGrid = new GameObject("grid").AddComponent<UIGrid>();
-			d.buttonPrefabs = button;
-		});
 	}
 
 	static TelletiaDownloadManager Manager()

@@ -15,17 +15,6 @@ public class ComponentTests : EngineTest
 		void Pong(string arg) { Got.Add("Pong " + arg); }
 	}
 
-	// Adds T on an inactive object, lets setup fill what the inspector would, then activates it.
-	static T Make<T>(Action<T> setup = null) where T : Component
-	{
-		GameObject go = new GameObject(typeof(T).Name);
-		go.SetActive(false);
-		T c = go.AddComponent<T>();
-		if (setup != null) setup(c);
-		go.SetActive(true);
-		return c;
-	}
-
 	static Transform At(string name, float x, float y, float z, Transform parent = null)
 	{
 		Transform t = new GameObject(name).transform;

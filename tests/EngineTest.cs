@@ -17,6 +17,46 @@ public abstract class EngineTest : IDisposable
 		Application.DataRoot = DataRoot;
 	}
 
+	// Adds T on an inactive object, lets setup fill what the inspector would, then activates it.
+	protected static T Make<T>(Action<T> setup = null, bool active = true) where T : Component
+	{
+		GameObject go = new GameObject(typeof(T).Name);
+		go.SetActive(false);
+		T c = go.AddComponent<T>();
+		if (setup != null) setup(c);
+		go.SetActive(active);
+		return c;
+	}
+
+	protected static UILabel Label(string name) { return new GameObject(name).AddComponent<UILabel>(); }
+
+	protected static LoadingGui Loading()
+	{
+		return Make<LoadingGui>(l =>
+		{
+			l.panelPage = new GameObject("panel").AddComponent<UIPanel>();
+			l.wheelSprite = new GameObject("wheel").AddComponent<UISprite>();
+			l.progressBar = new GameObject("bar").AddComponent<UIProgressBar>();
+			l.loadInfoLabel = Label("info");
+			l.displayPercentLabel = Label("percent");
+		});
+	}
+
+	protected static NguiDialogManager Dialogs()
+	{
+		GameObject button = new GameObject("button");
+		button.AddComponent<UIButton>();
+		button.AddComponent<UILabel>();
+		return Make<NguiDialogManager>(d =>
+		{
+			d.panel = new GameObject("dialog").AddComponent<UIPanel>();
+			d.title = Label("title");
+			d.textContent = Label("text");
+			d.buttonGrid = new GameObject("grid").AddComponent<UIGrid>();
+			d.buttonPrefabs = button;
+		});
+	}
+
 	public virtual void Dispose()
 	{
 		Host.Reset();

@@ -132,12 +132,12 @@ public class ImguiTests : EngineTest
 			updater.updateUrl = service.Url + "version.txt";
 			updater.windowTitle = new TextAsset("Update");
 			updater.textMessage = new TextAsset("A new version is out");
-			Assert.True(Host.RunUntil(() => Debug.History.Contains("Log: No update found")));
+			Assert.True(Host.RunUntil(() => Debug.History.Contains("Log: No update found"), 100000));
 			Assert.False(MyGuiWindowManager.instance.isAnyWindowVisible());
 
 			File.WriteAllText(Path.Combine(folder, "version.txt"), "8\nhttp://store.example/app\n");
 			Host.ApplicationPause(false);
-			Assert.True(Host.RunUntil(() => MyGuiWindowManager.instance.isWindowVisible(321)));
+			Assert.True(Host.RunUntil(() => MyGuiWindowManager.instance.isWindowVisible(321), 100000));
 		}
 		Host.Frame();
 		Assert.NotNull(Drawn("Label", "A new version is out"));

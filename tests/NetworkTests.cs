@@ -65,17 +65,6 @@ public class NetworkTests : EngineTest
 		}
 	}
 
-	// Adds T on an inactive object, lets setup fill what the inspector would, then activates it.
-	static T Make<T>(Action<T> setup = null) where T : Component
-	{
-		GameObject go = new GameObject(typeof(T).Name);
-		go.SetActive(false);
-		T c = go.AddComponent<T>();
-		if (setup != null) setup(c);
-		go.SetActive(true);
-		return c;
-	}
-
 	// A GotoNextBehaviour enabling an inactive target: target.activeSelf tells that Next ran.
 	static GotoNextBehaviour Goto(out GameObject target)
 	{
@@ -87,35 +76,6 @@ public class NetworkTests : EngineTest
 	}
 
 	static TextAsset Text(string s) { return new TextAsset(s); }
-	static UILabel Label(string name) { return new GameObject(name).AddComponent<UILabel>(); }
-
-	static LoadingGui Loading()
-	{
-		return Make<LoadingGui>(l =>
-		{
-			l.panelPage = new GameObject("panel").AddComponent<UIPanel>();
-			l.wheelSprite = new GameObject("wheel").AddComponent<UISprite>();
-			l.progressBar = new GameObject("bar").AddComponent<UIProgressBar>();
-			l.loadInfoLabel = Label("info");
-			l.displayPercentLabel = Label("percent");
-		});
-	}
-
-	static NguiDialogManager Dialogs()
-	{
-		GameObject button = new GameObject("button");
-		button.AddComponent<UIButton>();
-		button.AddComponent<UILabel>();
-		return Make<NguiDialogManager>(d =>
-		{
-			d.panel = new GameObject("dialog").AddComponent<UIPanel>();
-			d.title = Label("title");
-			d.textContent = Label("text");
-			d.buttonGrid = new GameObject("grid").AddComponent<UIGrid>();
-			d.buttonPrefabs = button;
-		});
-	}
-
 	static TelletiaDownloadManager Manager(int maxItems = 30)
 	{
 		TelletiaDownloadManager m = Make<TelletiaDownloadManager>(x => x.maxItemNumber = maxItems);
