@@ -24,8 +24,6 @@ public class ImguiTests : EngineTest
 
 	SendMessageObject Msg(string message) { return new SendMessageObject { target = receiver.transform, message = message }; }
 
-	static T Make<T>() where T : Component { return new GameObject(typeof(T).Name).AddComponent<T>(); }
-
 	static GUIFrame.Drawing Drawn(string kind, string text)
 	{
 		return GUIFrame.Drawn.FirstOrDefault(d => d.kind == kind && d.text == text);
@@ -153,15 +151,13 @@ public class ImguiTests : EngineTest
 	{
 		Screen.width = 2048;
 		Screen.height = 1536;
-		var go = new GameObject("text");
-		go.SetActive(false);
-		var gui = go.AddComponent<TelletiaGuiText>();
-		gui.Text = new TextAsset(text);
-		gui.uiManager = Make<TelletiaUiManager>();
-		gui.area.position = new Vector2(10f, 20f);
-		gui.area.size = new Vector2(200f, 100f);
-		go.SetActive(true);
-		return gui;
+		return Make<TelletiaGuiText>(gui =>
+		{
+			gui.Text = new TextAsset(text);
+			gui.uiManager = Make<TelletiaUiManager>();
+			gui.area.position = new Vector2(10f, 20f);
+			gui.area.size = new Vector2(200f, 100f);
+		});
 	}
 
 	[Fact]
