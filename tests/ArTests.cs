@@ -24,38 +24,6 @@ public class ArReceiver : MonoBehaviour
 public class ArTests : EngineTest
 {
 	const string Site = "http://www.service.example/raV2/";
-	readonly IWebProxy proxyBefore = HttpClient.DefaultProxy;
-	StandInService service;
-	string www;
-
-	public override void Dispose()
-	{
-		if (service != null) service.Dispose();
-		HttpClient.DefaultProxy = proxyBefore;
-		base.Dispose();
-	}
-
-	void StartService()
-	{
-		www = Path.Combine(DataRoot, "www");
-		foreach (string f in Directory.GetFiles(StandInService.DefaultFolder, "*", SearchOption.AllDirectories))
-		{
-			string to = Path.Combine(www, Path.GetRelativePath(StandInService.DefaultFolder, f));
-			Directory.CreateDirectory(Path.GetDirectoryName(to));
-			File.Copy(f, to);
-		}
-		service = new StandInService(www);
-		service.Start();
-		service.UseAsProxy();
-	}
-
-	// The server goes away: the proxy still points at its closed port.
-	void StopServer()
-	{
-		service.Dispose();
-		HttpClient.DefaultProxy = new WebProxy(service.Url);
-	}
-
 	string Served(string path) { return Path.Combine(www, "raV2", path); }
 	static void Wait(Func<bool> condition) { Assert.True(Host.RunUntil(condition, 20000)); }
 

@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Http;
+using StandIn;
 using UnityEngine;
 using Xunit;
 
@@ -9,6 +12,10 @@ using Xunit;
 public abstract class EngineTest : IDisposable
 {
 	protected readonly string DataRoot = Path.Combine(Path.GetTempPath(), "engine-test-" + Guid.NewGuid().ToString("N"));
+
+	readonly IWebProxy proxyBefore = HttpClient.DefaultProxy;
+	protected StandInService service;
+	protected string www;
 
 	protected EngineTest()
 	{
@@ -57,8 +64,32 @@ public abstract class EngineTest : IDisposable
 		});
 	}
 
+	// Serves a copy of the stand-in service's folder on loopback and points the HTTP stand-ins at it.
+	protected void StartService()
+	{
+		www = Path.Combine(DataRoot, "www");
+		foreach (string f in Directory.GetFiles(StandInService.DefaultFolder, "*", SearchOption.AllDirectories))
+		{
+			string to = Path.Combine(www, Path.GetRelativePath(StandInService.DefaultFolder, f));
+			Directory.CreateDirectory(Path.GetDirectoryName(to));
+			File.Copy(f, to);
+		}
+		service = new StandInService(www);
+		service.Start();
+		service.UseAsProxy();
+	}
+
+	// The server goes away: the proxy still points at its closed port.
+	protected void StopServer()
+	{
+		service.Dispose();
+		HttpClient.DefaultProxy = new WebProxy(service.Url);
+	}
+
 	public virtual void Dispose()
 	{
+		if (service != null) service.Dispose();
+		HttpClient.DefaultProxy = proxyBefore;
 		Host.Reset();
 		try { Directory.Delete(DataRoot, true); } catch (IOException) { }
 	}

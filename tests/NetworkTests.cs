@@ -18,41 +18,14 @@ using Servers = ApplicationServers.Servers;
 public class NetworkTests : EngineTest
 {
 	const string Site = "http://www.service.example/";
-	readonly IWebProxy proxyBefore = HttpClient.DefaultProxy;
-	readonly string www;
-	StandInService service;
-
 	public NetworkTests()
 	{
-		www = Path.Combine(DataRoot, "service-www");
-		foreach (string f in Directory.GetFiles(StandInService.DefaultFolder, "*", SearchOption.AllDirectories))
-		{
-			string to = Path.Combine(www, Path.GetRelativePath(StandInService.DefaultFolder, f));
-			Directory.CreateDirectory(Path.GetDirectoryName(to));
-			File.Copy(f, to);
-		}
-		service = new StandInService(www);
-		service.Start();
-		service.UseAsProxy();
-	}
-
-	public override void Dispose()
-	{
-		service.Dispose();
-		HttpClient.DefaultProxy = proxyBefore;
-		base.Dispose();
+		StartService();
 	}
 
 	string Served(string path) { return Path.Combine(www, path); }
 	List<Dictionary<string, string>> Posted(string path) { return service.Posted.TryGetValue(path, out var l) ? l : new List<Dictionary<string, string>>(); }
 	static string Persistent(string path) { return Path.Combine(Application.persistentDataPath, path); }
-
-	// The server goes away: the proxy still points at its closed port.
-	void StopServer()
-	{
-		service.Dispose();
-		HttpClient.DefaultProxy = new WebProxy(service.Url);
-	}
 
 	// Runs frames until condition holds, giving the transfers up to 30 s of real time.
 	static void Wait(Func<bool> condition)
