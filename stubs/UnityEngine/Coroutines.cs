@@ -36,7 +36,6 @@ namespace UnityEngine
 		public bool isDone { get; set; }
 		public float progress { get; set; }
 		public int priority { get; set; }
-		public bool allowSceneActivation { get; set; } = true;
 		protected internal override bool keepWaiting { get { return !isDone; } }
 	}
 }

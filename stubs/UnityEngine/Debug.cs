@@ -9,7 +9,6 @@ namespace UnityEngine
 	{
 		public static readonly List<string> History = new List<string>();
 		public static bool Echo;
-		public static bool isDebugBuild { get { return true; } }
 
 		static void Write(string kind, object message)
 		{
@@ -25,10 +24,5 @@ namespace UnityEngine
 		public static void LogError(object message, Object context) { Write("Error", message); }
 		public static void LogException(Exception exception) { Write("Error", exception); }
 		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-		public static void Break() { }
 	}
 }

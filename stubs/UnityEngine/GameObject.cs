@@ -32,13 +32,11 @@ namespace UnityEngine
 		public Transform transform { get { return transformValue; } }
 		public string tag { get; set; }
 		public int layer { get; set; }
-		public bool isStatic { get; set; }
 		public bool activeSelf { get { return activeSelfValue; } }
 		public bool activeInHierarchy
 		{
 			get { return !destroyed && activeSelfValue && (transformValue.parent == null || transformValue.parent.gameObject.activeInHierarchy); }
 		}
-		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
 
 		public void SetActive(bool value)
 		{
@@ -46,7 +44,6 @@ namespace UnityEngine
 			activeSelfValue = value;
 			Host.Activate(this);
 		}
-		public bool CompareTag(string t) { return tag == t; }
 
 		public Component AddComponent(Type type) { return Host.AddComponent(this, type); }
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
@@ -85,23 +82,6 @@ namespace UnityEngine
 			if (!Host.Send(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
-		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object value) { BroadcastMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-		public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
-		{
-			bool received = false;
-			foreach (var t in GetComponentsInChildren<Transform>()) received |= Host.Send(t.gameObject, methodName, value);
-			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-		}
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			bool received = false;
-			for (var t = transform; t != null; t = t.parent) received |= Host.Send(t.gameObject, methodName, value);
-			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessageUpwards " + methodName + " has no receiver!");
-		}
 
 		public static GameObject Find(string name)
 		{
@@ -114,8 +94,7 @@ namespace UnityEngine
 			}
 			return Host.Objects.FirstOrDefault(g => g.activeInHierarchy && g.name == name);
 		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-		public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
+
 		public static GameObject[] FindGameObjectsWithTag(string tag)
 		{
 			return Host.Objects.Where(g => g.activeInHierarchy && g.tag == tag).ToArray();

@@ -69,8 +69,7 @@ namespace UnityEngine
 		public static void Frame()
 		{
 			Time.frameCount++;
-			Time.unscaledDeltaTime = FrameStep;
-			Time.deltaTime = FrameStep * Time.timeScale;
+			Time.deltaTime = FrameStep;
 			Time.time += Time.deltaTime;
 			Time.realtimeSinceStartup += FrameStep;
 
@@ -309,10 +308,6 @@ namespace UnityEngine
 		internal static void CancelInvoke(MonoBehaviour owner, string method)
 		{
 			invokes.RemoveAll(i => i.owner == owner && (method == null || i.method == method));
-		}
-		internal static bool IsInvoking(MonoBehaviour owner, string method)
-		{
-			return invokes.Any(i => i.owner == owner && (method == null || i.method == method));
 		}
 		static void RunInvokes()
 		{

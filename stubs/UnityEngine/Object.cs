@@ -14,10 +14,8 @@ namespace UnityEngine
 		string objName;
 
 		public virtual string name { get { return objName; } set { objName = value; } }
-		public HideFlags hideFlags { get; set; }
 
-		public int GetInstanceID() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
-		public override int GetHashCode() { return GetInstanceID(); }
+		public override int GetHashCode() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
 		public override bool Equals(object other) { return other is Object ? this == (Object)other : other == null && IsNull(this); }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
@@ -44,7 +42,6 @@ namespace UnityEngine
 			obj.DestroyNow();
 		}
 		internal virtual void DestroyNow() { destroyed = true; }
-		public static void DontDestroyOnLoad(Object target) { }
 
 		// Finding
 		public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
@@ -66,7 +63,6 @@ namespace UnityEngine
 		// Instantiation
 		public static Object Instantiate(Object original) { return Clone(original, null, null); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, position, rotation); }
-		public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, null); }
 
 		static Object Clone(Object original, Vector3? position, Quaternion? rotation)
 		{
@@ -155,7 +151,4 @@ namespace UnityEngine
 			return value;
 		}
 	}
-
-	[Flags]
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 4, NotEditable = 8, HideAndDontSave = 13 }
 }

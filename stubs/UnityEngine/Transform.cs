@@ -34,7 +34,7 @@ namespace UnityEngine
 			set { localRot = parentValue == null ? value : Quaternion.Inverse(parentValue.rotation) * value; }
 		}
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-		public Vector3 lossyScale
+		Vector3 lossyScale
 		{
 			get { return parentValue == null ? localScl : Vector3.Scale(parentValue.lossyScale, localScl); }
 		}
@@ -51,32 +51,26 @@ namespace UnityEngine
 				return parentValue == null ? local : parentValue.localToWorldMatrix * local;
 			}
 		}
-		public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
 
 		public Vector3 TransformPoint(Vector3 p)
 		{
 			var v = localPos + localRot * Vector3.Scale(localScl, p);
 			return parentValue == null ? v : parentValue.TransformPoint(v);
 		}
-		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
 			var v = parentValue == null ? p : parentValue.InverseTransformPoint(p);
 			v = Quaternion.Inverse(localRot) * (v - localPos);
 			return new Vector3(Div(v.x, localScl.x), Div(v.y, localScl.y), Div(v.z, localScl.z));
 		}
-		public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
 		static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
+		Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 
 		public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
 		public void Translate(Vector3 translation, Space relativeTo)
 		{
 			position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
 		}
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
-		public void Translate(float x, float y, float z, Space relativeTo) { Translate(new Vector3(x, y, z), relativeTo); }
 
 		public void Rotate(Vector3 eulerAngles) { Rotate(eulerAngles, Space.Self); }
 		public void Rotate(Vector3 eulerAngles, Space relativeTo)
@@ -85,25 +79,7 @@ namespace UnityEngine
 			if (relativeTo == Space.Self) localRot = localRot * q;
 			else rotation = q * rotation;
 		}
-		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
-		public void Rotate(float x, float y, float z, Space relativeTo) { Rotate(new Vector3(x, y, z), relativeTo); }
-		public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
-		public void Rotate(Vector3 axis, float angle, Space relativeTo)
-		{
-			var q = Quaternion.AngleAxis(angle, axis);
-			if (relativeTo == Space.Self) localRot = localRot * q;
-			else rotation = q * rotation;
-		}
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			var q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
-		}
 
-		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-		public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
-		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
 		{
 			var dir = worldPosition - position;
@@ -113,13 +89,11 @@ namespace UnityEngine
 		public Transform parent
 		{
 			get { return parentValue; }
-			set { SetParent(value, true); }
-		}
-		public void SetParent(Transform p) { SetParent(p, true); }
-		public void SetParent(Transform p, bool worldPositionStays)
-		{
-			SetParentInternal(p, worldPositionStays);
-			Host.Refresh(gameObject);
+			set
+			{
+				SetParentInternal(value, true);
+				Host.Refresh(gameObject);
+			}
 		}
 		internal void SetParentInternal(Transform p, bool worldPositionStays)
 		{
@@ -137,15 +111,8 @@ namespace UnityEngine
 				localScl = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
 			}
 		}
-		public Transform root { get { return parentValue == null ? this : parentValue.root; } }
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
-		public void DetachChildren() { foreach (var c in children.ToArray()) c.parent = null; }
-		public bool IsChildOf(Transform p)
-		{
-			for (var t = this; t != null; t = t.parentValue) if (t == p) return true;
-			return false;
-		}
 		public Transform Find(string name)
 		{
 			var t = this;
