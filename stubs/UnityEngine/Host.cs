@@ -153,7 +153,7 @@ namespace UnityEngine
 		{
 			var methods = FindMethods(type, name);
 			return methods.FirstOrDefault(m => m.GetParameters().Length == 1 && value != null && m.GetParameters()[0].ParameterType.IsInstanceOfType(value))
-				?? methods.FirstOrDefault(m => m.GetParameters().Length == (value == null ? 0 : 1) && (value != null || true))
+				?? methods.FirstOrDefault(m => m.GetParameters().Length == (value == null ? 0 : 1))
 				?? methods.FirstOrDefault(m => m.GetParameters().Length == 0)
 				?? methods.FirstOrDefault(m => value == null && !m.GetParameters()[0].ParameterType.IsValueType);
 		}
