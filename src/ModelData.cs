@@ -1,5 +1,3 @@
-using System;
-using System.Globalization;
 using System.Xml.Serialization;
 
 /// <summary>
@@ -40,11 +38,6 @@ public class ModelData
 
 	public bool isDatasetDateValide()
 	{
-		DateTime date;
-		if (DateTime.TryParse(startDate, CultureInfo.InvariantCulture, DateTimeStyles.None, out date) && DateTime.Today < date)
-			return false;
-		if (DateTime.TryParse(endDate, CultureInfo.InvariantCulture, DateTimeStyles.None, out date) && DateTime.Today > date)
-			return false;
-		return true;
+		return TelvoviaDataset.isDateValide(startDate, endDate);
 	}
 }

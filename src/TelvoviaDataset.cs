@@ -29,6 +29,14 @@ public class TelvoviaDataset
 
 	public bool isDatasetDateValide()
 	{
+		return isDateValide(startDate, endDate);
+	}
+
+	/// <summary>
+	/// True when today lies from startDate to endDate included; an empty or unreadable date sets no limit.
+	/// </summary>
+	public static bool isDateValide(string startDate, string endDate)
+	{
 		DateTime date;
 		if (DateTime.TryParse(startDate, CultureInfo.InvariantCulture, DateTimeStyles.None, out date) && DateTime.Today < date)
 			return false;

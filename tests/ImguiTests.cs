@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using StandIn;
 using UnityEngine;
 using Xunit;
 
@@ -118,25 +117,20 @@ public class ImguiTests : EngineTest
 	[Fact]
 	public void Updater_SameServedVersionAsksNothing_ANewerOneOnResumeAsksAndYesOpensItsUrl()
 	{
-		string folder = Path.Combine(DataRoot, "www");
-		Directory.CreateDirectory(folder);
-		File.WriteAllText(Path.Combine(folder, "version.txt"), "7\nhttp://store.example/app\n");
-		using (var service = new StandInService(folder))
-		{
-			service.Start();
-			Make<MyGuiWindowManager>();
-			var updater = Make<TelletiaUpdater>();
-			updater.currentVersion = 7;
-			updater.updateUrl = service.Url + "version.txt";
-			updater.windowTitle = new TextAsset("Update");
-			updater.textMessage = new TextAsset("A new version is out");
-			Assert.True(Host.RunUntil(() => Debug.History.Contains("Log: No update found"), 100000));
-			Assert.False(MyGuiWindowManager.instance.isAnyWindowVisible());
+		StartService();
+		File.WriteAllText(Path.Combine(www, "version.txt"), "7\nhttp://store.example/app\n");
+		Make<MyGuiWindowManager>();
+		var updater = Make<TelletiaUpdater>();
+		updater.currentVersion = 7;
+		updater.updateUrl = service.Url + "version.txt";
+		updater.windowTitle = new TextAsset("Update");
+		updater.textMessage = new TextAsset("A new version is out");
+		Assert.True(Host.RunUntil(() => Debug.History.Contains("Log: No update found"), 100000));
+		Assert.False(MyGuiWindowManager.instance.isAnyWindowVisible());
 
-			File.WriteAllText(Path.Combine(folder, "version.txt"), "8\nhttp://store.example/app\n");
-			Host.ApplicationPause(false);
-			Assert.True(Host.RunUntil(() => MyGuiWindowManager.instance.isWindowVisible(321), 100000));
-		}
+		File.WriteAllText(Path.Combine(www, "version.txt"), "8\nhttp://store.example/app\n");
+		Host.ApplicationPause(false);
+		Assert.True(Host.RunUntil(() => MyGuiWindowManager.instance.isWindowVisible(321), 100000));
 		Host.Frame();
 		Assert.NotNull(Drawn("Label", "A new version is out"));
 

@@ -13,7 +13,7 @@ namespace UnityEngine
 		Transform transformValue;
 
 		public GameObject() : this("New Game Object") { }
-		public GameObject(string name) : this(name, true) { Host.Activate(this); }
+		public GameObject(string name) : this(name, true) { Host.Refresh(this); }
 		public GameObject(string name, params Type[] components) : this(name)
 		{
 			foreach (var t in components) AddComponent(t);
@@ -42,7 +42,7 @@ namespace UnityEngine
 		{
 			if (activeSelfValue == value) return;
 			activeSelfValue = value;
-			Host.Activate(this);
+			Host.Refresh(this);
 		}
 
 		public Component AddComponent(Type type) { return Host.AddComponent(this, type); }

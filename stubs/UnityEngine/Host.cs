@@ -265,7 +265,6 @@ namespace UnityEngine
 			}
 			foreach (var child in go.transform.children.ToArray()) Refresh(child.gameObject);
 		}
-		internal static void Activate(GameObject go) { Refresh(go); }
 
 		internal static void ScheduleDestroy(Object obj, float t)
 		{

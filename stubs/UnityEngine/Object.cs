@@ -78,11 +78,11 @@ namespace UnityEngine
 			var rootCopy = CloneHierarchy(srcGo, null, map);
 			rootCopy.name = srcGo.name + "(Clone)";
 			foreach (var pair in map.ToArray())
-				if (pair.Key is Component)
+				if (pair.Key is Component && !(pair.Key is Transform))
 					CopyFields((Component)pair.Key, (Component)pair.Value, map);
 			if (position.HasValue) rootCopy.transform.position = position.Value;
 			if (rotation.HasValue) rootCopy.transform.rotation = rotation.Value;
-			Host.Activate(rootCopy);
+			Host.Refresh(rootCopy);
 			return original is GameObject ? rootCopy : map[original];
 		}
 
@@ -117,7 +117,8 @@ namespace UnityEngine
 				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					if (f.FieldType.IsPrimitive || f.FieldType == typeof(string) || f.FieldType.IsEnum) continue;
-					if (f.DeclaringType.Assembly == typeof(Object).Assembly && f.Name.Contains("engine")) continue;
+					// The engine's own state (fields named engine...) is copied by ResetEngineState.
+					if (f.DeclaringType.Assembly == typeof(Object).Assembly && f.Name.StartsWith("engine")) continue;
 					f.SetValue(dst, Remap(f.GetValue(src), map, 0));
 				}
 		}
