@@ -135,6 +135,7 @@ public class MyGuiWindowManager : MonoBehaviour
 			
 			Touch touch1 = Input.GetTouch(0);
 			touchPos = touch1.position;
+			touchPos.y = Screen.height - touchPos.y;
 			touchDeltaPos = EstimatedTouchDeltaPosition( Input.GetTouch(0));
 			
 			// Writing a scrollViewPos value inside this loop does not change rectDict, so

@@ -3,7 +3,8 @@ using System.Xml.Serialization;
 /// <summary>
 /// One model bundle of the AR configuration: url is the bundle's path under the models folder (without the
 /// platform suffix), video an optional movie played between start and end seconds of the model's animation.
-/// The model is valid from startDate to endDate included (yyyy-MM-dd); an empty date sets no limit.
+/// The model is valid from startDate to endDate included (yyyy-MM-dd); an empty date sets no limit, an unreadable
+/// one makes it invalid.
 /// </summary>
 public class ModelData
 {

@@ -72,9 +72,9 @@ public class PlayerAttittude : MonoBehaviour {
 		float angle = 0;
 		if (previousForward != target.forward) 
 		{
-			// Vector2.Angle only uses x and y of the forward vectors; the sign is then taken from
-			// the y of the cross product, which is positive for a turn one way around the up axis.
-			angle =	Vector2.Angle (previousForward, target.forward);
+			// The angle between the two forward vectors; the sign is then taken from the y of the
+			// cross product, which is positive for a turn one way around the up axis.
+			angle =	Vector3.Angle (previousForward, target.forward);
 			angle = Vector3.Cross(previousForward, target.forward).y > 0 ? angle : -1*angle;
 				}
 

@@ -430,6 +430,7 @@ public class TelletiaDownloadManager : MonoBehaviour {
 
 	private List<TelletiaDownLoadItem> dlItemList = new List<TelletiaDownLoadItem>();
 	private List<TelletiaDownLoadItemInfo> dlItemInfoList = new List<TelletiaDownLoadItemInfo>();
+	private System.Random rnd = new System.Random();
 
 	void OnApplicationQuit()
 	{
@@ -443,9 +444,6 @@ public class TelletiaDownloadManager : MonoBehaviour {
 		isInit = false;
 		
 		StartCoroutine(LoadData());
-
-		if(cleanAtStart)
-			CleanCacheFiles(maxDayValidity);
 	}
 	
 	public bool IsInit
@@ -482,6 +480,8 @@ public class TelletiaDownloadManager : MonoBehaviour {
 		}else{
 			Debug.Log("File not exits " + fi_cache.FullName );
 		}
+		if(cleanAtStart)
+			CleanCacheFiles(maxDayValidity);
 		RemoveDeadLinkedFiles();
 		isInit = true;
 		
@@ -754,8 +754,6 @@ public class TelletiaDownloadManager : MonoBehaviour {
 	
 	internal void WriteNewFileInCache(TelletiaCacheItem c, byte[] bytes)
 	{
-		
-		System.Random rnd = new System.Random((int)(Time.realtimeSinceStartup * 1000));
 		
 		string newFilename = Path.GetFileNameWithoutExtension(cacheDataFilename) + rnd.Next().ToString("X")+"_" + DateTime.UtcNow.ToString("dd_MM_yyyy__HH_mm_ss");
 		

@@ -253,6 +253,7 @@ public class TelletiaZipBehaviour : MonoBehaviour {
 
 				if(extractFile){
 					Debug.Log ("Extract File : "+tmpfile);
+					fi.Directory.Create();
 					FileStream fs = File.Create(tmpfile);
 					entry.Extract(fs);
 					fs.Close();
@@ -531,6 +532,7 @@ public class TelletiaZipBehaviour : MonoBehaviour {
 				if(fi.Exists && !overWriteFile){
 					Debug.Log ("File Already exists, "+tmpfile);
 				}else{
+					fi.Directory.Create();
 					FileStream fs = File.Create(tmpfile);
 					entry.Extract(fs);
 					fs.Close();

@@ -5,7 +5,8 @@ using System.Xml.Serialization;
 
 /// <summary>
 /// One marker dataset of the AR configuration: dsFile is the file name the dataset loader fetches, name the name it
-/// reports back. The dataset is valid from startDate to endDate included (yyyy-MM-dd); an empty date sets no limit.
+/// reports back. The dataset is valid from startDate to endDate included (yyyy-MM-dd); an empty date sets no limit,
+/// an unreadable one makes it invalid.
 /// </summary>
 public class TelvoviaDataset
 {
@@ -33,14 +34,15 @@ public class TelvoviaDataset
 	}
 
 	/// <summary>
-	/// True when today lies from startDate to endDate included; an empty or unreadable date sets no limit.
+	/// True when today lies from startDate to endDate included; an empty date sets no limit, a date that is set but
+	/// can't be read makes it false.
 	/// </summary>
 	public static bool isDateValide(string startDate, string endDate)
 	{
 		DateTime date;
-		if (DateTime.TryParse(startDate, CultureInfo.InvariantCulture, DateTimeStyles.None, out date) && DateTime.Today < date)
+		if (!string.IsNullOrEmpty(startDate) && (!DateTime.TryParse(startDate, CultureInfo.InvariantCulture, DateTimeStyles.None, out date) || DateTime.Today < date))
 			return false;
-		if (DateTime.TryParse(endDate, CultureInfo.InvariantCulture, DateTimeStyles.None, out date) && DateTime.Today > date)
+		if (!string.IsNullOrEmpty(endDate) && (!DateTime.TryParse(endDate, CultureInfo.InvariantCulture, DateTimeStyles.None, out date) || DateTime.Today > date))
 			return false;
 		return true;
 	}

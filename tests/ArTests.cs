@@ -393,6 +393,15 @@ public class ArTests : EngineTest
 	}
 
 	[Fact]
+	public void DatesSetNoLimitWhenEmptyButAnUnreadableOneInvalidates()
+	{
+		Assert.True(new ModelData().isDatasetDateValide());
+		Assert.True(new ModelData { startDate = "2000-01-01", endDate = "2999-12-31" }.isDatasetDateValide());
+		Assert.False(new ModelData { endDate = "2999-13-45" }.isDatasetDateValide());
+		Assert.False(new TelvoviaDataset { startDate = "someday" }.isDatasetDateValide());
+	}
+
+	[Fact]
 	public void ArSceneStopsWithAnErrorOnAnInvalidConfig()
 	{
 		StartService();

@@ -412,6 +412,23 @@ public class ComponentTests : EngineTest
 	}
 
 	[Fact]
+	public void PlayerAttittude_measures_a_turn_about_the_up_axis()
+	{
+		Transform target = new GameObject("skater").transform;
+		Animator anim = new GameObject("anim").AddComponent<Animator>();
+		PlayerAttittude pa = Make<PlayerAttittude>(x => { x.target = target; x.myAnimator = anim; x.useLowFilter = false; x.animatorAngularDampTime = 0f; });
+		Host.Frame();
+		for (int i = 0; i < 5; i++)
+		{
+			target.Rotate(new Vector3(0f, 0.5f, 0f));
+			target.position += target.forward * 0.5f;
+			Host.Frame();
+			Near(15f, pa.angularSpeed, 0.1f);
+		}
+		Near(0.75f, anim.GetFloat("Direction"), 0.01f);
+	}
+
+	[Fact]
 	public void InertialMouvementUnit_follows_the_gyro_or_else_the_orientation_sensor()
 	{
 		InertialMouvementUnit imu = Make<InertialMouvementUnit>();

@@ -85,6 +85,27 @@ public class ImguiTests : EngineTest
 	}
 
 	[Fact]
+	public void WindowManager_OneFingerDragScrollsOnlyTheWindowUnderIt()
+	{
+		var manager = Make<MyGuiWindowManager>();
+		manager.createMessageWindow(1, new Rect(0f, 0f, 300f, 200f), "Top", "long", MyGuiWindowManager.WindowType.normal);
+		Host.Frame();
+		float top = Drawn("Label", "long").rect.y;
+
+		// Touch y runs up from the bottom of the screen: y 1200 lies in the window at the top, y 40 far below it.
+		foreach (float y in new[] { 1200f, 40f })
+		{
+			Input.SetTouches(new Touch { position = new Vector2(100f, y) });
+			Host.Frame();
+			Input.SetTouches(new Touch { position = new Vector2(100f, y + 60f) });
+			Host.Frame();
+			Input.SetTouches();
+			Host.Frame();
+			Assert.Equal(top - 60f, Drawn("Label", "long").rect.y, 3);
+		}
+	}
+
+	[Fact]
 	public void AndroidExit_EscapeAsksAndNoKeepsTheAppButYesQuits()
 	{
 		Make<MyGuiWindowManager>();

@@ -138,6 +138,43 @@ public class NetworkTests : EngineTest
 	}
 
 	[Fact]
+	public void DownloadManager_at_start_drops_entries_older_than_its_validity()
+	{
+		TelletiaCacheItemDataList index = new TelletiaCacheItemDataList();
+		foreach (int days in new[] { 40, 1 })
+		{
+			index.caches.Add(new TelletiaCacheItem { urlAdress = Site + days, fileName = "f" + days, lastAccessDate = DateTime.Now.AddDays(-days) });
+			Directory.CreateDirectory(Persistent("cache"));
+			File.WriteAllText(Persistent("cache/f" + days), "cached");
+		}
+		File.WriteAllText(Persistent("cache/cache.dat"), ApplicationDataManager.serialize(index));
+
+		TelletiaDownloadManager m = Make<TelletiaDownloadManager>();
+		Wait(() => m.IsInit);
+		Assert.False(m.IsUrlCached(Site + 40));
+		Assert.False(File.Exists(Persistent("cache/f40")));
+		Assert.True(m.IsUrlCached(Site + 1));
+	}
+
+	[Fact]
+	public void DownloadManager_gives_two_files_written_in_the_same_frame_their_own_cache_files()
+	{
+		TelletiaDownloadManager m = Manager();
+		string[] paths = { "services/getNews.php", "services/getContents.php" };
+		TelletiaDownLoadItem[] items = paths.Select(p => m.download(Site + p)).ToArray();
+		foreach (TelletiaDownLoadItem d in items)
+			d.ProcessDl();
+		// Frames run only after both transfers have had time to end, so both answers land in the same frame.
+		for (Stopwatch clock = Stopwatch.StartNew(); !items.All(d => d.IsFinish); Host.Frame())
+		{
+			Assert.True(clock.ElapsedMilliseconds < 30000, "timed out");
+			Thread.Sleep(300);
+		}
+		foreach (string p in paths)
+			Assert.Equal(File.ReadAllText(Served(p)), Encoding.UTF8.GetString(m.GetUrlCachedFile(Site + p)));
+	}
+
+	[Fact]
 	public void ZipBehaviour_unzips_a_local_archive_and_a_downloaded_one()
 	{
 		string local = Path.Combine(Application.streamingAssetsPath, "data", "data.zip");
@@ -201,6 +238,25 @@ public class NetworkTests : EngineTest
 		written = TelletiaZipBehaviour.UnzipFile(new FileStream(Persistent("data.zip"), FileMode.Open), dest, false);
 		Assert.Empty(written);
 		Assert.Equal("mine", File.ReadAllText(Path.Combine(dest, "a.txt")));
+	}
+
+	[Fact]
+	public void Zip_without_folder_entries_makes_the_folders_of_its_files()
+	{
+		MemoryStream ms = new MemoryStream();
+		using (ZipArchive zip = new ZipArchive(ms, ZipArchiveMode.Create, true))
+		using (StreamWriter w = new StreamWriter(zip.CreateEntry("deep/inner.txt").Open()))
+			w.Write("inner");
+		Assert.Single(TelletiaZipBehaviour.UnzipFile(ms.ToArray(), Persistent("unzip")));
+		Assert.Equal("inner", File.ReadAllText(Persistent("unzip/deep/inner.txt")));
+
+		string local = Path.Combine(Application.streamingAssetsPath, "data", "data.zip");
+		Directory.CreateDirectory(Path.GetDirectoryName(local));
+		File.WriteAllBytes(local, ms.ToArray());
+		Application.platform = RuntimePlatform.IPhonePlayer;
+		Make<TelletiaZipBehaviour>(z => { z.useOnlineVersion = false; z.uncompressToFolder = "local"; });
+		Wait(() => Debug.History.Contains("Log: Unzip Done"));
+		Assert.Equal("inner", File.ReadAllText(Persistent("local/deep/inner.txt")));
 	}
 
 	static TelvoviaWebBehaviour WebContent()

@@ -34,7 +34,8 @@ namespace UnityEngine
 		/// <summary>Moves the items inside up and left by the scroll position, which is returned as given.</summary>
 		public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options)
 		{
-			GUIFrame.PushGroup(new Vector2(-scrollPosition.x, -scrollPosition.y), GUIFrame.LayoutRect);
+			Rect view = GUIFrame.LayoutRect;
+			GUIFrame.PushGroup(new Vector2(-scrollPosition.x, -scrollPosition.y), new Rect(view.x - scrollPosition.x, view.y - scrollPosition.y, view.width, view.height));
 			return scrollPosition;
 		}
 		public static void EndScrollView() { GUIFrame.PopGroup(); }
