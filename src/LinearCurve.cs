@@ -96,8 +96,8 @@ public class LinearCurve : MonoBehaviour
         m_Hash.Clear();
         m_i_index++;
 
-        // Aims one point beyond the new index while one exists, otherwise at the last point (the
-        // index may already have passed it), so the target stays a step ahead of the index.
+        // Aims one point beyond the new index while one exists, otherwise at the last point, so
+        // the target stays a step ahead of the index.
         if (m_i_index + 1 < m_PosCurve.Count)
         {
             m_Hash.Add("position", m_PosCurve[m_i_index+1].position);
