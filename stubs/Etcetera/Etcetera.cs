@@ -1,5 +1,5 @@
 // Stand-in for the Etcetera device plug-in (native alerts and web view, not available here): keeps what it
-// was asked (alerts, the web page shown, the callback object name); the host's part answers through the
+// was asked (alerts, the web page shown); the host's part answers through the
 // managers' Raise methods, as the device would.
 using System.Collections.Generic;
 using UnityEngine;
@@ -12,7 +12,6 @@ public static class Etcetera
 	public static readonly List<string[]> Alerts = new List<string[]>();
 	// The page the web view shows; null when it is closed.
 	public static string WebPageUrl;
-	public static string CallbackGameObjectName;
 
 	static Etcetera()
 	{
@@ -20,13 +19,11 @@ public static class Etcetera
 		{
 			Alerts.Clear();
 			WebPageUrl = null;
-			CallbackGameObjectName = null;
 		};
 	}
 
 	public static void SetCallbackGameObjectName(string name)
 	{
-		CallbackGameObjectName = name;
 	}
 
 	public static void ShowAlert(string title, string message, string button)

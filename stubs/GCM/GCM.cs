@@ -1,5 +1,5 @@
 // Stand-in for the GCM push plug-in (Google Cloud Messaging on the device, not available here): keeps what
-// it was asked (initialised, sender ids, registered on server) and the callbacks; the host's part raises
+// it was asked (sender ids, registered on server) and the callbacks; the host's part raises
 // the device's answers with the Raise methods.
 using System;
 using System.Collections.Generic;
@@ -7,7 +7,6 @@ using UnityEngine;
 
 public static class GCM
 {
-	public static bool Initialized;
 	public static string[] SenderIds;
 	public static string RegistrationId;
 	public static bool RegisteredOnServer;
@@ -20,7 +19,7 @@ public static class GCM
 	{
 		Host.Resetting += () =>
 		{
-			Initialized = RegisteredOnServer = false;
+			RegisteredOnServer = false;
 			SenderIds = null;
 			RegistrationId = null;
 			onError = onRegistered = onUnregistered = null;
@@ -29,7 +28,7 @@ public static class GCM
 		};
 	}
 
-	public static void Initialize() { Initialized = true; }
+	public static void Initialize() { }
 	public static void SetErrorCallback(Action<string> callback) { onError = callback; }
 	public static void SetMessageCallback(Action<Dictionary<string, object>> callback) { onMessage = callback; }
 	public static void SetRegisteredCallback(Action<string> callback) { onRegistered = callback; }

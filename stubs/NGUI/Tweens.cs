@@ -46,8 +46,8 @@ public abstract class UITweener : MonoBehaviour
 
 public class TweenTransform : UITweener
 {
-	public Transform from;
-	public Transform to;
+	Transform from;
+	Transform to;
 	Vector3 mStartPos;
 	Quaternion mStartRot;
 
@@ -73,8 +73,8 @@ public class TweenTransform : UITweener
 
 public class TweenAlpha : UITweener
 {
-	public float from = 1f;
-	public float to = 1f;
+	float from = 1f;
+	float to = 1f;
 
 	protected override void OnUpdate(float factor)
 	{
@@ -94,8 +94,8 @@ public class TweenAlpha : UITweener
 
 public class TweenColor : UITweener
 {
-	public Color from = Color.white;
-	public Color to = Color.white;
+	Color from = Color.white;
+	Color to = Color.white;
 
 	protected override void OnUpdate(float factor)
 	{

@@ -1,19 +1,16 @@
 // Stand-in for NGUI's UIPanel, UIScrollView and UIGrid (NGUI plug-in, not available here): the panel's view
-// size (its clip region, or the screen), a scroll view that goes back to where it started, and a grid that lays
-// its active children out in cells.
+// size (the screen), a scroll view that goes back to where it started, and a grid that lays its active children
+// out in a row of cells.
 using UnityEngine;
 
 public class UIPanel : UIRect
 {
-	/// Size of the clip region; zero means no clipping.
-	public Vector2 clipSize;
 	[SerializeField] float mAlpha = 1f;
 
 	public override float alpha { get { return mAlpha; } set { mAlpha = Mathf.Clamp01(value); } }
 
 	public Vector2 GetViewSize()
 	{
-		if (clipSize.x > 0f && clipSize.y > 0f) return clipSize;
 		return new Vector2(Screen.width, Screen.height);
 	}
 }
@@ -31,13 +28,7 @@ public class UIScrollView : MonoBehaviour
 
 public class UIGrid : MonoBehaviour
 {
-	public enum Arrangement { Horizontal, Vertical }
-
-	public Arrangement arrangement = Arrangement.Horizontal;
-	/// Cells per line; 0 puts every child on one line.
-	public int maxPerLine = 0;
 	public float cellWidth = 200f;
-	public float cellHeight = 200f;
 	/// Set to lay the grid out again at its next Update.
 	public bool repositionNow = false;
 
@@ -48,22 +39,15 @@ public class UIGrid : MonoBehaviour
 		Reposition();
 	}
 
-	/// Places the active children in their order, line by line: x to the right, y downwards.
+	/// Places the active children in their order on one line, x to the right.
 	public void Reposition()
 	{
-		int x = 0, y = 0;
+		int x = 0;
 		foreach (Transform t in transform)
 		{
 			if (!t.gameObject.activeSelf) continue;
 			float z = t.localPosition.z;
-			t.localPosition = arrangement == Arrangement.Horizontal
-				? new Vector3(cellWidth * x, -cellHeight * y, z)
-				: new Vector3(cellWidth * y, -cellHeight * x, z);
-			if (++x >= maxPerLine && maxPerLine > 0)
-			{
-				x = 0;
-				++y;
-			}
+			t.localPosition = new Vector3(cellWidth * x++, 0f, z);
 		}
 	}
 }

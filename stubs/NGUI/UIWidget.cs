@@ -1,6 +1,6 @@
 // Stand-in for NGUI's widgets (UIRect, UIWidget, UILabel, UISprite with its atlas, UITexture; NGUI plug-in,
 // not available here): keep their size, colour, text, fill and texture; a size change fires onChange only when
-// the size really changes; localCorners come from the pivot and the size.
+// the size really changes; localCorners come from the size, centred on the widget.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -17,12 +17,9 @@ public abstract class UIRect : MonoBehaviour
 
 public class UIWidget : UIRect
 {
-	public enum Pivot { TopLeft, Top, TopRight, Left, Center, Right, BottomLeft, Bottom, BottomRight }
-
 	public delegate void OnDimensionsChanged();
 	public OnDimensionsChanged onChange;
 
-	public Pivot pivot = Pivot.Center;
 	public Color color = Color.white;
 	[SerializeField] int mWidth = 100;
 	[SerializeField] int mHeight = 100;
@@ -49,9 +46,8 @@ public class UIWidget : UIRect
 	{
 		get
 		{
-			int p = (int)pivot;
-			float x0 = -(p % 3) * 0.5f * mWidth;
-			float y0 = -(2 - p / 3) * 0.5f * mHeight;
+			float x0 = -0.5f * mWidth;
+			float y0 = -0.5f * mHeight;
 			float x1 = x0 + mWidth, y1 = y0 + mHeight;
 			return new Vector3[] { new Vector3(x0, y0, 0f), new Vector3(x0, y1, 0f), new Vector3(x1, y1, 0f), new Vector3(x1, y0, 0f) };
 		}

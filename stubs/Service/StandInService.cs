@@ -36,7 +36,7 @@ namespace StandIn
 			get { return Path.Combine(AppContext.BaseDirectory, "www"); }
 		}
 
-		public int Port { get; private set; }
+		int Port { get; set; }
 
 		public string Url
 		{

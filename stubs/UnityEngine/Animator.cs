@@ -7,7 +7,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum AvatarIKGoal { LeftFoot = 0, RightFoot = 1, LeftHand = 2, RightHand = 3 }
+	public enum AvatarIKGoal { LeftFoot, RightFoot }
 
 	public struct AnimatorStateInfo
 	{
@@ -19,9 +19,8 @@ namespace UnityEngine
 	{
 		Dictionary<string, float> engineFloats = new Dictionary<string, float>();
 		Dictionary<string, bool> engineBools = new Dictionary<string, bool>();
-		Vector3[] ikPositions = new Vector3[4];
-		Quaternion[] ikRotations = new Quaternion[4];
-		float[] ikPositionWeights = new float[4], ikRotationWeights = new float[4];
+		Vector3[] ikPositions = new Vector3[2];
+		float[] ikPositionWeights = new float[2], ikRotationWeights = new float[2];
 		string state;
 
 		public float speed { get; set; } = 1f;
@@ -47,11 +46,10 @@ namespace UnityEngine
 		public bool IsInTransition(int layerIndex) { return false; }
 
 		public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) { ikPositions[(int)goal] = goalPosition; }
-		public void SetIKRotation(AvatarIKGoal goal, Quaternion goalRotation) { ikRotations[(int)goal] = goalRotation; }
+		public void SetIKRotation(AvatarIKGoal goal, Quaternion goalRotation) { }
 		public void SetIKPositionWeight(AvatarIKGoal goal, float value) { ikPositionWeights[(int)goal] = value; }
 		public void SetIKRotationWeight(AvatarIKGoal goal, float value) { ikRotationWeights[(int)goal] = value; }
 		public Vector3 GetIKPosition(AvatarIKGoal goal) { return ikPositions[(int)goal]; }
-		public Quaternion GetIKRotation(AvatarIKGoal goal) { return ikRotations[(int)goal]; }
 		public float GetIKPositionWeight(AvatarIKGoal goal) { return ikPositionWeights[(int)goal]; }
 		public float GetIKRotationWeight(AvatarIKGoal goal) { return ikRotationWeights[(int)goal]; }
 

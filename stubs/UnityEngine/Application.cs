@@ -7,11 +7,11 @@ using System.IO;
 
 namespace UnityEngine
 {
-	public enum RuntimePlatform { WindowsEditor = 7, IPhonePlayer = 8, Android = 11 }
+	public enum RuntimePlatform { IPhonePlayer, Android }
 
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+	public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
-	public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
+	public enum ThreadPriority { Normal }
 
 	public static class Application
 	{
@@ -26,7 +26,6 @@ namespace UnityEngine
 			OpenedUrls.Clear();
 			LoadedLevels.Clear();
 			QuitCalled = false;
-			loadedLevelName = null;
 			platform = RuntimePlatform.Android;
 			isEditor = false;
 			internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
@@ -49,18 +48,16 @@ namespace UnityEngine
 			return p;
 		}
 
-		public static string loadedLevelName { get; private set; }
 		public static void LoadLevel(string name)
 		{
 			LoadedLevels.Add(name);
-			loadedLevelName = name;
 		}
 		// The level is "loaded" at the start of the next frame.
 		public static AsyncOperation LoadLevelAsync(string name)
 		{
 			LoadedLevels.Add(name);
 			var op = new AsyncOperation();
-			Host.Post(() => { loadedLevelName = name; op.progress = 1f; op.isDone = true; });
+			Host.Post(() => { op.isDone = true; });
 			return op;
 		}
 

@@ -23,7 +23,7 @@ namespace UnityEngine
 
 		public static AssetBundleCreateRequest CreateFromMemory(byte[] binary)
 		{
-			return new AssetBundleCreateRequest { assetBundle = CreateFromMemoryImmediate(binary), isDone = true, progress = 1f };
+			return new AssetBundleCreateRequest { assetBundle = CreateFromMemoryImmediate(binary), isDone = true };
 		}
 
 		public static AssetBundle CreateFromMemoryImmediate(byte[] binary)

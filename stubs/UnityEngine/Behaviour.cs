@@ -39,13 +39,5 @@ namespace UnityEngine
 		public void CancelInvoke(string methodName) { Host.CancelInvoke(this, methodName); }
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Host.StartCoroutine(this, routine, null); }
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			var m = Host.FindMethod(GetType(), methodName, value);
-			if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-			var routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 1 ? new[] { value } : null);
-			return Host.StartCoroutine(this, routine, methodName);
-		}
 	}
 }

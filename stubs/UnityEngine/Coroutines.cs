@@ -34,7 +34,6 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; set; }
-		public float progress { get; set; }
 		public int priority { get; set; }
 		protected internal override bool keepWaiting { get { return !isDone; } }
 	}

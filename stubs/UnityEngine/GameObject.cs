@@ -14,10 +14,6 @@ namespace UnityEngine
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, true) { Host.Refresh(this); }
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (var t in components) AddComponent(t);
-		}
 		internal GameObject(string name, bool register)
 		{
 			this.name = name;
@@ -57,7 +53,6 @@ namespace UnityEngine
 		public Component GetComponent(string type) { return components.FirstOrDefault(c => !c.destroyed && c.GetType().Name == type); }
 		public Component[] GetComponents(Type type) { return components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray(); }
 		public T[] GetComponents<T>() { return components.Where(c => !c.destroyed && c is T).Cast<T>().ToArray(); }
-		public Component GetComponentInChildren(Type type) { return GetComponentsInChildren(type, false).FirstOrDefault(); }
 		public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>(false).FirstOrDefault(); }
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
 		{
@@ -83,18 +78,6 @@ namespace UnityEngine
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 
-		public static GameObject Find(string name)
-		{
-			if (name.Contains("/"))
-			{
-				var parts = name.TrimStart('/').Split(new[] { '/' }, 2);
-				var root = Host.Objects.FirstOrDefault(g => g.activeInHierarchy && g.transform.parent == null && g.name == parts[0]);
-				var t = root == null ? null : root.transform.Find(parts[1]);
-				return t != null && t.gameObject.activeInHierarchy ? t.gameObject : null;
-			}
-			return Host.Objects.FirstOrDefault(g => g.activeInHierarchy && g.name == name);
-		}
-
 		public static GameObject[] FindGameObjectsWithTag(string tag)
 		{
 			return Host.Objects.Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
@@ -115,14 +98,10 @@ namespace UnityEngine
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-		public Animation animation { get { return GetComponent<Animation>(); } }
 		public GUIText guiText { get { return GetComponent<GUIText>(); } }
-		public GUITexture guiTexture { get { return GetComponent<GUITexture>(); } }
 		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
-		public Light light { get { return GetComponent<Light>(); } }
-		public Collider collider { get { return GetComponent<Collider>(); } }
 	}
 
-	public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
+	public enum PrimitiveType { Sphere, Cylinder, Cube }
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 }

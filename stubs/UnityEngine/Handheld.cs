@@ -4,9 +4,9 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum FullScreenMovieControlMode { Full, Minimal, CancelOnInput, Hidden }
+	public enum FullScreenMovieControlMode { }
 
-	public enum FullScreenMovieScalingMode { None, AspectFit, AspectFill, Fill }
+	public enum FullScreenMovieScalingMode { AspectFit }
 
 	public static class Handheld
 	{

@@ -11,7 +11,7 @@ namespace UnityEngine
 {
 	public static class Host
 	{
-		public static float FrameStep = 1f / 30f;
+		const float FrameStep = 1f / 30f;
 		public static event Action Resetting;
 
 		internal static readonly List<GameObject> Objects = new List<GameObject>();
@@ -204,8 +204,7 @@ namespace UnityEngine
 		{
 			if (type == null || type.IsAbstract) { Debug.LogError("AddComponent: no such component type"); return null; }
 			foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (var r in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-					if (r != null && go.GetComponent(r) == null) AddComponent(go, r.IsAbstract ? FindConcrete(r) : r);
+				if (go.GetComponent(req.m_Type0) == null) AddComponent(go, req.m_Type0.IsAbstract ? FindConcrete(req.m_Type0) : req.m_Type0);
 			var c = (Component)Activator.CreateInstance(type, true);
 			c.Attach(go);
 			FillSerialized(c, 0);

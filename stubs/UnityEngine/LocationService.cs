@@ -22,15 +22,10 @@ namespace UnityEngine
 		public bool isEnabledByUser { get; set; } = true;
 		public LocationServiceStatus status { get; set; }
 		public LocationInfo lastData { get; private set; }
-		public float desiredAccuracyInMeters { get; private set; }
-		public float updateDistanceInMeters { get; private set; }
 
 		public void Start() { Start(10f, 10f); }
-		public void Start(float desiredAccuracyInMeters) { Start(desiredAccuracyInMeters, 10f); }
 		public void Start(float desiredAccuracyInMeters, float updateDistanceInMeters)
 		{
-			this.desiredAccuracyInMeters = desiredAccuracyInMeters;
-			this.updateDistanceInMeters = updateDistanceInMeters;
 			status = LocationServiceStatus.Initializing;
 			Host.Post(() =>
 			{

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's Matrix4x4 (Unity engine, not available here): a 4x4 float matrix, indexed
-// column-major as Unity does (index = row + column * 4), with TRS, Scale, products, points and inverse.
+// column-major as Unity does (index = row + column * 4), with TRS, Scale, products and points.
 using System;
 using System.Text;
 using System.Globalization;
@@ -76,38 +76,6 @@ namespace UnityEngine
 			return new Vector3(m00 * p.x + m01 * p.y + m02 * p.z + m03,
 				m10 * p.x + m11 * p.y + m12 * p.z + m13,
 				m20 * p.x + m21 * p.y + m22 * p.z + m23);
-		}
-
-		// Gauss-Jordan inverse; a singular matrix gives zero.
-		public Matrix4x4 inverse
-		{
-			get
-			{
-				var a = new double[4, 8];
-				for (int i = 0; i < 4; i++)
-				{
-					for (int j = 0; j < 4; j++) a[i, j] = this[i, j];
-					a[i, 4 + i] = 1;
-				}
-				for (int c = 0; c < 4; c++)
-				{
-					int p = c;
-					for (int i = c + 1; i < 4; i++) if (Math.Abs(a[i, c]) > Math.Abs(a[p, c])) p = i;
-					if (Math.Abs(a[p, c]) < 1e-12) return zero;
-					for (int j = 0; j < 8; j++) { double t = a[c, j]; a[c, j] = a[p, j]; a[p, j] = t; }
-					double d = a[c, c];
-					for (int j = 0; j < 8; j++) a[c, j] /= d;
-					for (int i = 0; i < 4; i++)
-					{
-						if (i == c) continue;
-						double f = a[i, c];
-						if (f != 0) for (int j = 0; j < 8; j++) a[i, j] -= f * a[c, j];
-					}
-				}
-				var r = new Matrix4x4();
-				for (int i = 0; i < 4; i++) for (int j = 0; j < 4; j++) r[i, j] = (float)a[i, 4 + j];
-				return r;
-			}
 		}
 
 		public override string ToString()

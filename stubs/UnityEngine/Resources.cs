@@ -14,7 +14,6 @@ namespace UnityEngine
 		public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text ?? ""); }
 		internal TextAsset(byte[] bytes) { data = bytes; }
 		public string text { get { return Encoding.UTF8.GetString(data); } }
-		public byte[] bytes { get { return (byte[])data.Clone(); } }
 		public override string ToString() { return text; }
 	}
 
@@ -23,8 +22,6 @@ namespace UnityEngine
 		static readonly string[] textExtensions = { ".txt", ".xml", ".json", ".bytes", ".html", ".htm", ".csv", ".yaml", ".fnt" };
 		static readonly string[] imageExtensions = { ".png", ".jpg", ".jpeg" };
 
-		public static Object Load(string path) { return Load(path, typeof(Object)); }
-		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			string dir = Path.Combine(Application.DataRoot, "Resources", Path.GetDirectoryName(path) ?? "");
@@ -48,7 +45,7 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true, progress = 1f }; }
+		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true }; }
 
 		// A texture of the image's size, read from the PNG header or the JPEG frame marker; null if unreadable.
 		static Texture2D LoadImage(byte[] b)

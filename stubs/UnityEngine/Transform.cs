@@ -6,8 +6,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum Space { World, Self }
-
 	public class Transform : Component, IEnumerable
 	{
 		Vector3 localPos = Vector3.zero;
@@ -33,7 +31,6 @@ namespace UnityEngine
 			get { return parentValue == null ? localRot : parentValue.rotation * localRot; }
 			set { localRot = parentValue == null ? value : Quaternion.Inverse(parentValue.rotation) * value; }
 		}
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		Vector3 lossyScale
 		{
 			get { return parentValue == null ? localScl : Vector3.Scale(parentValue.lossyScale, localScl); }
@@ -66,19 +63,9 @@ namespace UnityEngine
 		static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
 		Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 
-		public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
-		public void Translate(Vector3 translation, Space relativeTo)
-		{
-			position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
-		}
+		public void Translate(Vector3 translation) { position += TransformDirection(translation); }
 
-		public void Rotate(Vector3 eulerAngles) { Rotate(eulerAngles, Space.Self); }
-		public void Rotate(Vector3 eulerAngles, Space relativeTo)
-		{
-			var q = Quaternion.Euler(eulerAngles);
-			if (relativeTo == Space.Self) localRot = localRot * q;
-			else rotation = q * rotation;
-		}
+		public void Rotate(Vector3 eulerAngles) { localRot = localRot * Quaternion.Euler(eulerAngles); }
 
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
 		{

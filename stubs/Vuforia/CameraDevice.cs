@@ -8,7 +8,7 @@ using UnityEngine;
 
 public class CameraDevice
 {
-	public enum FocusMode { FOCUS_MODE_NORMAL, FOCUS_MODE_TRIGGERAUTO, FOCUS_MODE_CONTINUOUSAUTO, FOCUS_MODE_INFINITY, FOCUS_MODE_MACRO }
+	public enum FocusMode { FOCUS_MODE_NORMAL, FOCUS_MODE_TRIGGERAUTO, FOCUS_MODE_CONTINUOUSAUTO }
 
 	static CameraDevice instance;
 	static CameraDevice() { Host.Resetting += () => instance = null; }

@@ -8,7 +8,7 @@ using UnityEngine;
 
 public class DataSet
 {
-	public enum StorageType { STORAGE_APP, STORAGE_APPRESOURCES, STORAGE_ABSOLUTE }
+	public enum StorageType { STORAGE_ABSOLUTE }
 
 	internal readonly List<Trackable> trackables = new List<Trackable>();
 	internal readonly List<TrackableBehaviour> behaviours = new List<TrackableBehaviour>();

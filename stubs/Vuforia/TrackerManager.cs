@@ -33,10 +33,8 @@ public class ImageTracker
 	readonly List<DataSet> dataSets = new List<DataSet>();
 	readonly List<DataSet> activeDataSets = new List<DataSet>();
 
-	public bool IsRunning { get; private set; }
-
-	public bool Start() { IsRunning = true; return true; }
-	public void Stop() { IsRunning = false; }
+	public bool Start() { return true; }
+	public void Stop() { }
 
 	public DataSet CreateDataSet()
 	{

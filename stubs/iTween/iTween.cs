@@ -2,7 +2,7 @@
 // "position" at "speed" units a second (no easing), in local space with "islocal", facing its
 // way with "orienttopath", then sends "oncomplete" to "oncompletetarget" (the moved object by default). The
 // move is run by this component on the moved object; a new MoveTo there replaces the running one. Pause and
-// Resume hold and release every move. PathLength measures the curve iTween draws through points.
+// Resume hold and release every move. PathLength adds up the distances from point to point.
 using System.Collections;
 using UnityEngine;
 
@@ -32,26 +32,12 @@ public class iTween : MonoBehaviour
 	public static void Pause() { foreach (var t in FindObjectsOfType<iTween>()) t.enabled = false; }
 	public static void Resume() { foreach (var t in FindObjectsOfType<iTween>()) t.enabled = true; }
 
-	/// <summary>Length of the Catmull-Rom curve through the points, its ends extended straight.</summary>
+	/// <summary>Sum of the distances from each point to the next.</summary>
 	public static float PathLength(Transform[] path)
 	{
-		int n = path.Length;
-		if (n < 2) return 0f;
-		var p = new Vector3[n + 2];
-		for (int i = 0; i < n; i++) p[i + 1] = path[i].position;
-		p[0] = 2f * p[1] - p[2];
-		p[n + 1] = 2f * p[n] - p[n - 1];
 		float length = 0f;
-		Vector3 prev = p[1];
-		for (int s = 0; s < n - 1; s++)
-			for (int k = 1; k <= 20; k++)
-			{
-				float u = k / 20f;
-				Vector3 q = 0.5f * (2f * p[s + 1] + (p[s + 2] - p[s]) * u + (2f * p[s] - 5f * p[s + 1] + 4f * p[s + 2] - p[s + 3]) * (u * u)
-					+ (3f * p[s + 1] - p[s] - 3f * p[s + 2] + p[s + 3]) * (u * u * u));
-				length += Vector3.Distance(prev, q);
-				prev = q;
-			}
+		for (int i = 1; i < path.Length; i++)
+			length += Vector3.Distance(path[i - 1].position, path[i].position);
 		return length;
 	}
 
