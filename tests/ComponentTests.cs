@@ -289,7 +289,6 @@ public class ComponentTests : EngineTest
 			new ClickListenerItem { message = "Ping", target = rx.transform },
 			new ClickListenerItem { message = "Pong", target = rx.transform, argument = "x" },
 		};
-		Input.mousePosition = new Vector3(360, 640, 0);
 		return rx;
 	}
 
@@ -302,6 +301,22 @@ public class ComponentTests : EngineTest
 		Input.SetTouches(Tap(360, 640));
 		Host.Frame();
 		Assert.Equal(new[] { "Ping", "Pong x" }, rx.Got);
+	}
+
+	[Fact]
+	public void ClickManager_casts_from_the_tap_not_from_where_the_mouse_was_left()
+	{
+		ClickManager manager;
+		GameObject box;
+		Receiver rx = ClickScene(out manager, out box);
+		GameObject left = (GameObject)UnityEngine.Object.Instantiate(box, new Vector3(-2, 0, 0), Quaternion.identity);
+		Receiver leftRx = Rx();
+		left.GetComponent<ClickListener>().items = new[] { new ClickListenerItem { message = "Ping", target = leftRx.transform } };
+		Input.mousePosition = new Vector3(360, 640, 0);
+		Input.SetTouches(Tap(140, 640));
+		Host.Frame();
+		Assert.Empty(rx.Got);
+		Assert.Equal(new[] { "Ping" }, leftRx.Got);
 	}
 
 	[Fact]

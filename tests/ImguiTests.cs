@@ -172,6 +172,21 @@ public class ImguiTests : EngineTest
 	}
 
 	[Fact]
+	public void GuiText_HiddenDrawsNothing_AndAClickMeanwhileIsGone()
+	{
+		var text = Text("Hello");
+		text.sendMessageOnClick = true;
+		text.message = Msg("Hit");
+		Host.Frame();
+		text.Hide();
+		Click(100f, 100f);
+		Assert.Empty(GUIFrame.Drawn);
+		text.Show();
+		Host.Frame();
+		Assert.Empty(receiver.got);
+	}
+
+	[Fact]
 	public void GuiText_LongTextScrollsWithAOneFingerDrag()
 	{
 		var text = Text(string.Join("\n", Enumerable.Range(1, 30).Select(i => "line " + i)));

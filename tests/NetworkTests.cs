@@ -137,12 +137,18 @@ public class NetworkTests : EngineTest
 		Assert.True(d.IsFromCache);
 	}
 
-	[Fact]
-	public void ZipBehaviour_unzips_a_local_archive_and_a_downloaded_one()
+	// The served archive copied where TelletiaZipBehaviour looks for its local one.
+	void LocalZip()
 	{
 		string local = Path.Combine(Application.streamingAssetsPath, "data", "data.zip");
 		Directory.CreateDirectory(Path.GetDirectoryName(local));
 		File.Copy(Served("export/data.zip"), local);
+	}
+
+	[Fact]
+	public void ZipBehaviour_unzips_a_local_archive_and_a_downloaded_one()
+	{
+		LocalZip();
 		Application.platform = RuntimePlatform.IPhonePlayer;
 		Make<TelletiaZipBehaviour>(z => { z.useOnlineVersion = false; z.uncompressToFolder = "local"; });
 		Wait(() => Debug.History.Contains("Log: Unzip Done"));
@@ -160,6 +166,15 @@ public class NetworkTests : EngineTest
 		Wait(() => File.Exists(Persistent("online/pages/home.html")) && !File.Exists(Persistent("data.zip")));
 		Assert.Equal(1f, loading.LoadingPercent);
 		Assert.False(loading.enabled);
+	}
+
+	[Fact]
+	public void ZipBehaviour_on_Android_fetches_the_local_archive_as_a_file_url_and_unzips_it()
+	{
+		LocalZip();
+		Make<TelletiaZipBehaviour>(z => { z.useOnlineVersion = false; z.uncompressToFolder = "local"; z.dlManager = Manager(); z.loadingUi = Loading(); });
+		Wait(() => Debug.History.Contains("Log: Unzip Done"));
+		Assert.Contains("mod=RA", File.ReadAllText(Persistent("local/pages/home.html")));
 	}
 
 	[Fact]

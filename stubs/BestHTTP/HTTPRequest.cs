@@ -1,7 +1,7 @@
 // Stand-in for BestHTTP's HTTPRequest (BestHTTP plug-in, not available here): GET, HEAD or POST of the
-// added fields through HttpClient (which honours the http_proxy setting), basic credentials; progress and
-// the finished callback run on the frame loop (Host.Post). A transport failure gives a null response and
-// sets Exception.
+// added fields through HttpClient (which honours the http_proxy setting), basic credentials; a file:// URL is
+// read from the disk; progress and the finished callback run on the frame loop (Host.Post). A transport
+// failure or a missing file gives a null response and sets Exception.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -73,6 +73,8 @@ namespace BestHTTP
 
 		async Task<HTTPResponse> Fetch(int gen)
 		{
+			if (uri.IsFile)
+				return ReadFile(uri.LocalPath);
 			HttpMethod verb = method == HTTPMethods.Head ? HttpMethod.Head : method == HTTPMethods.Post ? HttpMethod.Post : HttpMethod.Get;
 			using (HttpClient client = new HttpClient())
 			using (HttpRequestMessage request = new HttpRequestMessage(verb, uri))
@@ -106,6 +108,15 @@ namespace BestHTTP
 					return response;
 				}
 			}
+		}
+
+		// A file:// URL is answered from the disk: HEAD gives the file's length, GET its bytes; a missing file throws.
+		HTTPResponse ReadFile(string path)
+		{
+			HTTPResponse response = new HTTPResponse();
+			response.headers["Content-Length"] = new List<string> { new FileInfo(path).Length.ToString() };
+			response.Data = method == HTTPMethods.Head ? new byte[0] : File.ReadAllBytes(path);
+			return response;
 		}
 	}
 

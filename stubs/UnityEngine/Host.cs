@@ -94,8 +94,7 @@ namespace UnityEngine
 				if (animator != null && animator.enabled && b != animator) Call(b, "OnAnimatorIK", 0);
 			}
 			var guis = Live().Where(b => FindMethods(b.GetType(), "OnGUI").Length > 0).ToList();
-			if (guis.Count > 0)
-				GUIFrame.Run(() => { foreach (var b in guis) if (b.engineEnabled && !b.destroyed) Call(b, "OnGUI", null); });
+			GUIFrame.Run(() => { foreach (var b in guis) if (b.engineEnabled && !b.destroyed) Call(b, "OnGUI", null); });
 			Resume(c => c.waitingOn is WaitForEndOfFrame);
 			foreach (var d in pendingDestroys.ToArray())
 				if (d.Value <= Time.time + 1e-5f)

@@ -39,7 +39,12 @@ namespace UnityEngine
 		}
 
 		// Touches
-		public static void SetTouches(params Touch[] touches) { current = touches ?? new Touch[0]; }
+		// As on a phone, the first touch moves the mouse position.
+		public static void SetTouches(params Touch[] touches)
+		{
+			current = touches ?? new Touch[0];
+			if (current.Length > 0) mousePosition = current[0].position;
+		}
 		public static Touch[] touches { get { return (Touch[])current.Clone(); } }
 		public static int touchCount { get { return current.Length; } }
 		public static Touch GetTouch(int index) { return current[index]; }
