@@ -154,13 +154,20 @@ public class ImguiTests : EngineTest
 		});
 	}
 
-	[Fact]
-	public void GuiText_ShowsItsTextAssetScaledByTheUiManager_AndAClickInItSendsTheMessage()
+	// "Hello" that sends Hit when clicked, after its first frame.
+	TelletiaGuiText ClickableHello()
 	{
 		var text = Text("Hello");
 		text.sendMessageOnClick = true;
 		text.message = Msg("Hit");
 		Host.Frame();
+		return text;
+	}
+
+	[Fact]
+	public void GuiText_ShowsItsTextAssetScaledByTheUiManager_AndAClickInItSendsTheMessage()
+	{
+		ClickableHello();
 
 		// Reference 1024x768 on a 2048x1536 screen: everything twice as big.
 		Assert.Equal(new Rect(20f, 40f, 400f, 200f), Drawn("Label", "Hello").rect);
@@ -174,10 +181,7 @@ public class ImguiTests : EngineTest
 	[Fact]
 	public void GuiText_HiddenDrawsNothing_AndAClickMeanwhileIsGone()
 	{
-		var text = Text("Hello");
-		text.sendMessageOnClick = true;
-		text.message = Msg("Hit");
-		Host.Frame();
+		var text = ClickableHello();
 		text.Hide();
 		Click(100f, 100f);
 		Assert.Empty(GUIFrame.Drawn);

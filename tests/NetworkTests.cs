@@ -137,14 +137,6 @@ public class NetworkTests : EngineTest
 		Assert.True(d.IsFromCache);
 	}
 
-	// The served archive copied where TelletiaZipBehaviour looks for its local one.
-	void LocalZip()
-	{
-		string local = Path.Combine(Application.streamingAssetsPath, "data", "data.zip");
-		Directory.CreateDirectory(Path.GetDirectoryName(local));
-		File.Copy(Served("export/data.zip"), local);
-	}
-
 	[Fact]
 	public void ZipBehaviour_unzips_a_local_archive_and_a_downloaded_one()
 	{
@@ -166,6 +158,14 @@ public class NetworkTests : EngineTest
 		Wait(() => File.Exists(Persistent("online/pages/home.html")) && !File.Exists(Persistent("data.zip")));
 		Assert.Equal(1f, loading.LoadingPercent);
 		Assert.False(loading.enabled);
+	}
+
+	// The served archive copied where TelletiaZipBehaviour looks for its local one.
+	void LocalZip()
+	{
+		string local = Path.Combine(Application.streamingAssetsPath, "data", "data.zip");
+		Directory.CreateDirectory(Path.GetDirectoryName(local));
+		File.Copy(Served("export/data.zip"), local);
 	}
 
 	[Fact]
