@@ -175,13 +175,20 @@ public class ImguiTests : EngineTest
 		});
 	}
 
-	[Fact]
-	public void GuiText_ShowsItsTextAssetScaledByTheUiManager_AndAClickInItSendsTheMessage()
+	// "Hello" that sends Hit when clicked, after its first frame.
+	TelletiaGuiText ClickableHello()
 	{
 		var text = Text("Hello");
 		text.sendMessageOnClick = true;
 		text.message = Msg("Hit");
 		Host.Frame();
+		return text;
+	}
+
+	[Fact]
+	public void GuiText_ShowsItsTextAssetScaledByTheUiManager_AndAClickInItSendsTheMessage()
+	{
+		ClickableHello();
 
 		// Reference 1024x768 on a 2048x1536 screen: everything twice as big.
 		Assert.Equal(new Rect(20f, 40f, 400f, 200f), Drawn("Label", "Hello").rect);
@@ -190,6 +197,18 @@ public class ImguiTests : EngineTest
 		Assert.Empty(receiver.got);
 		Click(100f, 100f);
 		Assert.Equal(new[] { "Hit" }, receiver.got);
+	}
+
+	[Fact]
+	public void GuiText_HiddenDrawsNothing_AndAClickMeanwhileIsGone()
+	{
+		var text = ClickableHello();
+		text.Hide();
+		Click(100f, 100f);
+		Assert.Empty(GUIFrame.Drawn);
+		text.Show();
+		Host.Frame();
+		Assert.Empty(receiver.got);
 	}
 
 	[Fact]

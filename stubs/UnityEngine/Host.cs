@@ -11,7 +11,7 @@ namespace UnityEngine
 {
 	public static class Host
 	{
-		public static float FrameStep = 1f / 30f;
+		const float FrameStep = 1f / 30f;
 		public static event Action Resetting;
 
 		internal static readonly List<GameObject> Objects = new List<GameObject>();
@@ -94,8 +94,7 @@ namespace UnityEngine
 				if (animator != null && animator.enabled && b != animator) Call(b, "OnAnimatorIK", 0);
 			}
 			var guis = Live().Where(b => FindMethods(b.GetType(), "OnGUI").Length > 0).ToList();
-			if (guis.Count > 0)
-				GUIFrame.Run(() => { foreach (var b in guis) if (b.engineEnabled && !b.destroyed) Call(b, "OnGUI", null); });
+			GUIFrame.Run(() => { foreach (var b in guis) if (b.engineEnabled && !b.destroyed) Call(b, "OnGUI", null); });
 			Resume(c => c.waitingOn is WaitForEndOfFrame);
 			foreach (var d in pendingDestroys.ToArray())
 				if (d.Value <= Time.time + 1e-5f)
@@ -204,8 +203,7 @@ namespace UnityEngine
 		{
 			if (type == null || type.IsAbstract) { Debug.LogError("AddComponent: no such component type"); return null; }
 			foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (var r in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-					if (r != null && go.GetComponent(r) == null) AddComponent(go, r.IsAbstract ? FindConcrete(r) : r);
+				if (go.GetComponent(req.m_Type0) == null) AddComponent(go, req.m_Type0.IsAbstract ? FindConcrete(req.m_Type0) : req.m_Type0);
 			var c = (Component)Activator.CreateInstance(type, true);
 			c.Attach(go);
 			FillSerialized(c, 0);
