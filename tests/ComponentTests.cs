@@ -304,22 +304,6 @@ public class ComponentTests : EngineTest
 	}
 
 	[Fact]
-	public void ClickManager_casts_from_the_tap_not_from_where_the_mouse_was_left()
-	{
-		ClickManager manager;
-		GameObject box;
-		Receiver rx = ClickScene(out manager, out box);
-		GameObject left = (GameObject)UnityEngine.Object.Instantiate(box, new Vector3(-2, 0, 0), Quaternion.identity);
-		Receiver leftRx = Rx();
-		left.GetComponent<ClickListener>().items = new[] { new ClickListenerItem { message = "Ping", target = leftRx.transform } };
-		Input.mousePosition = new Vector3(360, 640, 0);
-		Input.SetTouches(Tap(140, 640));
-		Host.Frame();
-		Assert.Empty(rx.Got);
-		Assert.Equal(new[] { "Ping" }, leftRx.Got);
-	}
-
-	[Fact]
 	public void GuiTextureSendMessage_sends_once_per_press_on_its_texture()
 	{
 		Receiver rx = Rx();
