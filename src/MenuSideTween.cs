@@ -124,6 +124,8 @@ public class MenuSideTween : MonoBehaviour
 		// Closed and Opened snap to their final pose immediately, with no tween.
 		if(currentState == MenuSideState.Closed)
 		{
+			tweenTarget.transform.position = closeTarget.position;
+			
 			if(disableAfterClose)
 				tweenTarget.gameObject.SetActive(false);
 			
@@ -206,6 +208,7 @@ public class MenuSideTween : MonoBehaviour
 		if(currentState == MenuSideState.Closed || currentState == MenuSideState.Closing)
 		{
 			currentState = MenuSideState.Closed;
+			tweenTarget.transform.position = closeTarget.position;
 			if(disableAfterClose)
 				tweenTarget.gameObject.SetActive(false);
 			

@@ -463,8 +463,8 @@ public class PELSADEX_GameBehaviour_ART : MonoBehaviour {
 	/// </summary>
 	public System.Collections.IEnumerator GameEndPlayerPositionCoroutine()
 	{
-		// The loop waits for the player to enter one of the two line states; once either is seen,
-		// it exits on that same pass.
+		// The loop waits for the player to enter one of the two line states, then for the other
+		// one, which the player reaches once that last line is done.
 		m_b_LastLineCompleted = false;
 		m_s_LastLineName = string.Empty;
 		m_f_SpeedBeforeEnd = playerAnimator.speed;
@@ -482,13 +482,11 @@ public class PELSADEX_GameBehaviour_ART : MonoBehaviour {
 				{
 					m_s_LastLineName = "Line_Left2Right";
 					m_b_LastLineCompleted = true;
-					playerLastPositionDone = true;
 				}
 				else if(playerAnimator.GetCurrentAnimatorStateInfo(0).IsName("Line_Right2Left"))
 				{
 					m_s_LastLineName = "Line_Right2Left";
 					m_b_LastLineCompleted = true;
-					playerLastPositionDone = true;
 				}
 			}
 			else

@@ -64,7 +64,7 @@ public class UiMapItem : MonoBehaviour
 		}
 		// The search starts at the parent transform so this widget itself is never picked as its
 		// own frame.
-		this.uiParent = NGUITools.FindInParents<UIWidget>(component.transform.parent);
+		this.uiParent = NGUITools.FindInParents<UIWidget>(base.transform.parent);
 		if (this.uiParent == null)
 		{
 			return;
@@ -158,11 +158,24 @@ public class UiMapItem : MonoBehaviour
 		// pivot corner and the opposite corner.
 		Vector2 vector2 = new Vector2(Mathf.InverseLerp(a.x, vector.x, base.transform.localPosition.x), Mathf.InverseLerp(a.y, vector.y, base.transform.localPosition.y));
 		this.position = vector2;
-		// This converts with the parent widget size, while UpdatePosition divides by the texture
-		// or sprite size when there is one, so the two agree only when those sizes match.
+		// Converts with the same size UpdatePosition divides by: the texture or sprite when there
+		// is one, else the parent widget.
 		if (this.unitType == UiMapItem.posistionType.PIXELS)
 		{
 			this.position = new Vector2(vector2.x * (float)this.uiParent.width, vector2.y * (float)this.uiParent.height);
+			UITexture component = this.uiParent.GetComponent<UITexture>();
+			if (component != null && component.mainTexture != null)
+			{
+				this.position = new Vector2(vector2.x * (float)component.mainTexture.width, vector2.y * (float)component.mainTexture.height);
+			}
+			else
+			{
+				UISprite component2 = this.uiParent.GetComponent<UISprite>();
+				if (component2 != null)
+				{
+					this.position = new Vector2(vector2.x * (float)component2.GetAtlasSprite().width, vector2.y * (float)component2.GetAtlasSprite().height);
+				}
+			}
 		}
 	}
 

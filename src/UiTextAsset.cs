@@ -15,9 +15,10 @@ public class UiTextAsset : MonoBehaviour
 	public void LoadTextAsset()
 	{
 		UILabel component = base.GetComponent<UILabel>();
-		if (component != null && this.txt_Android != null)
+		TextAsset textAsset = (Application.platform == RuntimePlatform.IPhonePlayer) ? this.txt_iOS : this.txt_Android;
+		if (component != null && textAsset != null)
 		{
-			component.text = this.txt_Android.text;
+			component.text = textAsset.text;
 		}
 	}
 }

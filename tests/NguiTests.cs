@@ -181,7 +181,7 @@ public class NguiTests : EngineTest
 	}
 
 	[Fact]
-	public void UiMapItemSitsOnItsMapPixelAndReportsClicks()
+	public void UiMapItemSitsOnItsMapPixelCapturesItBackAndReportsClicks()
 	{
 		UITexture map = Add<UITexture>("Map");
 		map.SetDimensions(400, 200);
@@ -197,6 +197,8 @@ public class NguiTests : EngineTest
 		map.SetDimensions(800, 400);
 		Host.Frame();
 		Near(new Vector3(-200f, -100f, 0f), item.transform.localPosition);
+		item.SetToCurrent();
+		Near(new Vector3(256f, 128f, 0f), item.position);
 		item.SendMessage("OnClick");
 		Assert.Equal("Shop", clicked);
 	}
@@ -245,13 +247,18 @@ public class NguiTests : EngineTest
 	}
 
 	[Fact]
-	public void UiTextAssetPutsTheTextIntoItsLabel()
+	public void UiTextAssetPutsItsPlatformsTextIntoItsLabel()
 	{
 		GameObject go = Go("Terms", null, false);
 		go.AddComponent<UILabel>();
-		go.AddComponent<UiTextAsset>().txt_Android = new TextAsset("Terms of use");
+		UiTextAsset terms = go.AddComponent<UiTextAsset>();
+		terms.txt_Android = new TextAsset("Terms of use");
+		terms.txt_iOS = new TextAsset("iOS terms");
 		go.SetActive(true);
 		Assert.Equal("Terms of use", go.GetComponent<UILabel>().text);
+		Application.platform = RuntimePlatform.IPhonePlayer;
+		terms.LoadTextAsset();
+		Assert.Equal("iOS terms", go.GetComponent<UILabel>().text);
 	}
 
 	[Fact]
@@ -470,6 +477,9 @@ public class NguiTests : EngineTest
 		Assert.False(g.m_Trigger[0].isTrigger);
 		s.player.Play("Line_Left2Right");
 		Host.Run(2);
+		Assert.True(s.player.enabled);
+		s.player.Play("Line_Right2Left");
+		Host.Run(2);
 		Assert.False(s.player.enabled);
 		Assert.Equal("Line_Left2Right", g.m_s_LastLineName);
 	}
@@ -683,7 +693,7 @@ public class NguiTests : EngineTest
 	}
 
 	[Fact]
-	public void MenuToggledWhileClosingOpensFromTheClosePose()
+	public void MenuToggledWhileClosingOpensFromTheClosePoseAndClosedAtOnceGoesToIt()
 	{
 		Transform open = At("Open", 0f, 0f), close = At("Close", -300f, 0f);
 		GameObject go = Go("Menu", null, false);
@@ -703,5 +713,8 @@ public class NguiTests : EngineTest
 		Host.RunFor(0.5f);
 		Assert.Equal(MenuSideTween.MenuSideState.Opened, menu.State);
 		Assert.True(go.activeSelf);
+
+		menu.CloseImmediate();
+		Near(close.position, go.transform.position);
 	}
 }
