@@ -164,7 +164,10 @@ public class CameraFocusBehaviour : MonoBehaviour
 			Rect position = new Rect(0f, 0f, this.size.x, this.size.y);
 			position.center = screenRect.center;
 			GUI.DrawTexture(position, this.currentTexture, ScaleMode.ScaleToFit);
-			this.remainingTime -= Time.deltaTime;
+			if (Event.current.type == EventType.Repaint)
+			{
+				this.remainingTime -= Time.deltaTime;
+			}
 		}
 		else
 		{
@@ -185,7 +188,10 @@ public class CameraFocusBehaviour : MonoBehaviour
 			float alpha = 1f - this.remainingTime / this.fadeTime;
 			GUI.color = new Color(1f, 1f, 1f, alpha);
 			GUI.DrawTexture(position, this.currentTexture, ScaleMode.ScaleToFit);
-			this.remainingTime -= Time.deltaTime;
+			if (Event.current.type == EventType.Repaint)
+			{
+				this.remainingTime -= Time.deltaTime;
+			}
 		}
 		else
 		{
@@ -217,7 +223,10 @@ public class CameraFocusBehaviour : MonoBehaviour
 			float alpha = this.remainingTime / this.fadeTime;
 			GUI.color = new Color(1f, 1f, 1f, alpha);
 			GUI.DrawTexture(position, this.currentTexture, ScaleMode.ScaleToFit);
-			this.remainingTime -= Time.deltaTime;
+			if (Event.current.type == EventType.Repaint)
+			{
+				this.remainingTime -= Time.deltaTime;
+			}
 		}
 		else
 		{

@@ -136,6 +136,9 @@ public class MyGuiWindowManager : MonoBehaviour
 			Touch touch1 = Input.GetTouch(0);
 			touchPos = touch1.position;
 			touchPos.y = Screen.height - touchPos.y;
+			// The window rects are in the UI manager's space, as OnGUI draws them.
+			if(uiManager != null)
+				touchPos = Vector2.Scale(touchPos, new Vector2(1f / uiManager.ScaleFactor.x, 1f / uiManager.ScaleFactor.y));
 			touchDeltaPos = EstimatedTouchDeltaPosition( Input.GetTouch(0));
 			
 			// Writing a scrollViewPos value inside this loop does not change rectDict, so

@@ -236,7 +236,8 @@ public class MainMenuSimple : MonoBehaviour
 			{
 				tempAnchorOffset = Vector2.Lerp(this.anchorAnimationOffsetPos, Vector2.zero, currentTime/AnimationTransitionTime);
 			}
-			currentTime += Time.deltaTime;
+			if(Event.current.type == EventType.Repaint)
+				currentTime += Time.deltaTime;
 			
 			if(currentTime > AnimationTransitionTime)
 			{

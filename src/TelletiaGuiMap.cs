@@ -55,7 +55,8 @@ using UnityEngine;
 
 		Rect respectAreaView = new Rect(0,0, Screen.width, Screen.height);
 		
-		GUI.DrawTexture(respectAreaView, backgroundTex,ScaleMode.StretchToFill);
+		if (useBackground)
+			GUI.DrawTexture(respectAreaView, backgroundTex,ScaleMode.StretchToFill);
 		
 		if (background != null)
 		{

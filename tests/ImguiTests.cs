@@ -106,6 +106,22 @@ public class ImguiTests : EngineTest
 	}
 
 	[Fact]
+	public void WindowManager_DragOnAWindowScaledByTheUiManagerScrollsIt()
+	{
+		var manager = Make<MyGuiWindowManager>(m => m.uiManager = Make<TelletiaUiManager>());
+		manager.createMessageWindow(1, new Rect(400f, 400f, 300f, 200f), "Scaled", "long", MyGuiWindowManager.WindowType.normal);
+		Host.Frame();
+		float top = Drawn("Label", "long").rect.y;
+
+		// Scaled by 0.7 the window covers screen pixels 281 to 492 across and 281 to 422 down: the finger stays in it.
+		Input.SetTouches(new Touch { position = new Vector2(300f, 880f) });
+		Host.Frame();
+		Input.SetTouches(new Touch { position = new Vector2(300f, 940f) });
+		Host.Frame();
+		Assert.True(Drawn("Label", "long").rect.y < top);
+	}
+
+	[Fact]
 	public void AndroidExit_EscapeAsksAndNoKeepsTheAppButYesQuits()
 	{
 		Make<MyGuiWindowManager>();
