@@ -68,6 +68,7 @@ public class CurveLerpBehaviour : MonoBehaviour
         {
             currentFollowPoint = targetTransform;
         }
+        StopAllCoroutines();
         StartCoroutine(LerpToPointCoroutine(pointToLerp));
     }
 

@@ -25,9 +25,9 @@ public class GeometrizerListenerGUI : ListenerGUI {
         }
 
 
-        // On mobile the shape moves only while the first finger is moving; elsewhere it moves
-        // every GUI event while selected.
-        if (Geometrizer.instance.hasShapeSelected && isTouchModed())
+        // The shape moves once a frame, on the Repaint event, while selected; on mobile only while
+        // the first finger is moving.
+        if (Event.current.type == EventType.Repaint && Geometrizer.instance.hasShapeSelected && isTouchModed())
             Geometrizer.instance.MoveShape();
    
     }

@@ -76,7 +76,7 @@ public class IKScript : MonoBehaviour {
 		float dHeight= Mathf.Abs(hitLeft.point.y-hitRight.point.y);
 		
 		//on vérifie si cette différente est assez grande pour faire jouer l'IK.
-		if(dHeight>0.1){
+		if(dHeight>0.1 && hitLeft.collider && hitRight.collider){
 			
 			//on joue l'ik.
 			ik.leftFootIK=true;
@@ -88,6 +88,13 @@ public class IKScript : MonoBehaviour {
 			
 			//on recalcule la hauteur du character contrôler pour qu'il ne flotte pas par dessu,l ou s'enfonce dedans.
 			controller.center=controllerCenter+Vector3.up*dHeight;
+		}
+		else {
+			// Flat ground, or a foot over nothing: the feet go back to the animation and the
+			// controller to its original center.
+			ik.leftFootIK=false;
+			ik.rightFootIK=false;
+			controller.center=controllerCenter;
 		}
 		
 	}

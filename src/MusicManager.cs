@@ -67,6 +67,8 @@ public class MusicManager : TelletiaManagerTemplate<MusicManager> {
 
 	private void PlayAudio(AudioClip clip, float fadeTime, float volume)
 	{
+		// A fade still running would keep driving the swapped sources.
+		StopAllCoroutines();
 		StartCoroutine(PlayAudioCoroutine(clip, fadeTime, volume));
 	}
 

@@ -126,6 +126,8 @@ public class PlayAudios : MonoBehaviour
         if (!audio.isPlaying) return false;
 
         audio.Stop();
+        StopAllCoroutines();
+        CancelInvoke("SendFinishMessage");
 
         audio.clip = null;
 

@@ -38,6 +38,8 @@ public class PlayerAttittude : MonoBehaviour {
 
 	private void Update () 
 	{
+		// Paused (time scale 0): no time has passed, so there is no speed to measure.
+		if (Time.deltaTime == 0f) return;
 		UpdateSpeed ();
 		UpdateAngularSpeed ();
 	}
@@ -47,7 +49,7 @@ public class PlayerAttittude : MonoBehaviour {
 	#region Animation update function
 	private void UpdateSpeed()
 	{
-		// Units per second; at a 0 deltaTime this divides by zero.
+		// Units per second; Update skips a 0 deltaTime.
 		float speed = Vector3.Magnitude(target.position - previousPosition) / Time.deltaTime;
 		previousPosition = target.position;
 

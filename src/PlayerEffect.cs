@@ -47,7 +47,7 @@ public abstract class PlayerEffect : MonoBehaviour {
 	{
 		// A finished effect that gets re-enabled switches itself off again unless a Play call has
 		// reset the progress.
-		if(deltaTime > duration)
+		if(deltaTime > currentDuration)
 		{
 			enabled = false;
 		}

@@ -34,6 +34,8 @@ public class PlayerRotation : MonoBehaviour
 
     void OnAnimatorIK(int layerIndex)
     {
+        if (!useFootIk) return;
+
         // IK weight rises toward 1 in the Start state or during transitions and falls otherwise,
         // at 5 per second, so a full blend takes 0.2 s.
         if (target.GetCurrentAnimatorStateInfo(layerIndex).IsName("Start") || target.IsInTransition(layerIndex))

@@ -27,8 +27,8 @@ public class SkateboardIK : MonoBehaviour {
         m_Avatar = GetComponent<Animator>();
     }
     
-    // Update is called once per frame
-    void Update ()
+    // Called in each animator IK pass, the only place the Animator takes IK goals and weights.
+    void OnAnimatorIK (int layerIndex)
     {
         // m_Avatar is null until Start, and nothing is set while m_b_ActiveIK is false.
         if (m_Avatar && m_b_ActiveIK)
@@ -41,13 +41,13 @@ public class SkateboardIK : MonoBehaviour {
 			// A missing foot object skips only that foot's goals; its weights are still set above.
 			if(leftFootObj!=null) 
 			{
-	            m_Avatar.SetIKPosition(AvatarIKGoal.LeftFoot,leftFootObj.localPosition);
+	            m_Avatar.SetIKPosition(AvatarIKGoal.LeftFoot,leftFootObj.position);
 				m_Avatar.SetIKRotation(AvatarIKGoal.LeftFoot,leftFootObj.rotation);
 			}
 			
 			if(rightFootObj!=null) 
 			{	
-	            m_Avatar.SetIKPosition(AvatarIKGoal.RightFoot,rightFootObj.localPosition);
+	            m_Avatar.SetIKPosition(AvatarIKGoal.RightFoot,rightFootObj.position);
 				m_Avatar.SetIKRotation(AvatarIKGoal.RightFoot,rightFootObj.rotation);
 			}
         }

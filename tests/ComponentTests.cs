@@ -356,8 +356,8 @@ public class ComponentTests : EngineTest
 		Assert.Equal(0f, a.GetIKPositionWeight(AvatarIKGoal.LeftFoot));
 
 		// IKScript + IKControl: feet over ground 0.5 apart in height are put on it, the controller raised.
-		At("groundL", -0.3f, -0.5f, 0).gameObject.AddComponent<BoxCollider>().size = new Vector3(0.5f, 1, 1);
-		At("groundR", 0.3f, 0, 0).gameObject.AddComponent<BoxCollider>().size = new Vector3(0.5f, 1, 1);
+		Transform groundL = At("groundL", -0.3f, -0.5f, 0), groundR = At("groundR", 0.3f, 0, 0);
+		groundL.gameObject.AddComponent<BoxCollider>().size = groundR.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.5f, 1, 1);
 		IKScript walk = Make<IKScript>(x =>
 		{
 			x.gameObject.AddComponent<Animator>();
@@ -374,14 +374,25 @@ public class ComponentTests : EngineTest
 		Near(new Vector3(-0.3f, 0, 0), wa.GetIKPosition(AvatarIKGoal.LeftFoot));
 		Near(new Vector3(0.3f, 0.5f, 0), wa.GetIKPosition(AvatarIKGoal.RightFoot));
 		Near(new Vector3(0, 1.5f, 0), walk.GetComponent<CharacterController>().center);
+		// Back on flat ground, then with the right foot over a gap: the feet are let go, the controller lowered.
+		IKControl ikc = walk.GetComponent<IKControl>();
+		groundR.position = new Vector3(0.3f, -0.5f, 0);
+		Host.Frame();
+		Assert.False(ikc.leftFootIK || ikc.rightFootIK);
+		Near(Vector3.up, walk.GetComponent<CharacterController>().center);
+		groundL.position = new Vector3(-0.3f, 0, 0);
+		groundR.position = new Vector3(9, 0, 0);
+		Host.Frame();
+		Assert.False(ikc.leftFootIK || ikc.rightFootIK);
+		Near(Vector3.up, walk.GetComponent<CharacterController>().center);
 
-		// SkateboardIK: goals from the foot objects each frame.
-		SkateboardIK sk = Make<SkateboardIK>(x => { x.m_b_ActiveIK = true; x.rightFootObj = At("r", 0, 1, 0); x.rightFootWeightRotation = 0.25f; });
+		// SkateboardIK: world goals from the foot objects, a nested one too, in each IK pass.
+		SkateboardIK sk = Make<SkateboardIK>(x => { x.m_b_ActiveIK = true; x.rightFootObj = At("r", 0, 1, 0, At("board", 2, 0, 0)); x.rightFootWeightRotation = 0.25f; });
 		Host.Frame();
 		Assert.Equal(new Vector3(0, 1, 0), sk.GetComponent<Animator>().GetIKPosition(AvatarIKGoal.RightFoot));
 		Assert.Equal(0.25f, sk.GetComponent<Animator>().GetIKRotationWeight(AvatarIKGoal.RightFoot));
 
-		// PlayerRotation: turns by the animator curve; foot weight falls outside "Start" and rises in it.
+		// PlayerRotation: turns by the animator curve; foot weight falls outside "Start" and rises in it; none with foot IK off.
 		PlayerRotation pr = Make<PlayerRotation>(x => { x.leftFoot = At("lf", 0, 0, 0); x.rightFoot = At("rf", 0, 0, 0); });
 		Animator pa = pr.GetComponent<Animator>();
 		pa.SetFloat("PlayerRotation", 90f);
@@ -392,6 +403,9 @@ public class ComponentTests : EngineTest
 		pa.Play("Start");
 		Host.RunFor(0.1f);
 		Near(1f, pa.GetIKRotationWeight(AvatarIKGoal.RightFoot));
+		PlayerRotation off = Make<PlayerRotation>(x => { x.useFootIk = false; x.leftFoot = x.rightFoot = At("f", 0, 0, 0); });
+		Host.Frame();
+		Assert.Equal(0f, off.GetComponent<Animator>().GetIKPositionWeight(AvatarIKGoal.LeftFoot));
 	}
 
 	[Fact]
@@ -471,6 +485,10 @@ public class ComponentTests : EngineTest
 		Assert.False(fx.enabled);
 		fx.PlayEffectReverse();
 		Assert.True(fx.enabled);
+		Host.RunFor(0.5f);
+		fx.enabled = false;
+		fx.PlayEffectForward(3f);
+		Assert.True(fx.enabled);
 	}
 
 	[Fact]
@@ -549,6 +567,13 @@ public class ComponentTests : EngineTest
 		Assert.True(p.Stop(true));
 		Assert.Equal(2, rx.Got.Count);
 		Assert.Null(p.audio.clip);
+		p.sources = new[] { Clip("e", 1f), Clip("f", 1f) };
+		p.PlayAllVideo();
+		Host.Frame();
+		p.Stop(false);
+		Host.RunFor(2.5f);
+		Assert.False(p.IsPlaying());
+		Assert.Equal(2, rx.Got.Count);
 	}
 
 	[Fact]

@@ -269,6 +269,7 @@ public class CoreTests : EngineTest
 		anamorphosis.transform.position = new Vector3(0f, 0f, 5f);
 		var geometrizer = new GameObject("geometrizer").AddComponent<Geometrizer>();
 		geometrizer.m_Anamorphosis = anamorphosis;
+		new GameObject("listener").AddComponent<GeometrizerListenerGUI>();
 		Host.Frame();
 
 		int added = 0, refused = 0;
@@ -283,6 +284,8 @@ public class CoreTests : EngineTest
 		Input.SetTouches(new Touch { phase = TouchPhase.Moved, deltaPosition = new Vector2(100f, -40f) });
 		geometrizer.MoveShape();
 		Assert.Equal(new Vector3(0.5f, -0.2f, 0.8f), shape.localPosition);
+		Host.Frame(); // the listener moves it once a frame, whatever the GUI events
+		Assert.Equal(new Vector3(1f, -0.4f, 0.8f), shape.localPosition);
 
 		for (int i = 0; i < 4; i++) geometrizer.AddShape("sphere", allowed, () => added++, () => refused++);
 		Assert.Equal(4, added);

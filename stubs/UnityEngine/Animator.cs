@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine's Animator, AnimatorStateInfo and AvatarIKGoal (Unity engine, not available here):
-// there is no controller or avatar; it keeps the parameters, speed, IK goals and weights as they are set, and
-// the current state is the one the host's part names with Play. No transitions run, so a trigger stays set
-// and IsInTransition is false.
+// there is no controller or avatar; it keeps the parameters, speed, and the IK goals and weights as they are set
+// during OnAnimatorIK (set anywhere else, Unity ignores them, and so does this), and the current state is the one
+// the host's part names with Play. No transitions run, so a trigger stays set and IsInTransition is false.
 using System;
 using System.Collections.Generic;
 
@@ -22,6 +22,7 @@ namespace UnityEngine
 		Vector3[] ikPositions = new Vector3[2];
 		float[] ikPositionWeights = new float[2], ikRotationWeights = new float[2];
 		string state;
+		internal bool inIKPass;
 
 		public float speed { get; set; } = 1f;
 		public float leftFeetBottomHeight { get { return 0f; } }
@@ -45,10 +46,10 @@ namespace UnityEngine
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { stateName = state }; }
 		public bool IsInTransition(int layerIndex) { return false; }
 
-		public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) { ikPositions[(int)goal] = goalPosition; }
+		public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) { if (inIKPass) ikPositions[(int)goal] = goalPosition; }
 		public void SetIKRotation(AvatarIKGoal goal, Quaternion goalRotation) { }
-		public void SetIKPositionWeight(AvatarIKGoal goal, float value) { ikPositionWeights[(int)goal] = value; }
-		public void SetIKRotationWeight(AvatarIKGoal goal, float value) { ikRotationWeights[(int)goal] = value; }
+		public void SetIKPositionWeight(AvatarIKGoal goal, float value) { if (inIKPass) ikPositionWeights[(int)goal] = value; }
+		public void SetIKRotationWeight(AvatarIKGoal goal, float value) { if (inIKPass) ikRotationWeights[(int)goal] = value; }
 		public Vector3 GetIKPosition(AvatarIKGoal goal) { return ikPositions[(int)goal]; }
 		public float GetIKPositionWeight(AvatarIKGoal goal) { return ikPositionWeights[(int)goal]; }
 		public float GetIKRotationWeight(AvatarIKGoal goal) { return ikRotationWeights[(int)goal]; }

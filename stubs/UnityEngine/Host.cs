@@ -90,8 +90,8 @@ namespace UnityEngine
 			Broadcast("LateUpdate");
 			foreach (var b in Live())
 			{
-				var animator = b.gameObject.GetComponent("Animator") as Behaviour;
-				if (animator != null && animator.enabled && b != animator) Call(b, "OnAnimatorIK", 0);
+				var animator = b.gameObject.GetComponent("Animator") as Animator;
+				if (animator != null && animator.enabled && b != animator) { animator.inIKPass = true; Call(b, "OnAnimatorIK", 0); animator.inIKPass = false; }
 			}
 			var guis = Live().Where(b => FindMethods(b.GetType(), "OnGUI").Length > 0).ToList();
 			GUIFrame.Run(() => { foreach (var b in guis) if (b.engineEnabled && !b.destroyed) Call(b, "OnGUI", null); });
