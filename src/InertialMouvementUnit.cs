@@ -300,6 +300,7 @@ public class InertialMouvementUnit : MonoBehaviour
         {
             rawMagnetometer = Input.compass.rawVector;
             magHeading = Input.compass.magneticHeading;
+            magTrueHeading = Input.compass.trueHeading;
         }
 	}
 #endregion

@@ -38,7 +38,8 @@ public class TelletiaGuiColorFx
 		Color logoColor = Color.Lerp(_Color1, _Color2, (currentTime) / fadeTime);
 
 		GUI.color =  logoColor;
-		currentTime += Time.deltaTime;
+		if (Event.current.type == EventType.Repaint)
+			currentTime += Time.deltaTime;
 
 		return currentTime > fadeTime;
 	}
@@ -53,7 +54,8 @@ public class TelletiaGuiColorFx
 		                             Mathf.SmoothStep(0f, 1f, (currentTime) / fadeTime));
 		
 		GUI.color =  logoColor;
-		currentTime += Time.deltaTime;
+		if (Event.current.type == EventType.Repaint)
+			currentTime += Time.deltaTime;
 		
 		if (currentTime > fadeTime)
 		{

@@ -248,7 +248,7 @@ public class ImguiTests : EngineTest
 	public void GuiColorFx_FadesTheTextInAndBlinksIt()
 	{
 		var text = Text("Hello");
-		text.fadeFX.fadeTime = 0.5f;
+		text.fadeFX.fadeTime = 0.25f;
 		text.FadeIn();
 		var alphas = new List<float>();
 		for (int i = 0; i < 10; i++)

@@ -93,6 +93,7 @@ namespace UnityEngine
 		public bool enabled { get; set; }
 		public Vector3 rawVector { get; set; }
 		public float magneticHeading { get; set; }
+		public float trueHeading { get; set; }
 		public double timestamp { get; set; }
 	}
 }
