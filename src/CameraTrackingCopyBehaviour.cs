@@ -40,6 +40,13 @@ public class CameraTrackingCopyBehaviour : MonoBehaviour, ITrackableEventHandler
 		InitTrackers();
 	}
 	
+	void OnEnable(){
+		// Empty until Start; after it, registers again what OnDisable removed.
+		foreach (TrackableBehaviour trackable in trackableInitialeRotation.Keys) {
+			trackable.RegisterTrackableEventHandler(this);
+		}
+	}
+	
 	void OnDisable(){
 		foreach (TrackableBehaviour trackable in trackablesList) {
 			trackable.UnregisterTrackableEventHandler(this);
@@ -102,7 +109,12 @@ public class CameraTrackingCopyBehaviour : MonoBehaviour, ITrackableEventHandler
 	}
 	
 	private void OnTrackingLost(){
-		currentTrackable = null;
+		// Another listed target still tracked keeps driving the camera.
+		currentTrackable = trackablesList.Find(obj => obj.CurrentStatus == TrackableBehaviour.Status.DETECTED ||
+			obj.CurrentStatus == TrackableBehaviour.Status.TRACKED || obj.CurrentStatus == TrackableBehaviour.Status.EXTENDED_TRACKED);
+		if(currentTrackable!=null){
+			return;
+		}
 		currentStatus = TrackableBehaviour.Status.UNKNOWN;
 		// Restarting the timer makes each loss begin a fresh glide toward the idle pose.
 		currentTime = 0;

@@ -147,9 +147,8 @@ public class TelvoviaAnimeBehaviour : MonoBehaviour, ITrackableEventHandler {
 			Sample ("Take 001", 0);
 			animeController.Play ("Take 001");
 			audio.Play();
+			videoHasBeenPlayed = false;
 		}
-		
-		videoHasBeenPlayed = false;
 		
 		if (videoPlayer.IsPlaying)
 		{

@@ -78,7 +78,7 @@ public class TelvoviaCloudAnimeBehaviour : MonoBehaviour, ITrackableEventHandler
 						}
 				}
 
-				if (playing) {
+				if (playing && animeController != null) {
 						// A Once clip counts as finished when normalizedTime passes 1, and any
 						// clip when it is no longer playing; the finish message is sent once per
 						// Found.
@@ -179,13 +179,12 @@ public class TelvoviaCloudAnimeBehaviour : MonoBehaviour, ITrackableEventHandler
 						// rendered frame is not a stale pose.
 						Sample (animModelName, 0);
 						animeController.Play (animModelName);
+						videoHasBeenPlayed = false;
 				}
-				if (audioSource != null) {
+				if (audioSource != null && !audioSource.isPlaying) {
 						audioSource.Play ();
 				}
 
-				videoHasBeenPlayed = false;
-		
 				if (arVideoPlane != null) {
 						if (videoPlayer.IsPlaying) {
 								arVideoPlane.SetActive (true);
@@ -255,6 +254,11 @@ public class TelvoviaCloudAnimeBehaviour : MonoBehaviour, ITrackableEventHandler
 		public void UnloadModel ()
 		{
 				isFullyLoaded = false;
+				// No marker may reach the model while it is gone; LoadModel registers again.
+				foreach (TrackableBehaviour curTr in trackableTargets) {
+						curTr.UnregisterTrackableEventHandler (this);
+				}
+				currentTrackableTarget = null;
 				if (bundle != null) {
 						// false keeps objects already instantiated from the bundle alive; only the
 						// bundle's own data is freed.
@@ -287,6 +291,10 @@ public class TelvoviaCloudAnimeBehaviour : MonoBehaviour, ITrackableEventHandler
 						// same name is created.
 						DestroyImmediate (model3D.gameObject);
 						model3D = null;
+				}
+				// A second load first frees the bundle of the first.
+				if (bundle != null) {
+						UnloadModel ();
 				}
 		
 				yield return new WaitForFixedUpdate ();
@@ -397,6 +405,9 @@ public class TelvoviaCloudAnimeBehaviour : MonoBehaviour, ITrackableEventHandler
 						DestroyImmediate (model3D.gameObject);
 						model3D = null;
 				}
+				if (bundle != null) {
+						UnloadModel ();
+				}
 		
 				yield return new WaitForFixedUpdate ();
 
@@ -446,6 +457,7 @@ public class TelvoviaCloudAnimeBehaviour : MonoBehaviour, ITrackableEventHandler
 
 						if (xmlModel.video != null && !string.IsNullOrEmpty (xmlModel.video.url)) {
 								TelletiaDownLoadItem vid = dlManagerMedia.download (xmlModel.video.url);
+								vid.ProcessDl ();
 								while (!vid.IsFinish) {
 										yield return new WaitForFixedUpdate ();
 								}

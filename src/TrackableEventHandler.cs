@@ -96,7 +96,7 @@ public class TrackableEventHandler : MonoBehaviour,ITrackableEventHandler
             component.enabled = false;
         }
 
-        Debug.Log("Trackable " + mTrackableBehaviour.TrackableName + " lost");
+        Debug.Log("Trackable " + (mTrackableBehaviour ? mTrackableBehaviour.TrackableName : name) + " lost");
     }
 
     #endregion // PRIVATE_METHODS

@@ -41,9 +41,9 @@ public class ArTests : EngineTest
 		Assert.True((expected - actual).magnitude < 1e-3f, "expected " + expected + " got " + actual);
 	}
 
-	static TelletiaDownloadManager Manager()
+	static TelletiaDownloadManager Manager(string folder = "cache")
 	{
-		TelletiaDownloadManager m = Make<TelletiaDownloadManager>();
+		TelletiaDownloadManager m = Make<TelletiaDownloadManager>(d => d.cacheDirectory = folder);
 		Host.Frame();
 		return m;
 	}
@@ -106,6 +106,29 @@ public class ArTests : EngineTest
 		Assert.Equal(new[] { "hidden", "visible" }, recv.got);
 	}
 
+	// The AR camera at (0, 0, -2), the idle pose at (0, 5, 0).
+	static CameraTrackingCopyBehaviour CameraCopy(ArReceiver recv, params TrackableBehaviour[] targets)
+	{
+		Camera ar = new GameObject("ARCamera").AddComponent<Camera>();
+		QCARBehaviour qcar = ar.gameObject.AddComponent<QCARBehaviour>();
+		ar.transform.position = new Vector3(0f, 0f, -2f);
+		Transform idle = new GameObject("idle").transform;
+		idle.position = new Vector3(0f, 5f, 0f);
+		VuforiaCameraCalibration cal = Make<VuforiaCameraCalibration>(c => c.qcar = qcar);
+		CameraTrackingCopyBehaviour copy = Make<CameraTrackingCopyBehaviour>(c =>
+		{
+			c.arCamera = ar;
+			c.targetCamera = new GameObject("copy").AddComponent<Camera>();
+			c.calibrationBehaviour = cal;
+			c.idleCameraPosition = idle;
+			c.trackablesList = targets.ToList();
+			c.onFoundTrackingMsg = new[] { Msg(recv, "Visible") };
+			c.onLostTrackingMsg = new[] { Msg(recv, "Hidden") };
+		});
+		Host.RunFor(0.5f);
+		return copy;
+	}
+
 	[Fact]
 	public void CameraTrackingCopyFollowsTheTrackedTargetCopiesCalibrationAndGlidesToIdle()
 	{
@@ -113,24 +136,10 @@ public class ArTests : EngineTest
 		Screen.height = 720;
 		Screen.orientation = ScreenOrientation.LandscapeLeft;
 		TrackableBehaviour tb = Target("Poster");
-		Camera ar = new GameObject("ARCamera").AddComponent<Camera>();
-		QCARBehaviour qcar = ar.gameObject.AddComponent<QCARBehaviour>();
-		ar.transform.position = new Vector3(0f, 0f, -2f);
-		Camera copy = new GameObject("copy").AddComponent<Camera>();
-		Transform idle = new GameObject("idle").transform;
-		idle.position = new Vector3(0f, 5f, 0f);
 		ArReceiver recv = Receiver();
-		VuforiaCameraCalibration cal = Make<VuforiaCameraCalibration>(c => c.qcar = qcar);
-		Make<CameraTrackingCopyBehaviour>(c =>
-		{
-			c.arCamera = ar;
-			c.targetCamera = copy;
-			c.calibrationBehaviour = cal;
-			c.idleCameraPosition = idle;
-			c.trackablesList = new List<TrackableBehaviour> { tb };
-			c.onFoundTrackingMsg = new[] { Msg(recv, "Visible") };
-		});
-		Host.RunFor(0.5f);
+		CameraTrackingCopyBehaviour behaviour = CameraCopy(recv, tb);
+		Camera copy = behaviour.targetCamera;
+		QCARBehaviour qcar = behaviour.calibrationBehaviour.qcar;
 		Matrix4x4 gl = QCARUnity.GetProjectionGL(copy.nearClipPlane, copy.farClipPlane, Screen.orientation);
 		Assert.Equal(gl.m00, copy.projectionMatrix.m00, 4);
 		Assert.Equal(gl.m11 * qcar.GetViewportRectangle().height / 720f, copy.projectionMatrix.m11, 4);
@@ -143,7 +152,26 @@ public class ArTests : EngineTest
 
 		tb.OnTrackerUpdate(Status.NOT_FOUND);
 		Host.RunFor(1.2f);
-		Near(idle.position, copy.transform.position);
+		Near(behaviour.idleCameraPosition.position, copy.transform.position);
+	}
+
+	[Fact]
+	public void CameraTrackingCopyStaysOnATargetStillTrackedAndHearsAgainOnceReEnabled()
+	{
+		TrackableBehaviour a = Target("A"), b = Target("B");
+		ArReceiver recv = Receiver();
+		CameraTrackingCopyBehaviour copy = CameraCopy(recv, a, b);
+		a.OnTrackerUpdate(Status.TRACKED);
+		b.OnTrackerUpdate(Status.TRACKED);
+		b.OnTrackerUpdate(Status.NOT_FOUND);
+		Host.RunFor(1.2f);
+		Near(new Vector3(0f, 0f, -2f), copy.targetCamera.transform.position);
+		Assert.DoesNotContain("hidden", recv.got);
+
+		copy.enabled = false;
+		copy.enabled = true;
+		a.OnTrackerUpdate(Status.NOT_FOUND);
+		Assert.Contains("hidden", recv.got);
 	}
 
 	[Fact]
@@ -422,7 +450,7 @@ public class ArTests : EngineTest
 		Stats();
 		TelvoviaArData config = ApplicationDataManager.deserialize<TelvoviaArData>(File.ReadAllText(Served("FenvoNoRaBehaviour.xml")));
 		ModelData model = config.models[0];
-		TelletiaDownloadManager dlModel = Manager(), dlMedia = Manager();
+		TelletiaDownloadManager dlModel = Manager(), dlMedia = Manager("media");
 		TelvoviaCloudAnimeBehaviour cloud = Make<TelvoviaCloudAnimeBehaviour>(c =>
 		{
 			c.name = "Bear";
@@ -459,6 +487,41 @@ public class ArTests : EngineTest
 		Assert.True(cloud.videoPlayer.IsPlaying);
 		Assert.Same(cloud.arVideoPlane.GetComponent<Renderer>(), cloud.videoPlayer.target);
 		Wait(() => service.Posted.TryGetValue("/services/SendStats.php", out var p) && p.Any(f => f["value"] == "Start Tracking Poster"));
+	}
+
+	[Fact]
+	public void CloudAnimeWithoutAnAnimationRunsAndAQuickReturnLetsItsAudioGoOn()
+	{
+		TrackableBehaviour tb = Target("Poster");
+		TelvoviaCloudAnimeBehaviour cloud = CloudScene(tb);
+		File.WriteAllText(Served("Models/Bear_android.unity3d"), "model Bear");
+		cloud.modelPrefabs.AddComponent<AudioSource>().clip = AudioClip.Create("a", 44100 * 10, 1, 44100, false, false);
+		Wait(() => cloud.isFullyLoaded);
+		tb.OnTrackerUpdate(Status.TRACKED);
+		Host.RunFor(2f);
+		tb.OnTrackerUpdate(Status.NOT_FOUND);
+		Host.RunFor(1f);
+		tb.OnTrackerUpdate(Status.TRACKED);
+		Host.Frame();
+		Assert.True(cloud.audioSource.time > 2.9f);
+		Assert.DoesNotContain(Debug.History, h => h.Contains("Exception"));
+	}
+
+	[Fact]
+	public void CloudAnimeLoadsAgainAndHearsNoMarkerOnceUnloaded()
+	{
+		TrackableBehaviour tb = Target("Poster");
+		TelvoviaCloudAnimeBehaviour cloud = CloudScene(tb);
+		Wait(() => cloud.isFullyLoaded);
+		cloud.LoadModel();
+		Wait(() => cloud.isFullyLoaded && cloud.model3D != null);
+		tb.OnTrackerUpdate(Status.TRACKED);
+		Assert.True(cloud.arObject.activeSelf);
+
+		cloud.UnloadModel();
+		tb.OnTrackerUpdate(Status.NOT_FOUND);
+		tb.OnTrackerUpdate(Status.TRACKED);
+		Assert.Null(cloud.model3D);
 	}
 
 	[Fact]

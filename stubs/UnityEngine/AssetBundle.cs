@@ -5,8 +5,10 @@
 //   audio <name> <seconds>     an AudioSource on the model holding a clip of that length
 //   child <name> [<Type> ...]  a child of the model carrying components of those classes
 // e.g. "model Bear\nclip Take 001 4\naudio Roar 4\nchild VideoPlane MeshRenderer TextureVideoPlayer".
-// The model is an asset, outside the scene (no frames) until instantiated. Bytes in another form give no bundle.
+// The model is an asset, outside the scene (no frames) until instantiated. Bytes in another form give no bundle, nor
+// does a bundle whose model is already held by a bundle not yet unloaded, as Unity refuses the same files twice.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
 
@@ -19,6 +21,9 @@ namespace UnityEngine
 
 	public sealed class AssetBundle : Object
 	{
+		static readonly List<AssetBundle> loaded = new List<AssetBundle>();
+		static AssetBundle() { Host.Resetting += loaded.Clear; }
+
 		public Object mainAsset { get; private set; }
 
 		public static AssetBundleCreateRequest CreateFromMemory(byte[] binary)
@@ -66,6 +71,7 @@ namespace UnityEngine
 					else throw new FormatException(line);
 				}
 				if (model == null) throw new FormatException("no model");
+				if (loaded.Exists(b => b.name == model.name)) throw new FormatException(model.name + " is already loaded");
 			}
 			catch (FormatException e)
 			{
@@ -74,13 +80,16 @@ namespace UnityEngine
 				return null;
 			}
 			foreach (var t in model.GetComponentsInChildren<Transform>(true)) Host.Objects.Remove(t.gameObject);
-			return new AssetBundle { mainAsset = model, name = model.name };
+			var bundle = new AssetBundle { mainAsset = model, name = model.name };
+			loaded.Add(bundle);
+			return bundle;
 		}
 
 		public void Unload(bool unloadAllLoadedObjects)
 		{
 			if (unloadAllLoadedObjects) DestroyImmediate(mainAsset);
 			mainAsset = null;
+			loaded.Remove(this);
 			DestroyNow();
 		}
 	}
