@@ -5,6 +5,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// Asks once for consent to location offers, remembers the answer, and queries the offer search
@@ -226,9 +227,12 @@ public class BrarilixAPI : MonoBehaviour
 						return false;
 		
 				if (PlayerPrefs.HasKey ("LAST_NOTIFICATION_REQUEST")) {
-						// The date is stored and parsed with the current culture, so a culture
-						// change between runs can make this parse fail.
-						DateTime lastRequestDate = DateTime.Parse (PlayerPrefs.GetString ("LAST_NOTIFICATION_REQUEST"));
+						// The date is stored and parsed with the invariant culture, so a culture
+						// change between runs reads it the same; one that can't be read, such as
+						// one stored in another culture, asks again.
+						DateTime lastRequestDate;
+						if (!DateTime.TryParse (PlayerPrefs.GetString ("LAST_NOTIFICATION_REQUEST"), CultureInfo.InvariantCulture, DateTimeStyles.None, out lastRequestDate))
+								return true;
 						int days = (int)(DateTime.Now - lastRequestDate).TotalDays;
 			
 						if (days > notificationRepeatDayDelay)
@@ -249,6 +253,6 @@ public class BrarilixAPI : MonoBehaviour
 		public void WriteUserResponse ( bool userRes )
 		{
 				PlayerPrefs.SetInt ("USER_NOTIFICATION_RESPOSE", userRes ? 1 : 0);
-				PlayerPrefs.SetString ("LAST_NOTIFICATION_REQUEST", DateTime.Now.ToString ());
+				PlayerPrefs.SetString ("LAST_NOTIFICATION_REQUEST", DateTime.Now.ToString (CultureInfo.InvariantCulture));
 		}
 }

@@ -52,10 +52,11 @@ public class CheckPlayerRegistrationBehaviour : MonoBehaviour
 
     private void OnHttpFinished(HTTPRequest req, HTTPResponse resp)
     {
-        // A null response means a transport failure; the reason is then in req.Exception.
+        // A null response means a transport failure, whose reason is in req.Exception, or a timeout
+        // or an abort, which give no Exception.
         if (resp == null)
         {
-            Debug.Log("Check Registration error " + req.Exception.Message);
+            Debug.Log("Check Registration error " + (req.Exception != null ? req.Exception.Message : "no response"));
             if (gotoPlayerKo != null) gotoPlayerKo.Next();
             return;
         }

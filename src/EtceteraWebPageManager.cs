@@ -206,7 +206,7 @@ public class EtceteraWebPageManager : MonoBehaviour
 		// decoupe les paramettres du type key=value
 		string[] arrayParams = url.Substring(st+1).Split('&');
 		// cherche dans l'array
-		return Array.Exists(arrayParams, obj => obj.StartsWith(paramKey));
+		return Array.Exists(arrayParams, obj => obj.StartsWith(paramKey + "="));
 	}
 
 
@@ -219,9 +219,10 @@ public class EtceteraWebPageManager : MonoBehaviour
 		// decoupe les paramettres du type key=value
 		string[] arrayParams = url.Substring(st+1).Split('&');
 
-		string fullData = Array.Find(arrayParams, obj => obj.StartsWith(paramKey));
+		string fullData = Array.Find(arrayParams, obj => obj.StartsWith(paramKey + "="));
 
-		return fullData.Substring(paramKey.Length+1);
+		// la valeur est decodee : une url passee en parametre garde ses propres parametres (%26)
+		return Uri.UnescapeDataString(fullData.Substring(paramKey.Length+1));
 	}
 
 

@@ -131,8 +131,10 @@ public class ScoreBehaviour : MonoBehaviour {
 		// A null response means the request itself failed, so the message comes from req.Exception
 		// rather than from the body.
 		if (resp == null) {
-			Debug.Log("Score Manager Error : "+req.Exception.Message);
-			uiErrorLabel.text = "Probleme de connexion :\n"+req.Exception.Message;
+			// A timeout or an abort gives no Exception.
+			string error = req.Exception != null ? req.Exception.Message : "no response";
+			Debug.Log("Score Manager Error : "+error);
+			uiErrorLabel.text = "Probleme de connexion :\n"+error;
 			uiErrorLabel.gameObject.SetActive(true);
 			if (gotoOnError != null) {
 				gotoOnError.Next();
@@ -152,7 +154,9 @@ public class ScoreBehaviour : MonoBehaviour {
 				}
 				return;
 			}
-			// Runs as a coroutine because rows are added with frame waits between them.
+			// Runs as a coroutine because rows are added with frame waits between them. Rows left by
+			// an earlier answer are removed first.
+			ClearScoreTable();
 			StartCoroutine(UpdateScoreTable(scorelist));
 		}
 	}
@@ -173,8 +177,10 @@ public class ScoreBehaviour : MonoBehaviour {
 
 	void SendPlayerScoreResponse(HTTPRequest req, HTTPResponse resp) {
 		if (resp == null) {
-			Debug.Log("Score Manager Error : "+req.Exception.Message);
-			uiErrorLabel.text = "Probleme de connexion :\n"+req.Exception.Message;
+			// A timeout or an abort gives no Exception.
+			string error = req.Exception != null ? req.Exception.Message : "no response";
+			Debug.Log("Score Manager Error : "+error);
+			uiErrorLabel.text = "Probleme de connexion :\n"+error;
 			uiErrorLabel.gameObject.SetActive(true);
 			if (gotoOnError != null) {
 				gotoOnError.Next();
@@ -197,8 +203,9 @@ public class ScoreBehaviour : MonoBehaviour {
 	*****************************************************/
 	
 	private void ClearScoreTable () {
-		// Removes every row under the grid; Unity's Destroy takes effect at the end of the current
-		// frame.
+		// Stops the table still being built, then removes every row under the grid; Unity's Destroy
+		// takes effect at the end of the current frame.
+		StopAllCoroutines();
 		foreach (Transform child in uiGrid.transform) {
 			Destroy(child.gameObject);
 		}

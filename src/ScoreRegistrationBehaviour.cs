@@ -151,8 +151,8 @@ public class ScoreRegistrationBehaviour : MonoBehaviour {
 	
 	public bool IsEmailValid (string emailaddress) {
         // Accepts word characters, dots and hyphens before the @, one domain label of word
-        // characters or hyphens, then one or more dot-parts of two or three word characters each.
-        Regex regex = new Regex( @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$" );
+        // characters or hyphens, then one or more dot-parts of two or more word characters each.
+        Regex regex = new Regex( @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$" );
         Match match = regex.Match( emailaddress ) ;
         if( match.Success )
             return true ;
@@ -163,14 +163,13 @@ public class ScoreRegistrationBehaviour : MonoBehaviour {
 	void OnHttpFinished(HTTPRequest req, HTTPResponse resp) {
 		// A failed request is only logged; no dialog is shown on this path.
 		if (resp == null) {
-			Debug.Log("Registration error "+req.Exception.Message);
+			Debug.Log("Registration error "+(req.Exception != null ? req.Exception.Message : "no response"));
 			return;
 		}
 		Debug.Log("Lenght : "+resp.DataAsText.Length+" / "+resp.DataAsText);
 		
-		// The reply is turned into bytes with the default encoding and decoded as UTF-8 before
-		// parsing.
-		byte[] bytes = System.Text.Encoding.Default.GetBytes(resp.DataAsText);
+		// The reply is turned into UTF-8 bytes and decoded as UTF-8 before parsing.
+		byte[] bytes = System.Text.Encoding.UTF8.GetBytes(resp.DataAsText);
 		
 		string data_text = System.Text.Encoding.UTF8.GetString(bytes);
 		

@@ -147,7 +147,7 @@ public class TelletiaDownLoadItem{
 
 		if(resp == null)
 		{
-			Debug.Log(fileUrl + " /// Error getting file header : " + req.Exception.Message);
+			Debug.Log(fileUrl + " /// Error getting file header : " + (req.Exception != null ? req.Exception.Message : "no response"));
 			DownloadFile ();
 			return;
 		}
@@ -249,9 +249,10 @@ public class TelletiaDownLoadItem{
 	
 	private void OnHttpFinished (HTTPRequest req, HTTPResponse resp) {
 		
-		if(resp == null)
+		// No response (Exception is null on a timeout or an abort) or an error status such as 404.
+		if(resp == null || !resp.IsSuccess)
 		{
-			Debug.Log("Server Error try to get file from cache : " + req.Exception.Message);
+			Debug.Log("Server Error try to get file from cache : " + (req.Exception != null ? req.Exception.Message : "no valid response"));
 			GetFileFromCache();
 			return;
 		}
@@ -354,12 +355,12 @@ public class TelletiaDownLoadItemInfo{
 	
 	private void OnHttpInfoFinished (HTTPRequest req, HTTPResponse resp) {
 		
-		if(resp == null)
+		if(resp == null || !resp.IsSuccess)
 		{
-			Debug.Log(fileUrl + " /// Error getting file header : " + req.Exception.Message);
+			ErrorMessage = req.Exception != null ? req.Exception.Message : "no valid response";
+			Debug.Log(fileUrl + " /// Error getting file header : " + ErrorMessage);
 			HasError = true;
 			IsFinish = true;
-			ErrorMessage = req.Exception.Message;
 			if(OnDownloadFinish != null)
 				OnDownloadFinish(this);
 			return;
@@ -494,6 +495,7 @@ public class TelletiaDownloadManager : MonoBehaviour {
 		{
 			i.ProcessDl();
 			ProcessWaitList();
+			return;
 		}
 
 		dlItemList.Add(i);
@@ -506,6 +508,7 @@ public class TelletiaDownloadManager : MonoBehaviour {
 		{
 			i.ProcessDl();
 			ProcessWaitList();
+			return;
 		}
 		
 		dlItemInfoList.Add(i);
@@ -625,7 +628,7 @@ public class TelletiaDownloadManager : MonoBehaviour {
 	private void CleanCacheFiles(int days)
 	{
 		DirectoryInfo di = new DirectoryInfo(Application.persistentDataPath + "/" + cacheDirectory + "/");
-		DateTime limitdate = System.DateTime.Now.AddDays(-1*days);
+		DateTime limitdate = System.DateTime.UtcNow.AddDays(-1*days);
 		
 		if(!di.Exists)
 			return;

@@ -63,13 +63,16 @@ public class TelletiaGCM : MonoBehaviour
 						Debug.Log ("DeleteMessages!!! " + total);
 				});
 
-				// Register is skipped when already registered, so the registered callback and
-				// server upload only run for a fresh registration.
+				// Register is skipped when already registered, so the registered callback only runs
+				// for a fresh registration; an id the server has not taken yet is sent again.
 				if (!GCM.IsRegistered ()) {
 						if (debugText != null) {
 								debugText.stringText = "Registering\n";
 						}
 						GCM.Register (new string[1]{senderID});
+				} else if (!GCM.IsRegisteredOnServer ()) {
+						myRegistrationId = GCM.GetRegistrationId ();
+						SendRegistrationId ();
 				}
 		}
 

@@ -133,6 +133,13 @@ public class TelletiaZipBehaviour : MonoBehaviour {
 
 		Debug.Log ("Starting Unzip Coroutine");
 
+		// The stream of an earlier run is closed and dropped, whether that run finished, threw or
+		// was stopped, so a failed download below cannot leave it in place.
+		if(fs_zip!=null){
+			fs_zip.Close();
+			fs_zip=null;
+		}
+
 		if(loadingUi!=null){
 			loadingUi.enabled=true;
 			loadingUi.LoadingBarType = LoadingGui.LoadingGuiType.Normal;
@@ -470,9 +477,10 @@ public class TelletiaZipBehaviour : MonoBehaviour {
 	/// <param name="filePath">path to the file to unzip.</param>
 	/// <param name="destination">Destination.</param>
 	public static List<string> UnzipFile(string filePath, string destination){
-		FileStream fs = new FileStream(filePath,FileMode.Open,FileAccess.Read);
-		// The stream opened here is closed by the overload it is passed to.
-		return UnzipFile(fs,destination,true);
+		// The stream opened here is closed by the overload it is passed to, or here when it throws.
+		using(FileStream fs = new FileStream(filePath,FileMode.Open,FileAccess.Read)){
+			return UnzipFile(fs,destination,true);
+		}
 	}
 	/// <summary>
 	/// Unzips the file.

@@ -30,6 +30,13 @@ public class TelvoviaStatsManager : TelletiaManagerTemplate<TelvoviaStatsManager
 		SendStats ("APPLICATION", "START");
 	}
 	
+	// The sending coroutine ends here, so OnEnable starts a new one for what is still queued.
+	public void OnDisable ()
+	{
+		StopAllCoroutines ();
+		sendIsRunning = false;
+	}
+	
 	public void SendStats (string eventStr, string valueStr)
 	{
 		stats.Enqueue (new TelvoviaStatsManagerItem (eventStr, valueStr));

@@ -1,14 +1,17 @@
 using System;
 using System.Collections.Generic;
 using Stopwatch = System.Diagnostics.Stopwatch;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
+using BestHTTP;
 using StandIn;
 using UnityEngine;
 using Xunit;
@@ -21,6 +24,24 @@ public class NetworkTests : EngineTest
 	public NetworkTests()
 	{
 		StartService();
+	}
+
+	TcpListener silent;
+
+	// A server that takes each request and never answers: BestHTTP times out, with no response and no Exception.
+	void NoAnswer()
+	{
+		silent = new TcpListener(IPAddress.Loopback, 0);
+		silent.Start();
+		HttpClient.DefaultProxy = new WebProxy("http://" + silent.LocalEndpoint);
+		HTTPManager.RequestTimeout = TimeSpan.FromSeconds(0.2);
+	}
+
+	public override void Dispose()
+	{
+		HTTPManager.RequestTimeout = TimeSpan.FromSeconds(60);
+		if (silent != null) silent.Stop();
+		base.Dispose();
 	}
 
 	string Served(string path) { return Path.Combine(www, path); }
@@ -120,6 +141,39 @@ public class NetworkTests : EngineTest
 		Assert.True(missing.HasError);
 		Assert.StartsWith("Server not responding and/or no cached file found", missing.ErrorMessage);
 		Assert.Null(missing.Data);
+	}
+
+	[Fact]
+	public void DownloadManager_reports_an_error_status_as_an_error_and_caches_nothing()
+	{
+		string url = Site + "services/missing.php";
+		TelletiaDownloadManager m = Manager();
+		Assert.True(Download(m, url).HasError);
+		Assert.False(m.IsUrlCached(url));
+		TelletiaDownLoadItemInfo info = m.downloadInfo(url);
+		info.ProcessDl();
+		Wait(() => info.IsFinish);
+		Assert.True(info.HasError);
+	}
+
+	[Fact]
+	public void Requests_that_time_out_take_the_error_paths()
+	{
+		UIGrid grid;
+		GameObject onError, ok, ko;
+		ScoreBehaviour scores = Scores(out grid, out onError);
+		TelletiaDownloadManager m = Manager();
+		NoAnswer();
+		scores.GetTopScoreList();
+		Wait(() => onError.activeSelf);
+		Assert.Equal("Probleme de connexion :\nno response", scores.uiErrorLabel.text);
+		onError.SetActive(false);
+		scores.SendPlayerScoreRequest(10);
+		Wait(() => onError.activeSelf);
+
+		CheckPlayer(out ok, out ko);
+		Wait(() => ko.activeSelf);
+		Assert.StartsWith("Server not responding", Download(m, Site + "services/getNews.php").ErrorMessage);
 	}
 
 	[Fact]
@@ -272,6 +326,37 @@ public class NetworkTests : EngineTest
 		Make<TelletiaZipBehaviour>(z => { z.useOnlineVersion = false; z.uncompressToFolder = "local"; });
 		Wait(() => Debug.History.Contains("Log: Unzip Done"));
 		Assert.Equal("inner", File.ReadAllText(Persistent("local/deep/inner.txt")));
+	}
+
+	[Fact]
+	public void ZipBehaviour_started_again_closes_the_archive_of_its_last_run()
+	{
+		LocalZip();
+		Application.platform = RuntimePlatform.IPhonePlayer;
+		TelletiaZipBehaviour local = Make<TelletiaZipBehaviour>(z => { z.useOnlineVersion = false; z.uncompressToFolder = "local"; });
+		local.gameObject.SetActive(false);
+		local.gameObject.SetActive(true);
+		Wait(() => Debug.History.Contains("Log: Unzip Done"));
+		new FileStream(Path.Combine(Application.streamingAssetsPath, "data", "data.zip"), FileMode.Open, FileAccess.Read, FileShare.None).Dispose();
+
+		TelletiaDownloadManager m = Manager();
+		LoadingGui loading = Loading();
+		TelletiaZipBehaviour online = Make<TelletiaZipBehaviour>(z =>
+		{
+			z.baseOnlineAdress = Servers.ExportZip;
+			z.dlManager = m;
+			z.loadingUi = loading;
+			z.windowTilte = Text("Error");
+			z.windowErrorMsg = Text("No data");
+		});
+		Wait(() => Debug.History.Count(l => l == "Log: Unzip Done") == 2);
+		m.clearAllCache();
+		StopServer();
+		online.gameObject.SetActive(false);
+		online.gameObject.SetActive(true);
+		Wait(() => MyGuiWindowManager.instance.isWindowVisible(123));
+		Host.Run(3);
+		Assert.False(loading.enabled);
 	}
 
 	static TelvoviaWebBehaviour WebContent()
@@ -465,13 +550,28 @@ public class NetworkTests : EngineTest
 	}
 
 	[Fact]
+	public void ScoreBehaviour_toggled_while_a_list_is_built_shows_only_the_new_list()
+	{
+		UIGrid grid;
+		GameObject onError;
+		ScoreBehaviour scores = Scores(out grid, out onError);
+		scores.GetTopScoreList();
+		Wait(() => Rows(grid).Length == 1);
+		File.WriteAllText(Served("services/getBestScores.php"), "<ScoresList><Score position=\"9\" player=\"Zed\" value=\"5\"/></ScoresList>");
+		scores.ToggleScoreList();
+		Wait(() => Rows(grid).Contains("9.Zed 5 points"));
+		Host.Run(20);
+		Assert.Equal(new[] { "9.Zed 5 points" }, Rows(grid));
+	}
+
+	[Fact]
 	public void ScoreRegistration_registers_from_the_form_and_from_the_facebook_profile()
 	{
 		GameObject registered;
 		NguiDialogManager dialogs;
 		ScoreRegistrationBehaviour reg = Registration(out registered, out dialogs);
 		reg.login.value = "Sam";
-		reg.mail.value = "sam@example.com";
+		reg.mail.value = "sam@mail.example.info";
 		reg.SubmitResgistration();
 		Wait(() => registered.activeSelf);
 		Dictionary<string, string> form = Posted("/services/SetPlayer.php")[0];
@@ -562,6 +662,25 @@ public class NetworkTests : EngineTest
 		Assert.True(api.ShouldAskForNotification());
 		PlayerPrefs.SetString("LAST_NOTIFICATION_REQUEST", DateTime.Now.AddDays(-7.5).ToString());
 		Assert.False(api.ShouldAskForNotification());
+	}
+
+	[Fact]
+	public void BrarilixApi_reads_a_refusal_saved_under_another_culture()
+	{
+		CultureInfo before = CultureInfo.CurrentCulture;
+		GameObject started;
+		try
+		{
+			CultureInfo.CurrentCulture = new CultureInfo("fi-FI");
+			Api(Make<BrarilixGps>(), out started);
+			Host.Frame();
+			EtceteraAndroidManager.RaiseAlertButtonClicked("Refuser");
+			CultureInfo.CurrentCulture = new CultureInfo("en-US");
+			Api(Make<BrarilixGps>(), out started);
+			Host.Frame();
+		}
+		finally { CultureInfo.CurrentCulture = before; }
+		Assert.True(started.activeSelf);
 	}
 
 	BrarilixGps Gps()
@@ -673,5 +792,21 @@ public class NetworkTests : EngineTest
 		Wait(() => GCM.RegisteredOnServer);
 		Dictionary<string, string> form = Posted("/services/RegisterNotificationDevice.php").Single();
 		Assert.Equal(("G", "device-token", SystemInfo.deviceUniqueIdentifier), (form["type"], form["tocken"], form["plateformid"]));
+	}
+
+	[Fact]
+	public void TelletiaGcm_sends_the_id_again_at_the_next_start_after_a_failed_upload()
+	{
+		string php = Served("services/RegisterNotificationDevice.php");
+		File.Move(php, php + ".off");
+		TelletiaGCM gcm = Make<TelletiaGCM>(g => g.serverGcmAdress = Servers.PushNotification);
+		Host.Frame();
+		GCM.RaiseRegistered("device-token");
+		Wait(() => Debug.History.Contains("Log: Error while registering to the server"));
+		File.Move(php + ".off", php);
+		UnityEngine.Object.Destroy(gcm.gameObject);
+		Make<TelletiaGCM>(g => g.serverGcmAdress = Servers.PushNotification);
+		Wait(() => GCM.RegisteredOnServer);
+		Assert.Equal("device-token", Posted("/services/RegisterNotificationDevice.php").Last()["tocken"]);
 	}
 }

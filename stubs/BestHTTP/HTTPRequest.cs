@@ -1,7 +1,8 @@
 // Stand-in for BestHTTP's HTTPRequest (BestHTTP plug-in, not available here): GET, HEAD or POST of the
 // added fields through HttpClient (which honours the http_proxy setting), basic credentials; a file:// URL is
 // read from the disk; progress and the finished callback run on the frame loop (Host.Post). A transport
-// failure or a missing file gives a null response and sets Exception.
+// failure or a missing file gives a null response and sets Exception; a request past
+// HTTPManager.RequestTimeout gives a null response and no Exception, as the plug-in does on a timeout.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,6 +19,11 @@ namespace BestHTTP
 
 	public delegate void OnRequestFinishedDelegate(HTTPRequest originalRequest, HTTPResponse response);
 	public delegate void OnDownloadProgressDelegate(HTTPRequest originalRequest, int downloaded, int downloadLength);
+
+	public static class HTTPManager
+	{
+		public static TimeSpan RequestTimeout { get; set; } = TimeSpan.FromSeconds(60);
+	}
 
 	public sealed class HTTPRequest
 	{
@@ -58,6 +64,7 @@ namespace BestHTTP
 				HTTPResponse response = null;
 				Exception failure = null;
 				try { response = await Fetch(gen); }
+				catch (TaskCanceledException) { }
 				catch (Exception e) { failure = e.GetBaseException(); }
 				Host.Post(() =>
 				{
@@ -76,7 +83,7 @@ namespace BestHTTP
 			if (uri.IsFile)
 				return ReadFile(uri.LocalPath);
 			HttpMethod verb = method == HTTPMethods.Head ? HttpMethod.Head : method == HTTPMethods.Post ? HttpMethod.Post : HttpMethod.Get;
-			using (HttpClient client = new HttpClient())
+			using (HttpClient client = new HttpClient { Timeout = HTTPManager.RequestTimeout })
 			using (HttpRequestMessage request = new HttpRequestMessage(verb, uri))
 			{
 				if (method == HTTPMethods.Post)
@@ -88,7 +95,7 @@ namespace BestHTTP
 				using (HttpResponseMessage message = await client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead))
 				using (Stream stream = await message.Content.ReadAsStreamAsync())
 				{
-					HTTPResponse response = new HTTPResponse();
+					HTTPResponse response = new HTTPResponse { IsSuccess = message.IsSuccessStatusCode };
 					foreach (KeyValuePair<string, IEnumerable<string>> h in message.Headers)
 						response.headers[h.Key] = new List<string>(h.Value);
 					foreach (KeyValuePair<string, IEnumerable<string>> h in message.Content.Headers)
@@ -113,7 +120,7 @@ namespace BestHTTP
 		// A file:// URL is answered from the disk: HEAD gives the file's length, GET its bytes; a missing file throws.
 		HTTPResponse ReadFile(string path)
 		{
-			HTTPResponse response = new HTTPResponse();
+			HTTPResponse response = new HTTPResponse { IsSuccess = true };
 			response.headers["Content-Length"] = new List<string> { new FileInfo(path).Length.ToString() };
 			response.Data = method == HTTPMethods.Head ? new byte[0] : File.ReadAllBytes(path);
 			return response;
@@ -125,6 +132,7 @@ namespace BestHTTP
 		internal readonly Dictionary<string, List<string>> headers = new Dictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase);
 
 		public byte[] Data { get; internal set; }
+		public bool IsSuccess { get; internal set; }
 
 		public string DataAsText
 		{

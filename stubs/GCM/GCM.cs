@@ -35,6 +35,8 @@ public static class GCM
 	public static void SetUnregisteredCallback(Action<string> callback) { onUnregistered = callback; }
 	public static void SetDeleteMessagesCallback(Action<int> callback) { onDeleteMessages = callback; }
 	public static bool IsRegistered() { return RegistrationId != null; }
+	public static string GetRegistrationId() { return RegistrationId; }
+	public static bool IsRegisteredOnServer() { return RegisteredOnServer; }
 	public static void Register(string[] senderIds) { SenderIds = senderIds; }
 	public static void SetRegisteredOnServer(bool registered) { RegisteredOnServer = registered; }
 

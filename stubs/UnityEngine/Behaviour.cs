@@ -39,5 +39,6 @@ namespace UnityEngine
 		public void CancelInvoke(string methodName) { Host.CancelInvoke(this, methodName); }
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Host.StartCoroutine(this, routine, null); }
+		public void StopAllCoroutines() { Host.StopCoroutines(this, c => true); }
 	}
 }
