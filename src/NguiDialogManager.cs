@@ -148,8 +148,9 @@ public class NguiDialogManager: TelletiaManagerTemplate<NguiDialogManager> {
 	/// </summary>
 	void ProcessDialog () {
 		
-		// Before Init, dialogs stay queued and are shown on the first enable.
-		if (!isInit)
+		// Before Init, dialogs stay queued and are shown on the first enable; while one is open,
+		// the rest wait until it is answered.
+		if (!isInit || currentDialog!=null)
 			return;
 		
 		if(dialogList.Count==0){
@@ -165,8 +166,7 @@ public class NguiDialogManager: TelletiaManagerTemplate<NguiDialogManager> {
 	/// </summary>
 	IEnumerator ProcessDialogCoroutine(){
 
-		// Each call takes the next queued dialog. Creating a dialog while another is open replaces
-		// it on screen, and the earlier dialog gets no response.
+		// Each call takes the next queued dialog.
 		if(!panel.gameObject.activeInHierarchy){
 			panel.gameObject.SetActive(true);
 		}

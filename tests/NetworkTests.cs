@@ -598,6 +598,8 @@ public class NetworkTests : EngineTest
 		Host.Frame();
 		Assert.Equal(("Erreur Inscription", "Login incorrect\nmail not valid"), (dialogs.title.text, dialogs.textContent.text));
 		Assert.Empty(Posted("/services/SetPlayer.php"));
+		dialogs.buttonGrid.GetComponentInChildren<UIButton>().SendMessage("OnClick");
+		Host.Frame();
 
 		File.WriteAllText(Served("services/SetPlayer.php"), "{\"error\":\"Login already used\"}");
 		reg.login.value = "Sam";

@@ -579,8 +579,9 @@ public class NguiTests : EngineTest
 		Add<UILabel>("X", m.buttonClose.transform).text = "X";
 		List<string> answers = new List<string>();
 		m.CreateDialog("One", "first", answers.Add, m.OK);
-		m.CreateDialog("Two", "second", answers.Add, m.OK);
 		m.gameObject.SetActive(true);
+		Host.Frame();
+		m.CreateDialog("Two", "second", answers.Add, m.OK);
 		Host.Frame();
 		Assert.Equal("One", m.title.text);
 
