@@ -49,9 +49,9 @@ public class BrarilixAPI : MonoBehaviour
 				}
 		}
 
-		void HandleEtceteraManageralertButtonClickedEvent (string obj)
+		void HandleEtceteraManageralertButtonClickedEvent (string button)
 		{
-				if (obj == "Accepter") {
+				if (button == "Accepter") {
 						brarilixGps.enabled = true;
 						WriteUserResponse (true);
 				} else {
@@ -94,19 +94,19 @@ public class BrarilixAPI : MonoBehaviour
 				string tokenRaw = saltHash + formatted_ts + apiKey;
 				string token = System.Uri.EscapeDataString (CryptographySHA1.EncryptStringToString (tokenRaw));
 
-				Dictionary<string, string> curServicePath = new Dictionary<string, string> ();
-				curServicePath.Add ("ts", formatted_ts);
-				curServicePath.Add ("login", login);
-				curServicePath.Add ("token", token);
+				Dictionary<string, string> query = new Dictionary<string, string> ();
+				query.Add ("ts", formatted_ts);
+				query.Add ("login", login);
+				query.Add ("token", token);
 
-				return curServicePath;
+				return query;
 		}
 
 		public WWW GetSearchCityWWW ( int postalCode )
 		{
-				Dictionary<string, string> curServicePath = getBaseQuery ();
-				curServicePath.Add ("cp", postalCode.ToString ());
-				string url = ApplicationServers.GetServer (urlApi) + "search?" + Dict2String (curServicePath);
+				Dictionary<string, string> query = getBaseQuery ();
+				query.Add ("cp", postalCode.ToString ());
+				string url = ApplicationServers.GetServer (urlApi) + "search?" + Dict2String (query);
 				WWW curWWW = new WWW (url);
 				Debug.Log ("Starting acces : " + curWWW.url);
 				return curWWW;
@@ -114,11 +114,11 @@ public class BrarilixAPI : MonoBehaviour
 
 		public WWW GetSearchGpsWWW ( float lat, float lon, int diameter )
 		{
-				Dictionary<string, string> curServicePath = getBaseQuery ();
-				curServicePath.Add ("lat", lat.ToString ("F8"));
-				curServicePath.Add ("lon", lon.ToString ("F8"));
-				curServicePath.Add ("diameter", diameter.ToString ());
-				string url = ApplicationServers.GetServer (urlApi) + "search?" + Dict2String (curServicePath);
+				Dictionary<string, string> query = getBaseQuery ();
+				query.Add ("lat", lat.ToString ("F8"));
+				query.Add ("lon", lon.ToString ("F8"));
+				query.Add ("diameter", diameter.ToString ());
+				string url = ApplicationServers.GetServer (urlApi) + "search?" + Dict2String (query);
 				// Escapes the login's @ so it survives in the query string.
 				WWW curWWW = new WWW (url.Replace ("@", "%40"));
 				Debug.Log ("Starting acces : " + curWWW.url);
@@ -128,9 +128,9 @@ public class BrarilixAPI : MonoBehaviour
 		public WWWForm Dict2WWWForm ( Dictionary<string, string> _dict )
 		{
 				WWWForm post = new WWWForm ();
-				foreach (var paramDict in _dict) {
+				foreach (var param in _dict) {
 
-						post.AddField (paramDict.Key, paramDict.Value);
+						post.AddField (param.Key, param.Value);
 				}
 				return post;
 		}
@@ -138,9 +138,9 @@ public class BrarilixAPI : MonoBehaviour
 		public string Dict2String ( Dictionary<string, string> _dict )
 		{
 				string postString = string.Empty;
-				foreach (var paramDict in _dict) {
+				foreach (var param in _dict) {
 				
-						postString += paramDict.Key + "=" + paramDict.Value + "&";
+						postString += param.Key + "=" + param.Value + "&";
 				}
 				// Drops the trailing &; an empty dictionary makes Length - 1 equal -1 and Remove
 				// throws.
@@ -216,14 +216,14 @@ public class BrarilixAPI : MonoBehaviour
 		/// </summary>
 		public bool ShouldAskForNotification ()
 		{
-				bool isUserManagementEnabled = false;
+				bool userAccepted = false;
 				if (PlayerPrefs.HasKey ("USER_NOTIFICATION_RESPOSE")) {
-						isUserManagementEnabled = PlayerPrefs.GetInt ("USER_NOTIFICATION_RESPOSE") == 1 ? true : false;
+						userAccepted = PlayerPrefs.GetInt ("USER_NOTIFICATION_RESPOSE") == 1 ? true : false;
 				} else {
 						return true;
 				}
 		
-				if (isUserManagementEnabled)
+				if (userAccepted)
 						return false;
 		
 				if (PlayerPrefs.HasKey ("LAST_NOTIFICATION_REQUEST")) {
