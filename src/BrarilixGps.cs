@@ -21,7 +21,7 @@ public class BrarilixGps : MonoBehaviour
     public TextAsset timeoutErrorMessage;
 
     private bool searchInProgress;
-    private BrarilixSearchResult oldBrarilixObj;
+    private BrarilixSearchResult oldSearchResult;
     public string brarilixLoginWebsite;
 
     public TextAsset newOfferMessage;
@@ -118,7 +118,7 @@ public class BrarilixGps : MonoBehaviour
                 lastTimeUpdate = currentLocation.timestamp;
                 searchInProgress = true;
                 // The previous result is kept so the finished search can be compared against it.
-                oldBrarilixObj = brarilixApi.res;
+                oldSearchResult = brarilixApi.res;
                 brarilixApi.GetOfferByLocation(currentLocation.latitude, currentLocation.longitude, Mathf.FloorToInt(desiredAccuracyInMeters));
                 StartCoroutine(SearchResultCoroutine());
             }
@@ -142,7 +142,7 @@ public class BrarilixGps : MonoBehaviour
             Debug.Log("Checking brarilix new value");
             // The alert appears when offers show up for the first time, or when the offer count
             // changes. A same-size list with different offers raises no alert.
-            if (oldBrarilixObj == null &&
+            if (oldSearchResult == null &&
                 brarilixApi.res != null && brarilixApi.res.data.Count > 0)
             {
                 // The handler unsubscribes itself on the first click, so each alert adds exactly
@@ -151,8 +151,8 @@ public class BrarilixGps : MonoBehaviour
                 Etcetera.ShowAlert("Avantages", newOfferMessage.text, "Ok", "Non Merci");
             }
 
-            if (oldBrarilixObj != null &&
-                brarilixApi.res != null && brarilixApi.res.data.Count != oldBrarilixObj.data.Count)
+            if (oldSearchResult != null &&
+                brarilixApi.res != null && brarilixApi.res.data.Count != oldSearchResult.data.Count)
             {
                 iOSEtceteraManager.alertButtonClickedEvent += HandleIOSEtceteraManageralertButtonClickedEvent;
                 Etcetera.ShowAlert("Avantages", newOfferMessage.text, "Ok", "Non Merci");
@@ -162,11 +162,11 @@ public class BrarilixGps : MonoBehaviour
         searchInProgress = false;
     }
 
-    void HandleIOSEtceteraManageralertButtonClickedEvent(string obj)
+    void HandleIOSEtceteraManageralertButtonClickedEvent(string button)
     {
         iOSEtceteraManager.alertButtonClickedEvent -= HandleIOSEtceteraManageralertButtonClickedEvent;
         // Only the "Ok" button opens the login site; "Non Merci" and empty values do nothing.
-        if (!string.IsNullOrEmpty(obj) && obj == "Ok") Application.OpenURL(brarilixLoginWebsite);
+        if (!string.IsNullOrEmpty(button) && button == "Ok") Application.OpenURL(brarilixLoginWebsite);
     }
 
     private void OnGUI()
