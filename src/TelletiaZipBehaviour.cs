@@ -274,7 +274,7 @@ public class TelletiaZipBehaviour : MonoBehaviour {
 			if(loadingUi!=null){
 				// Progress runs from 0 to 1 by entry count, so a large file and an empty directory
 				// count the same. Example: entry 3 of 12 gives 0.25.
-				loadingUi.LoadingPercent=(float)idx/(float)zip.Count;
+				loadingUi.LoadingPercent=(float)idx/zip.Count;
 			}
 			// One frame per entry, so progress is drawn and the game keeps responding while
 			// unpacking.
@@ -359,10 +359,10 @@ public class TelletiaZipBehaviour : MonoBehaviour {
 				MyGuiWindowManager.instance.createMessageWindow(123,windowSize,windowTilte.text,windowErrorMsg.text+"\n\n"+obj.ErrorMessage,MyGuiWindowManager.WindowType.okBtn);	
 			}			
 		};
-		iDl.OnDownloadProgress = (arg1,arg2)=>{
+		iDl.OnDownloadProgress = (downloaded,size)=>{
 			
 			// Example: 512 of 2048 received gives 0.25.
-			loadingUi.LoadingPercent=(float)arg1/arg2;
+			loadingUi.LoadingPercent=(float)downloaded/size;
 		};
 		
 		iDl.ProcessDl();
