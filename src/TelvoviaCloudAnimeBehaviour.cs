@@ -68,9 +68,7 @@ public class TelvoviaCloudAnimeBehaviour : MonoBehaviour, ITrackableEventHandler
 								videoPlayer.Play ();
 						}
 
-						// Uses the literal clip name rather than animModelName, so both must
-						// change together.
-						if (videoPlayer.IsPlaying && animeController ["Take 001"].time > videoPlayTiming.Max) {
+						if (videoPlayer.IsPlaying && animeController [animModelName].time > videoPlayTiming.Max) {
 								videoHasBeenPlayed = true;
 								arVideoPlane.SetActive (false);
 								videoPlayer.Stop ();
