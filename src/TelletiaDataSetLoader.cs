@@ -64,12 +64,10 @@ public class TelletiaDataSetLoader : MonoBehaviour
 
 	private IEnumerator loadMarkerList()
 	{
-		string[] array = this.dataSetFilesName;
 		// Files are loaded in order; a name ending in .zip is unpacked, any other name is treated
 		// as a base name for .dat and .xml.
-		for (int i = 0; i < array.Length; i++)
+		foreach (string file in this.dataSetFilesName)
 		{
-			string file = array[i];
 			UnityEngine.Debug.Log("Start download coroutine dataset " + file);
 			if (file.EndsWith(".zip"))
 			{
@@ -82,10 +80,8 @@ public class TelletiaDataSetLoader : MonoBehaviour
 		}
 		if (this.sendMessageAfterLoading)
 		{
-			SendMessageObject[] msgs = this.loadingDoneMsg;
-			for (int i = 0; i < msgs.Length; i++)
+			foreach (SendMessageObject msg in this.loadingDoneMsg)
 			{
-				SendMessageObject msg = msgs[i];
 				msg.Send();
 			}
 		}
@@ -115,11 +111,11 @@ public class TelletiaDataSetLoader : MonoBehaviour
 		TelletiaDownLoadItem iXml = this.dlManagerDataSet.download(urlXml.AbsoluteUri);
 		if (this.loadingUi != null)
 		{
-			iXml.OnDownloadProgress = delegate(int arg1, int arg2)
+			iXml.OnDownloadProgress = delegate(int downloaded, int size)
 			{
 				// The xml download fills the first half of the bar and the dat download the second
 				// half.
-				this.loadingUi.LoadingPercent = (float)arg1 / (float)arg2 * 0.5f;
+				this.loadingUi.LoadingPercent = (float)downloaded / size * 0.5f;
 			};
 		}
 		iXml.ProcessDl();
@@ -130,9 +126,9 @@ public class TelletiaDataSetLoader : MonoBehaviour
 		TelletiaDownLoadItem iDataSet = this.dlManagerDataSet.download(urlDataSet.AbsoluteUri);
 		if (this.loadingUi != null)
 		{
-			iDataSet.OnDownloadProgress = delegate(int arg1, int arg2)
+			iDataSet.OnDownloadProgress = delegate(int downloaded, int size)
 			{
-				this.loadingUi.LoadingPercent = (float)arg1 / (float)arg2 * 0.5f + 0.5f;
+				this.loadingUi.LoadingPercent = (float)downloaded / size * 0.5f + 0.5f;
 			};
 		}
 		iDataSet.ProcessDl();
@@ -146,7 +142,7 @@ public class TelletiaDataSetLoader : MonoBehaviour
 		}
 		// The data set is loaded only if both files downloaded; at most one error dialog is shown
 		// even when both fail.
-		bool AllFileOk = !iDataSet.HasError && !iXml.HasError;
+		bool allFilesOk = !iDataSet.HasError && !iXml.HasError;
 		bool errorAlreadyVisible = false;
 		if (!iDataSet.HasError)
 		{
@@ -193,7 +189,7 @@ public class TelletiaDataSetLoader : MonoBehaviour
 				TelletiaManagerTemplate<NguiDialogManager>.instance.OK
 			});
 		}
-		if (AllFileOk)
+		if (allFilesOk)
 		{
 			yield return base.StartCoroutine(this.LoadDataSet(filename));
 		}
@@ -220,9 +216,9 @@ public class TelletiaDataSetLoader : MonoBehaviour
 		TelletiaDownLoadItem iZip = this.dlManagerDataSet.download(link + filename);
 		if (this.loadingUi != null)
 		{
-			iZip.OnDownloadProgress = delegate(int arg1, int arg2)
+			iZip.OnDownloadProgress = delegate(int downloaded, int size)
 			{
-				this.loadingUi.LoadingPercent = (float)arg1 / (float)arg2;
+				this.loadingUi.LoadingPercent = (float)downloaded / size;
 			};
 		}
 		iZip.ProcessDl();
@@ -339,10 +335,8 @@ public class TelletiaDataSetLoader : MonoBehaviour
 		{
 			return;
 		}
-		FileInfo[] files = directoryInfo.GetFiles();
-		for (int i = 0; i < files.Length; i++)
+		foreach (FileInfo fileInfo in directoryInfo.GetFiles())
 		{
-			FileInfo fileInfo = files[i];
 			fileInfo.Delete();
 		}
 	}
