@@ -96,7 +96,7 @@ public class TelvoviaArSceneLoader: MonoBehaviour
 		}
 
 		loadingUi.enabled =false;
-		bool AllFileOk = true;
+		bool allFilesOk = true;
 
 
 		// A download error and a null deserialization both count as an invalid configuration. Only
@@ -104,13 +104,13 @@ public class TelvoviaArSceneLoader: MonoBehaviour
 		if(!iDlXml.HasError) {
 			appData= ApplicationDataManager.deserialize<TelvoviaArData>(iDlXml.DataText);
 			if (appData==null) {
-				AllFileOk=false;
+				allFilesOk=false;
 			}
 		} else {
-			AllFileOk=false;	
+			allFilesOk=false;	
 		}
 
-		if (!AllFileOk) {
+		if (!allFilesOk) {
 			string errorMsg="Fichier de configuration non valide.";
 			if (iDlXml.HasError) {
 				errorMsg=iDlXml.ErrorMessage;
@@ -152,18 +152,18 @@ public class TelvoviaArSceneLoader: MonoBehaviour
 			yield return new WaitForEndOfFrame(); 
 		}
 		loadingUi.enabled =false;
-		bool AllFileOk = true;
+		bool allFilesOk = true;
 
 		if(string.IsNullOrEmpty(wwwXml.error)) {
 			appData= ApplicationDataManager.deserialize<TelvoviaArData>(wwwXml.text);
 			if (appData==null) {
-				AllFileOk=false;
+				allFilesOk=false;
 			}
 		} else {
-			AllFileOk=false;	
+			allFilesOk=false;	
 		}
 		
-		if (!AllFileOk) {
+		if (!allFilesOk) {
 			string errorMsg="Fichier de configuration non valide.";
 			if (!string.IsNullOrEmpty (wwwXml.error)) {
 				errorMsg=wwwXml.error;
@@ -194,10 +194,10 @@ public class TelvoviaArSceneLoader: MonoBehaviour
 		// never the version range. Only files that pass are handed to the loader.
 		datasetLoader.dataSetFilesName=appData.datasets.FindAll(obj => (obj.isDatasetDateValide () && !obj.devMode || developerMode)  
 		                                                        && obj.version>=minAssetVersion 
-		                                                        && obj.version<=maxAssetVersion).ConvertAll<string>(new Converter<TelvoviaDataset, string>(delegate(TelvoviaDataset input) 
+		                                                        && obj.version<=maxAssetVersion).ConvertAll(delegate(TelvoviaDataset input) 
 		{
 			return input.dsFile;
-		})).ToArray();
+		}).ToArray();
 		// ConfigureArObjects runs once for each dataset the loader reports ready.
 		datasetLoader.onDataSetReady += ConfigureArObjects;
 		datasetLoader.gameObject.SetActive (true);
@@ -228,52 +228,52 @@ public class TelvoviaArSceneLoader: MonoBehaviour
 					tb.gameObject.SetActive(false);
 					continue;
 				}
-				TelvoviaMarqueur _Marqueur=xmlDs.marqueurs.Find(obj => (obj.name==tb.TrackableName));
-				if (_Marqueur == null) {
+				TelvoviaMarqueur marqueur=xmlDs.marqueurs.Find(obj => (obj.name==tb.TrackableName));
+				if (marqueur == null) {
 					Debug.Log("No infomations found");
 					tb.gameObject.SetActive(false);
 				} else {
-					ModelData _ModelData=appData.models.Find(obj => (obj.name==_Marqueur.modelBundleName));
-					if (_ModelData==null) {
+					ModelData modelData=appData.models.Find(obj => (obj.name==marqueur.modelBundleName));
+					if (modelData==null) {
 						Debug.Log("No ModelData found");
 						tb.gameObject.SetActive(false);
 						continue;
 					}
 
 					// Models outside the version range are disabled even in developer mode.
-					if (_ModelData.version<minAssetVersion || _ModelData.version>maxAssetVersion) {
+					if (modelData.version<minAssetVersion || modelData.version>maxAssetVersion) {
 						Debug.Log("Model version not Valide for this application");
 						tb.gameObject.SetActive(false);
 						continue;
 					}
 					// Same precedence as the dataset filter: developerMode accepts an out-of-date
 					// or dev-only model, but the version range has already been checked above.
-					if (_ModelData.isDatasetDateValide() && !_ModelData.devMode || developerMode) {
-						TelletiaManagerTemplate<TelvoviaStatsManager>.instance.SendStats ("AR_SCENE", "Configuring Marker : "+_Marqueur.name+" - "+_Marqueur.modelBundleName);
+					if (modelData.isDatasetDateValide() && !modelData.devMode || developerMode) {
+						TelletiaManagerTemplate<TelvoviaStatsManager>.instance.SendStats ("AR_SCENE", "Configuring Marker : "+marqueur.name+" - "+marqueur.modelBundleName);
 						GameObject container = tb.gameObject;
 						container.name = tb.TrackableName;
-						Debug.Log("Found infomations with model "+_Marqueur.modelBundleName);
+						Debug.Log("Found infomations with model "+marqueur.modelBundleName);
 						// then look for the corresponding model, and loads it.
-						int indexAr=modelList.FindIndex(obj => (obj.name==_Marqueur.modelBundleName));
+						int indexAr=modelList.FindIndex(obj => (obj.name==marqueur.modelBundleName));
 						// There is one behaviour per model bundle name. A second marker that uses
 						// the same bundle is added to the existing instance instead of creating a
 						// new one.
 						if (indexAr != -1) {
 							// already loaded
 							modelList[indexAr].trackableTargets.Add(tb);
-							modelList[indexAr].marqueurData.Add(_Marqueur);
+							modelList[indexAr].marqueurData.Add(marqueur);
 						}else{
-							GameObject nj=(GameObject)Instantiate(CloudAnimePrefabs);
-							TelvoviaCloudAnimeBehaviour cloud=nj.GetComponent<TelvoviaCloudAnimeBehaviour>();
+							GameObject cloudObject=(GameObject)Instantiate(CloudAnimePrefabs);
+							TelvoviaCloudAnimeBehaviour cloud=cloudObject.GetComponent<TelvoviaCloudAnimeBehaviour>();
 							cloud.trackableTargets.Add (tb);
-							cloud.marqueurData.Add (_Marqueur);
-							// Looks up the same model entry as _ModelData above.
-							cloud.xmlModel=appData.models.Find (obj => (obj.name==_Marqueur.modelBundleName));
+							cloud.marqueurData.Add (marqueur);
+							// Looks up the same model entry as modelData above.
+							cloud.xmlModel=appData.models.Find (obj => (obj.name==marqueur.modelBundleName));
 						
 							cloud.BaseAdress=ApplicationServers.GetServer (baseAdress)+ModelsFolder;
 							cloud.dlManagerMedia=dlManagerMedia;
 							cloud.dlManagerModel=dlManagerModel;
-							cloud.name = _Marqueur.modelBundleName;
+							cloud.name = marqueur.modelBundleName;
 							modelList.Add (cloud);
 						}
 						continue;
@@ -481,7 +481,7 @@ public class TelvoviaArSceneLoader: MonoBehaviour
 		{
 			string[] sizes = { " o", " Ko", " Mo", " Go", " To" };
 			int order = 0;
-			double s=((double)sz);
+			double s=sz;
 			if (sz>1024) {
 				while (sz > (1024) && order < sizes.Length) {
 					// s is taken before sz is divided, so it keeps the fraction of the last step
