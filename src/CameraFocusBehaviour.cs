@@ -115,10 +115,10 @@ public class CameraFocusBehaviour : MonoBehaviour
 					{
 						this.cancelTrigger = true;
 						this.flashMode = !this.flashMode;
-						bool flag = CameraDevice.Instance.SetFlashTorchMode(this.flashMode);
+						bool torchSet = CameraDevice.Instance.SetFlashTorchMode(this.flashMode);
 						// An icon is shown only if the torch change worked and both torch textures
 						// are set.
-						if (flag && this.flashOnTexture != null && this.flashOffTexture != null)
+						if (torchSet && this.flashOnTexture != null && this.flashOffTexture != null)
 						{
 							if (this.flashMode)
 							{
@@ -160,7 +160,7 @@ public class CameraFocusBehaviour : MonoBehaviour
 	{
 		if (this.remainingTime > 0f)
 		{
-			Rect screenRect = new Rect(0f, 0f, (float)Screen.width, (float)Screen.height);
+			Rect screenRect = new Rect(0f, 0f, Screen.width, Screen.height);
 			Rect position = new Rect(0f, 0f, this.size.x, this.size.y);
 			position.center = screenRect.center;
 			GUI.DrawTexture(position, this.currentTexture, ScaleMode.ScaleToFit);
@@ -180,7 +180,7 @@ public class CameraFocusBehaviour : MonoBehaviour
 	{
 		if (this.remainingTime > 0f)
 		{
-			Rect screenRect = new Rect(0f, 0f, (float)Screen.width, (float)Screen.height);
+			Rect screenRect = new Rect(0f, 0f, Screen.width, Screen.height);
 			Rect position = new Rect(0f, 0f, this.size.x, this.size.y);
 			position.center = screenRect.center;
 			// Alpha goes from 0 to 1 during fadeTime; the display phase that follows draws without
@@ -206,8 +206,8 @@ public class CameraFocusBehaviour : MonoBehaviour
 		{
 			return;
 		}
-		bool flag = CameraDevice.Instance.SetFocusMode(CameraDevice.FocusMode.FOCUS_MODE_TRIGGERAUTO);
-		if (flag && this.focusTexture != null)
+		bool focusSet = CameraDevice.Instance.SetFocusMode(CameraDevice.FocusMode.FOCUS_MODE_TRIGGERAUTO);
+		if (focusSet && this.focusTexture != null)
 		{
 			this.startDisplay(ref this.focusTexture);
 		}
@@ -217,7 +217,7 @@ public class CameraFocusBehaviour : MonoBehaviour
 	{
 		if (this.remainingTime > 0f)
 		{
-			Rect screenRect = new Rect(0f, 0f, (float)Screen.width, (float)Screen.height);
+			Rect screenRect = new Rect(0f, 0f, Screen.width, Screen.height);
 			Rect position = new Rect(0f, 0f, this.size.x, this.size.y);
 			position.center = screenRect.center;
 			float alpha = this.remainingTime / this.fadeTime;
@@ -246,13 +246,11 @@ public class CameraFocusBehaviour : MonoBehaviour
 	{
 		// Touch y starts at the bottom and GUI y starts at the top, so y is flipped before testing
 		// the ignore zones.
-		pos.y = (float)Screen.height - pos.y;
+		pos.y = Screen.height - pos.y;
 		bool result = true;
-		Rect[] array = this.ignoringZone;
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < this.ignoringZone.Length; i++)
 		{
-			Rect rect = array[i];
-			if (rect.Contains(pos))
+			if (this.ignoringZone[i].Contains(pos))
 			{
 				result = false;
 				break;
