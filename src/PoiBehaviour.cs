@@ -91,13 +91,13 @@ public class PoiBehaviour : MonoBehaviour
         }
         else if ((anchor == TextAnchor.LowerCenter) || (anchor == TextAnchor.MiddleCenter) || (anchor == TextAnchor.UpperCenter))
         {
-            groupRect.x = (int)Screen.width / 2 + anchorOffset.x;
+            groupRect.x = Screen.width / 2 + anchorOffset.x;
         }
         else if ((anchor == TextAnchor.LowerRight) || (anchor == TextAnchor.MiddleRight) || (anchor == TextAnchor.UpperRight))
         {
             // Right and lower anchors start at the screen edge, so anchorOffset must be negative
             // to keep the button visible.
-            groupRect.x = (int)Screen.width + anchorOffset.x;
+            groupRect.x = Screen.width + anchorOffset.x;
         }
 
 
@@ -107,11 +107,11 @@ public class PoiBehaviour : MonoBehaviour
         }
         else if ((anchor == TextAnchor.MiddleLeft) || (anchor == TextAnchor.MiddleCenter) || (anchor == TextAnchor.MiddleRight))
         {
-            groupRect.y = (int)Screen.height / 2 + anchorOffset.y;
+            groupRect.y = Screen.height / 2 + anchorOffset.y;
         }
         else if ((anchor == TextAnchor.LowerLeft) || (anchor == TextAnchor.LowerCenter) || (anchor == TextAnchor.LowerRight))
         {
-            groupRect.y = (int)Screen.height + anchorOffset.y;
+            groupRect.y = Screen.height + anchorOffset.y;
         }
 
         groupRect.width = areaSize.x;
