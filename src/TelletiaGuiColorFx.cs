@@ -10,22 +10,22 @@ public class TelletiaGuiColorFx
 	public float fadeTime = 1f;	// how long (in seconds) to fade from startColor to endColor
 
 	private float currentTime;								// internal timer
-	private Color _Color1;					// internal color storage;
-	private Color _Color2;					// internal color storage;
+	private Color fromColor;					// internal color storage;
+	private Color toColor;					// internal color storage;
 	
 	// Begin fading from endColor to startColor
 	public void FadeToStart()
 	{
-		_Color1 = endColor;
-		_Color2 = startColor;
+		fromColor = endColor;
+		toColor = startColor;
 		currentTime = 0;
 	}
 	
 	// Begin fading from startColor to endColor
 	public void FadeToEnd()
 	{
-		_Color2 = endColor;
-		_Color1 = startColor;
+		toColor = endColor;
+		fromColor = startColor;
 		currentTime = 0;
 	}
 	
@@ -35,7 +35,7 @@ public class TelletiaGuiColorFx
 	/// <returns><c>true</c>, if color transition is over , <c>false</c> otherwise.</returns>
 	public bool processFade()
 	{
-		Color logoColor = Color.Lerp(_Color1, _Color2, (currentTime) / fadeTime);
+		Color logoColor = Color.Lerp(fromColor, toColor, (currentTime) / fadeTime);
 
 		GUI.color =  logoColor;
 		if (Event.current.type == EventType.Repaint)
@@ -50,7 +50,7 @@ public class TelletiaGuiColorFx
 	/// <returns><c>true</c>, if transition start to end, or  <c>false</c> otherwise.</returns>
 	public bool processBlink()
 	{
-		Color logoColor = Color.Lerp(_Color1, _Color2, 
+		Color logoColor = Color.Lerp(fromColor, toColor, 
 		                             Mathf.SmoothStep(0f, 1f, (currentTime) / fadeTime));
 		
 		GUI.color =  logoColor;
@@ -59,7 +59,7 @@ public class TelletiaGuiColorFx
 		
 		if (currentTime > fadeTime)
 		{
-			if (_Color1.Equals(startColor))
+			if (fromColor.Equals(startColor))
 			{
 				FadeToStart();
 				
