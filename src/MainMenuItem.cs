@@ -99,8 +99,8 @@ public class MainMenuItem
 			}
 			else if(currentTime >= fadeOutDelay)
 			{
-				float tmpOffset = (currentTime - fadeOutDelay)/fadeOutTime;
-				currentAlpha = 1.0f - tmpOffset;
+				float fadeOutRatio = (currentTime - fadeOutDelay)/fadeOutTime;
+				currentAlpha = 1.0f - fadeOutRatio;
 				
 				currentOffset = new Vector2(Mathf.Lerp(offsetPosOut.x, 0.0f, currentAlpha), Mathf.Lerp(offsetPosOut.y, 0.0f, currentAlpha));
 			}
@@ -142,25 +142,25 @@ public class MainMenuItem
 	{
 		if(currentAlpha == 0) return false;
 		
-		Matrix4x4 temp = GUI.matrix;
+		Matrix4x4 previousMatrix = GUI.matrix;
 		
-		GUI.matrix = temp*Matrix4x4.TRS(currentOffset,Quaternion.identity, new Vector3(1f,1f,1f));
+		GUI.matrix = previousMatrix*Matrix4x4.TRS(currentOffset,Quaternion.identity, new Vector3(1f,1f,1f));
 		
 		GUI.color = new Color(1.0f,1.0f,1.0f,currentAlpha);
 		
-		bool temp2 = isActive;
+		bool newState = isActive;
 		
 		GUIContent tmpContent = new GUIContent(itemContent.text, itemContent.image);
 		
-		temp2 = GUILayout.Toggle(isActive, tmpContent, itemStyle, GUILayout.Width(size.x), GUILayout.Height(size.y));
+		newState = GUILayout.Toggle(isActive, tmpContent, itemStyle, GUILayout.Width(size.x), GUILayout.Height(size.y));
 		
-		if(temp2 != isActive && currentAlpha >= 1.0f)
+		if(newState != isActive && currentAlpha >= 1.0f)
 		{
 			message.Send();
 			return true;
 		}
 		
-		GUI.matrix = temp;
+		GUI.matrix = previousMatrix;
 		
 		return false;
 	}
