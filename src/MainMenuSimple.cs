@@ -153,7 +153,7 @@ public class MainMenuSimple : MonoBehaviour
 		verticalRect.x = menuRect.x;
 		verticalRect.y = menuRect.y + menuRect.height + spacing;
 		
-		float tempMax = 0;
+		float maxHeight = 0;
 		
 		//Horizontal init
 		foreach(MainMenuItem item in horizontalItems)
@@ -161,22 +161,22 @@ public class MainMenuSimple : MonoBehaviour
 			item.InitItem(this);
 			horizontalRect.width += item.size.x + spacing;
 			
-			if(item.size.y >= tempMax) tempMax = item.size.y;
+			if(item.size.y >= maxHeight) maxHeight = item.size.y;
 		}
 		
-		horizontalRect.height = tempMax;
+		horizontalRect.height = maxHeight;
 		
 		//Vertical init
-		float tempMax2 = 0;
+		float maxWidth = 0;
 		foreach(MainMenuItem item in verticalItems)
 		{
 			item.InitItem(this);
 			verticalRect.height += item.size.y + spacing;
 			
-			if(item.size.x >= tempMax2) tempMax2 = item.size.x;
+			if(item.size.x >= maxWidth) maxWidth = item.size.x;
 		}
 		
-		verticalRect.width = tempMax2;
+		verticalRect.width = maxWidth;
 		
 		if(invertHorizontal)
 		{
@@ -335,11 +335,11 @@ public class MainMenuSimple : MonoBehaviour
 
 		}
 
-		bool temp = GUI.Toggle(menuRect, state, tmpContent, style);
+		bool newState = GUI.Toggle(menuRect, state, tmpContent, style);
 		
-		if(temp != state && !blockMainMenu)
+		if(newState != state && !blockMainMenu)
 		{
-			state = temp;
+			state = newState;
 			if(state)
 			{
 				OpenMenu(true);
@@ -419,20 +419,20 @@ public class MainMenuSimple : MonoBehaviour
 	
 	public Vector2 GetHorizontalMax()
 	{
-		float tempMax = this.menuRect.width;	
-		int tempLength = horizontalItems.Length;
+		float menuWidth = this.menuRect.width;	
+		int itemCount = horizontalItems.Length;
 		
-		Vector2 tempPos = horizontalItems[tempLength-1].GetCurrentOffset() + (new Vector2(this.itemSize.x+ spacing, 0)*tempLength) + new Vector2(tempMax+spacing,0);
+		Vector2 tempPos = horizontalItems[itemCount-1].GetCurrentOffset() + (new Vector2(this.itemSize.x+ spacing, 0)*itemCount) + new Vector2(menuWidth+spacing,0);
 		
 		return tempPos;
 	}
 	
 	public Vector2 GetVerticalMax()
 	{
-		float tempMax = this.menuRect.height;	
-		int tempLength = verticalItems.Length;
+		float menuHeight = this.menuRect.height;	
+		int itemCount = verticalItems.Length;
 		
-		Vector2 tempPos = verticalItems[tempLength-1].GetCurrentOffset() + (new Vector2(0, this.itemSize.y+ spacing)*tempLength) + new Vector2(0,tempMax+spacing);
+		Vector2 tempPos = verticalItems[itemCount-1].GetCurrentOffset() + (new Vector2(0, this.itemSize.y+ spacing)*itemCount) + new Vector2(0,menuHeight+spacing);
 		
 		return tempPos;
 	}
