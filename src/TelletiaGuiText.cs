@@ -300,17 +300,17 @@ using UnityEngine;
 				Vector2 pos = Input.GetTouch(0).position;
 				pos.y = Screen.height - Input.GetTouch(0).position.y;
 			
-				Vector2 sliderPosition = EstimatedTouchDeltaPosition(Input.GetTouch(0));
+				Vector2 touchDelta = EstimatedTouchDeltaPosition(Input.GetTouch(0));
 
-				Rect esitmatedRect;
+				Rect touchArea;
 				if (uiManager != null)
-					esitmatedRect = uiManager.mapToNativeCoord(area).uiRect;
+					touchArea = uiManager.mapToNativeCoord(area).uiRect;
 				else
-					esitmatedRect = area.uiRect;
+					touchArea = area.uiRect;
 
-				if (esitmatedRect.Contains(pos))
+				if (touchArea.Contains(pos))
 				{
-					scrollPosition = scrollPosition + sliderPosition;
+					scrollPosition = scrollPosition + touchDelta;
 				}
 			}
 
