@@ -51,17 +51,17 @@ public class TelletiaUpdater : MonoBehaviour {
 			yield break;
 		}
 
-		string[] strings = www.text.Split(new string[]{"\n","\r"}, System.StringSplitOptions.RemoveEmptyEntries);
-		if(strings.Length >= 2)
+		string[] lines = www.text.Split(new string[]{"\n","\r"}, System.StringSplitOptions.RemoveEmptyEntries);
+		if(lines.Length >= 2)
 		{
 			int updateVersion = currentVersion;
-			if(int.TryParse(strings[0],out updateVersion))
+			if(int.TryParse(lines[0],out updateVersion))
 			{
 				if(updateVersion > currentVersion)
 				{
 					Debug.Log ("Found new version");
 
-					newVersionUrl = strings[1];
+					newVersionUrl = lines[1];
 
 					MyGuiWindowManager.instance.removeWindow(321);
 					
