@@ -35,9 +35,9 @@ public class TelletiaGuiColorFx
 	/// <returns><c>true</c>, if color transition is over , <c>false</c> otherwise.</returns>
 	public bool processFade()
 	{
-		Color logoColor = Color.Lerp(fromColor, toColor, (currentTime) / fadeTime);
+		Color fadeColor = Color.Lerp(fromColor, toColor, (currentTime) / fadeTime);
 
-		GUI.color =  logoColor;
+		GUI.color =  fadeColor;
 		if (Event.current.type == EventType.Repaint)
 			currentTime += Time.deltaTime;
 
@@ -50,10 +50,10 @@ public class TelletiaGuiColorFx
 	/// <returns><c>true</c>, if transition start to end, or  <c>false</c> otherwise.</returns>
 	public bool processBlink()
 	{
-		Color logoColor = Color.Lerp(fromColor, toColor, 
+		Color fadeColor = Color.Lerp(fromColor, toColor, 
 		                             Mathf.SmoothStep(0f, 1f, (currentTime) / fadeTime));
 		
-		GUI.color =  logoColor;
+		GUI.color =  fadeColor;
 		if (Event.current.type == EventType.Repaint)
 			currentTime += Time.deltaTime;
 		
