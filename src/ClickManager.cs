@@ -49,12 +49,12 @@ public class ClickManager : MonoBehaviour {
 		}
 		
 		Ray rayCast = camera.ScreenPointToRay(Input.mousePosition);
-		RaycastHit m1;
-		if(Physics.Raycast(rayCast, out m1, maxDistance, mask.value)){
-			Debug.Log("touch item "+m1.transform.name);
+		RaycastHit hit;
+		if(Physics.Raycast(rayCast, out hit, maxDistance, mask.value)){
+			Debug.Log("touch item "+hit.transform.name);
 			// DontRequireReceiver lets a hit object with no ItemClick method be ignored without an
 			// error.
-			m1.transform.SendMessage("ItemClick", SendMessageOptions.DontRequireReceiver);
+			hit.transform.SendMessage("ItemClick", SendMessageOptions.DontRequireReceiver);
 		}
 		
 	}
