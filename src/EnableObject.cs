@@ -17,14 +17,14 @@ public class EnableObject : MonoBehaviour {
 	}
 	public void SetEnable(){
 		Debug.Log("Set enable");
-		foreach(GameObject foo in targets){
-			foo.SetActive(true );
+		foreach(GameObject target in targets){
+			target.SetActive(true );
 		}	
 	}
 	public void SetDisable(){
 		Debug.Log("Set disable");
-		foreach(GameObject foo in targets){			
-				foo.SetActive(false );			
+		foreach(GameObject target in targets){			
+				target.SetActive(false );			
 	
 		}
 	}	
@@ -33,8 +33,8 @@ public class EnableObject : MonoBehaviour {
 	/// </summary>
 	public void Toggle(){
 		Debug.Log("Set disable");
-		foreach(GameObject foo in targets){			
-				foo.SetActive(!foo.activeSelf );			
+		foreach(GameObject target in targets){			
+				target.SetActive(!target.activeSelf );			
 	
 		}
 	}	

@@ -43,8 +43,8 @@ public class GotoNextItem{
 	private void SetChild(bool state){
 		// Only direct children are changed; the target itself and deeper descendants keep their
 		// state.
-		foreach(Transform foo in target.transform){
-			foo.gameObject.SetActive(state);
+		foreach(Transform child in target.transform){
+			child.gameObject.SetActive(state);
 		}
 	}	
 	
@@ -103,8 +103,8 @@ public class GotoNextBehaviour : MonoBehaviour {
 	public void Next(){
 		// Commands run in array order, so a later command can undo an earlier one on the same
 		// object.
-		foreach(GotoNextItem foo in commands){
-			foo.DoAction();
+		foreach(GotoNextItem command in commands){
+			command.DoAction();
 		}
 		if(sendMessageWhenDone){
 			message.Send();
