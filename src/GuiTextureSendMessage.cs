@@ -29,8 +29,8 @@ public class GuiTextureSendMessage : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		// Only a single touch counts; two or more fingers leave the latch as it was.
-		int c = Input.touchCount;
-		if(c==1){
+		int touchCount = Input.touchCount;
+		if(touchCount==1){
 			if(gui.HitTest(Input.touches[0].position)){
 				// The latch sends one message per press; it rearms when the finger leaves the
 				// texture or lifts.
@@ -45,7 +45,7 @@ public class GuiTextureSendMessage : MonoBehaviour {
 				released=true;
 			}
 		}
-		else if (c==0){
+		else if (touchCount==0){
 			released=true;
 		}
 	}
