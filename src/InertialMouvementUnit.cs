@@ -203,7 +203,7 @@ public class InertialMouvementUnit : MonoBehaviour
 
             // Remaps the gyro attitude into Unity's axes; the outer rotations are fixed, and
             // screenAngle is not used in it.
-            Quaternion Buffer = 
+            Quaternion gyroRotation = 
                 Quaternion.Euler(90.0f, 0.0f, 180.0f) * 
                 Input.gyro.attitude *
                 Quaternion.Euler(0.0f, 0.0f, 180.0f);
@@ -240,7 +240,7 @@ public class InertialMouvementUnit : MonoBehaviour
 
                 // The correction is the rotation that carries the current gyro pose onto the
                 // target heading; with NONE the target is identity.
-                gyroTargetCorrection = targetHeading * Quaternion.Inverse(Buffer);
+                gyroTargetCorrection = targetHeading * Quaternion.Inverse(gyroRotation);
 
             }
 
@@ -269,28 +269,28 @@ public class InertialMouvementUnit : MonoBehaviour
                 
             if (invertRotation)
             {
-                transform.localRotation = Quaternion.Inverse(gyroCorrection * Buffer);
+                transform.localRotation = Quaternion.Inverse(gyroCorrection * gyroRotation);
             }
             else
             {
-                transform.localRotation = gyroCorrection * Buffer;
+                transform.localRotation = gyroCorrection * gyroRotation;
             }
         }
         else if(androidImu != null)
         {
-            Vector3 buffer = new Vector3();
+            Vector3 orientation = new Vector3();
 
-            if (androidImu.getOrientation(ref buffer))
+            if (androidImu.getOrientation(ref orientation))
             {
-                Quaternion Buffer = Quaternion.Euler(buffer) * Quaternion.Euler(90f, 0.0f, 0.0f);
+                Quaternion sensorRotation = Quaternion.Euler(orientation) * Quaternion.Euler(90f, 0.0f, 0.0f);
                 
                 if (invertRotation)
                 {
-                    transform.localRotation = Quaternion.Inverse(ProcessFilter(Buffer));
+                    transform.localRotation = Quaternion.Inverse(ProcessFilter(sensorRotation));
                 }
                 else
                 {
-                    transform.localRotation = ProcessFilter(Buffer);
+                    transform.localRotation = ProcessFilter(sensorRotation);
                 }         
             }
         }
