@@ -46,9 +46,9 @@ public class MusicManager : TelletiaManagerTemplate<MusicManager> {
 
 	private void SwapAudio()
 	{
-		AudioSource tempo = source1;
+		AudioSource temp = source1;
 		source1 = source2;
-		source2 = tempo;
+		source2 = temp;
 	}
 
 	/// <summary>
