@@ -72,9 +72,9 @@ public class ParticuleSystemController : MonoBehaviour
 
         if (sendMessagesOnStop)
         {
-            foreach (SendMessageObject i in messages)
+            foreach (SendMessageObject message in messages)
             {
-                i.Send();
+                message.Send();
             }
         }
     }
@@ -97,9 +97,9 @@ public class ParticuleSystemController : MonoBehaviour
 
         if (sendMessagesOnAutoStop)
         {
-            foreach(SendMessageObject i in autoStopMessages)
+            foreach(SendMessageObject message in autoStopMessages)
             {
-                i.Send();
+                message.Send();
             }
         }
     }
