@@ -66,10 +66,10 @@ public class PlayMobileVideos : MonoBehaviour
         }
     }
 
-    public void PlayCustomVideo(string str)
+    public void PlayCustomVideo(string path)
     {
         // The finish message is sent straight after this call returns.
-        Handheld.PlayFullScreenMovie(str, backgroundColor, controlMode, scalingMode);
+        Handheld.PlayFullScreenMovie(path, backgroundColor, controlMode, scalingMode);
 
         if (sendMsgWhenDone)
         {
@@ -82,9 +82,9 @@ public class PlayMobileVideos : MonoBehaviour
         if (paths.Length == 0) return;
 
         // Movies are started in order and the message is sent once after the last.
-        foreach (string s in paths)
+        foreach (string path in paths)
         {
-            Handheld.PlayFullScreenMovie(s, backgroundColor, controlMode, scalingMode);
+            Handheld.PlayFullScreenMovie(path, backgroundColor, controlMode, scalingMode);
         }
         if (sendMsgWhenDone)
         {
