@@ -7,7 +7,7 @@ public abstract class PlayerEffect : MonoBehaviour {
 
 	public float duration = 1;
 	private float currentDuration = 1;
-	private float deltaTime;
+	private float elapsedTime;
 
 	private float _effectValue;
 
@@ -47,7 +47,7 @@ public abstract class PlayerEffect : MonoBehaviour {
 	{
 		// A finished effect that gets re-enabled switches itself off again unless a Play call has
 		// reset the progress.
-		if(deltaTime > currentDuration)
+		if(elapsedTime > currentDuration)
 		{
 			enabled = false;
 		}
@@ -57,7 +57,7 @@ public abstract class PlayerEffect : MonoBehaviour {
 	{
 		// Progress in units of currentDuration; EffectValue is set before deltaTime advances so
 		// the end value is reached, and the effect stops once t has passed 1.
-		float t = deltaTime/currentDuration;
+		float t = elapsedTime/currentDuration;
 		if (playForward)
 		{
 			EffectValue = t;
@@ -67,7 +67,7 @@ public abstract class PlayerEffect : MonoBehaviour {
 			EffectValue = 1-t;
 		}
 
-		deltaTime += Time.deltaTime;
+		elapsedTime += Time.deltaTime;
 		if (t > 1f)
 		{
 			enabled = false;
@@ -94,7 +94,7 @@ public abstract class PlayerEffect : MonoBehaviour {
 		playForward = true;
 		// Starts from the current value so a reversed effect can turn around midway without a
 		// jump; e.g. value 0.4 over 1 s starts at 0.4 s.
-		deltaTime = EffectValue * currentDuration;
+		elapsedTime = EffectValue * currentDuration;
 		this.enabled = true;
 	}
 	
@@ -104,7 +104,7 @@ public abstract class PlayerEffect : MonoBehaviour {
 		playForward = false;
 		// Mirror of the forward case: value 0.4 over 1 s gives a start of 0.6 s, which continues
 		// down from 0.4.
-		deltaTime = (1-EffectValue) * currentDuration;
+		elapsedTime = (1-EffectValue) * currentDuration;
 		this.enabled = true;
 	}
 
