@@ -48,7 +48,7 @@ public class Geometrizer : MonoBehaviour
 	
 	private static Geometrizer s_Instance;
 	
-	private bool m_HasShapeSeleted = false;
+	private bool m_HasShapeSelected = false;
 	
 	void Start ()
 	{
@@ -67,12 +67,12 @@ public class Geometrizer : MonoBehaviour
 	public void SelectShape (Transform p_SelectedTransformShape)
 	{
 		m_SelectedShapeTransform = p_SelectedTransformShape;
-		m_HasShapeSeleted = true;
+		m_HasShapeSelected = true;
 	}
 	public void DeselectShape ()
 	{
 		m_SelectedShapeTransform = null;
-		m_HasShapeSeleted = false;
+		m_HasShapeSelected = false;
 	}
 	
 	/// <summary>
@@ -111,7 +111,7 @@ public class Geometrizer : MonoBehaviour
 	}
 	
 	public bool hasShapeSelected {
-		get { return m_HasShapeSeleted;}
+		get { return m_HasShapeSelected;}
 	}
 	
 	/// <summary>
