@@ -50,18 +50,18 @@ public class PlayerAttittude : MonoBehaviour {
 	private void UpdateSpeed()
 	{
 		// Units per second; Update skips a 0 deltaTime.
-		float speed = Vector3.Magnitude(target.position - previousPosition) / Time.deltaTime;
+		float currentSpeed = Vector3.Magnitude(target.position - previousPosition) / Time.deltaTime;
 		previousPosition = target.position;
 
 		if(!useLowFilter)
 		{
-			this.speed = speed;
+			this.speed = currentSpeed;
 		}
 		else
 		{
 			// Low-pass filter: with coeff 0.3 and old speed 20, a new reading of 40 gives 0.3×40 +
 			// 0.7×20 = 26.
-			this.speed = speed * coeff + (1- coeff) * this.speed;
+			this.speed = currentSpeed * coeff + (1- coeff) * this.speed;
 		}
 
 		// The filtered speed is mapped through speedLimit, 10 to 50 by default, before it is sent,
