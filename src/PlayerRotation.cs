@@ -14,22 +14,22 @@ public class PlayerRotation : MonoBehaviour
 	public string curveName = "PlayerRotation";
 	public bool useFootIk = true;
 	
-    private Animator target;
+    private Animator animator;
     private Quaternion startRotation;
 
 	private float weight = 1f;
 
     void Start()
     {
-        target = GetComponent<Animator>();
+        animator = GetComponent<Animator>();
         startRotation = transform.localRotation;
     }
 
     void Update()
     {
-        float v = target.GetFloat(curveName);
+        float angle = animator.GetFloat(curveName);
         // Rotation about y from the animator curve, applied on top of the starting local rotation.
-        transform.localRotation = startRotation * Quaternion.Euler(0f, v, 0f);
+        transform.localRotation = startRotation * Quaternion.Euler(0f, angle, 0f);
     }
 
     void OnAnimatorIK(int layerIndex)
@@ -38,7 +38,7 @@ public class PlayerRotation : MonoBehaviour
 
         // IK weight rises toward 1 in the Start state or during transitions and falls otherwise,
         // at 5 per second, so a full blend takes 0.2 s.
-        if (target.GetCurrentAnimatorStateInfo(layerIndex).IsName("Start") || target.IsInTransition(layerIndex))
+        if (animator.GetCurrentAnimatorStateInfo(layerIndex).IsName("Start") || animator.IsInTransition(layerIndex))
         {
             weight = Mathf.Clamp01(weight + 5 * Time.deltaTime);
         }
@@ -47,14 +47,14 @@ public class PlayerRotation : MonoBehaviour
             weight = Mathf.Clamp01(weight - 5 * Time.deltaTime);
         }
         
-        target.SetIKPositionWeight(AvatarIKGoal.LeftFoot, weight);
-        target.SetIKRotationWeight(AvatarIKGoal.LeftFoot, weight);
-        target.SetIKPosition(AvatarIKGoal.LeftFoot, leftFoot.position);
-        target.SetIKRotation(AvatarIKGoal.LeftFoot, leftFoot.rotation);
+        animator.SetIKPositionWeight(AvatarIKGoal.LeftFoot, weight);
+        animator.SetIKRotationWeight(AvatarIKGoal.LeftFoot, weight);
+        animator.SetIKPosition(AvatarIKGoal.LeftFoot, leftFoot.position);
+        animator.SetIKRotation(AvatarIKGoal.LeftFoot, leftFoot.rotation);
 
-		target.SetIKPositionWeight(AvatarIKGoal.RightFoot, weight);
-        target.SetIKRotationWeight(AvatarIKGoal.RightFoot, weight);
-        target.SetIKPosition(AvatarIKGoal.RightFoot, rightFoot.position);
-        target.SetIKRotation(AvatarIKGoal.RightFoot, rightFoot.rotation);
+		animator.SetIKPositionWeight(AvatarIKGoal.RightFoot, weight);
+        animator.SetIKRotationWeight(AvatarIKGoal.RightFoot, weight);
+        animator.SetIKPosition(AvatarIKGoal.RightFoot, rightFoot.position);
+        animator.SetIKRotation(AvatarIKGoal.RightFoot, rightFoot.rotation);
     }
 }
