@@ -105,17 +105,16 @@ public class SplinesBezierBehaviour : MonoBehaviour
 		// numbers in names to keep the intended order.
 		pointsList.Sort (delegate (Transform x, Transform y){return String.Compare(x.name, y.name);});
 		
-		var x1 = pointsList [0];
-		var x2 = pointsList [1];
-		var xn1 = pointsList [pointsList.Count - 1];
-		var xn = pointsList [pointsList.Count - 2];
+		var first = pointsList [0];
+		var second = pointsList [1];
+		var last = pointsList [pointsList.Count - 1];
 		
 		// For sorted points A, B, C, D the list becomes D, A, B, C, D, A, B. The first and last
 		// entries only guide the curve, so it runs A to B to C to D and back to A, closing the
 		// loop that Ratio wraps around.
-		pointsList.Insert (0, xn1);
-		pointsList.Insert (pointsList.Count, x1);
-		pointsList.Insert (pointsList.Count, x2);
+		pointsList.Insert (0, last);
+		pointsList.Insert (pointsList.Count, first);
+		pointsList.Insert (pointsList.Count, second);
 		
 		return pointsList;
 	}
@@ -194,11 +193,11 @@ public class SplinesBezierBehaviour : MonoBehaviour
 		if (!useSplineUp) {
 			this.target.LookAt (lookTarget, Vector3.up);
 		} else {
-			Vector3 upWorldPoistion = GetPoint (ratio, splineUp);
+			Vector3 upWorldPosition = GetPoint (ratio, splineUp);
 			// Up is the up curve minus the path at the same ratio, so it blends smoothly between
 			// the points' own axes instead of jumping.
-			Vector3 upAxis = upWorldPoistion - point;
-			this.target.LookAt (lookTarget, upAxis);
+			Vector3 upDirection = upWorldPosition - point;
+			this.target.LookAt (lookTarget, upDirection);
 		}
 		
 		// Offsets apply after LookAt and in the target's own space, so they move and turn it
@@ -250,8 +249,8 @@ public class SplinesBezierBehaviour : MonoBehaviour
 		// Draws the curve as 120 straight segments sampled evenly in ratio.
 		for (int i = 1; i <= 120; i++)
 		{
-			float pm = (float)i/120f;
-			Vector3 currPt = line.point (pm);
+			float t = i/120f;
+			Vector3 currPt = line.point (t);
 			Gizmos.DrawLine (currPt, prevPt);
 			prevPt = currPt;
 		}
@@ -272,9 +271,9 @@ public class SplinesBezierBehaviour : MonoBehaviour
 		// used along the path.
 		for (int i = 0; i <= 120; i++)
 		{
-			float pm = (float)i / 120f;
-			Vector3 ptLine1 = line1.point (pm);
-			Vector3 ptLine2 = line2.point (pm);
+			float t = i / 120f;
+			Vector3 ptLine1 = line1.point (t);
+			Vector3 ptLine2 = line2.point (t);
 			Gizmos.DrawLine (ptLine1, ptLine2);
 		}
 	}
