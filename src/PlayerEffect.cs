@@ -55,7 +55,7 @@ public abstract class PlayerEffect : MonoBehaviour {
 
 	private void Update()
 	{
-		// Progress in units of currentDuration; EffectValue is set before deltaTime advances so
+		// Progress in units of currentDuration; EffectValue is set before elapsedTime advances so
 		// the end value is reached, and the effect stops once t has passed 1.
 		float t = elapsedTime/currentDuration;
 		if (playForward)
