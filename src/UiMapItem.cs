@@ -55,12 +55,12 @@ public class UiMapItem : MonoBehaviour
 
 	private void Init()
 	{
-		UIWidget component = base.GetComponent<UIWidget>();
-		if (component != null)
+		UIWidget widget = base.GetComponent<UIWidget>();
+		if (widget != null)
 		{
 			// Anchors are removed because localPosition is set directly here, and an anchor would
 			// move the widget again.
-			component.SetAnchor(null);
+			widget.SetAnchor(null);
 		}
 		// The search starts at the parent transform so this widget itself is never picked as its
 		// own frame.
@@ -76,54 +76,53 @@ public class UiMapItem : MonoBehaviour
 	{
 		// NGUI corners run bottom-left, top-left, top-right, bottom-right (0..3); each pivot pairs
 		// a corner with the opposite one, so position (0,0) is the pivot and (1,1) the far corner.
-		Vector3[] corners = this.uiParent.localCorners;
-		Vector3 a = corners[1];
-		Vector2 vector = this.uiParent.localCorners[3];
+		Vector3 pivotCorner = this.uiParent.localCorners[1];
+		Vector2 oppositeCorner = this.uiParent.localCorners[3];
 		switch (this.pivot)
 		{
 		case UiMapItem.pivotPoint.topLeft:
-			a = this.uiParent.localCorners[1];
-			vector = this.uiParent.localCorners[3];
+			pivotCorner = this.uiParent.localCorners[1];
+			oppositeCorner = this.uiParent.localCorners[3];
 			break;
 		case UiMapItem.pivotPoint.topRight:
-			a = this.uiParent.localCorners[2];
-			vector = this.uiParent.localCorners[0];
+			pivotCorner = this.uiParent.localCorners[2];
+			oppositeCorner = this.uiParent.localCorners[0];
 			break;
 		case UiMapItem.pivotPoint.bottomLeft:
-			a = this.uiParent.localCorners[0];
-			vector = this.uiParent.localCorners[2];
+			pivotCorner = this.uiParent.localCorners[0];
+			oppositeCorner = this.uiParent.localCorners[2];
 			break;
 		case UiMapItem.pivotPoint.bottomRight:
-			a = this.uiParent.localCorners[3];
-			vector = this.uiParent.localCorners[1];
+			pivotCorner = this.uiParent.localCorners[3];
+			oppositeCorner = this.uiParent.localCorners[1];
 			break;
 		}
-		Vector2 vector2 = this.position;
+		Vector2 ratio = this.position;
 		// Pixel positions are measured against the parent's source image when there is one, not
 		// its on-screen size, so a marker keeps its spot on the map at any scale. Example: x 256
 		// on a 1024 px texture gives 0.25 of the width.
 		if (this.unitType == UiMapItem.posistionType.PIXELS)
 		{
-			vector2 = new Vector2(this.position.x / (float)this.uiParent.width, this.position.y / (float)this.uiParent.height);
-			UITexture component = this.uiParent.GetComponent<UITexture>();
-			if (component != null && component.mainTexture != null)
+			ratio = new Vector2(this.position.x / this.uiParent.width, this.position.y / this.uiParent.height);
+			UITexture texture = this.uiParent.GetComponent<UITexture>();
+			if (texture != null && texture.mainTexture != null)
 			{
-				vector2 = new Vector2(this.position.x / (float)component.mainTexture.width, this.position.y / (float)component.mainTexture.height);
-				Debug.LogWarning("MAIN MAP TEXTURE :" + component.mainTexture.width + " " + component.mainTexture.height);
+				ratio = new Vector2(this.position.x / texture.mainTexture.width, this.position.y / texture.mainTexture.height);
+				Debug.LogWarning("MAIN MAP TEXTURE :" + texture.mainTexture.width + " " + texture.mainTexture.height);
 			}
 			else
 			{
-				UISprite component2 = this.uiParent.GetComponent<UISprite>();
-				if (component2 != null)
+				UISprite sprite = this.uiParent.GetComponent<UISprite>();
+				if (sprite != null)
 				{
-					vector2 = new Vector2(this.position.x / (float)component2.GetAtlasSprite().width, this.position.y / (float)component2.GetAtlasSprite().height);
-					Debug.LogWarning("MAIN MAP SPRITE :" + component2.GetAtlasSprite().width + " " + component2.GetAtlasSprite().height);
+					ratio = new Vector2(this.position.x / sprite.GetAtlasSprite().width, this.position.y / sprite.GetAtlasSprite().height);
+					Debug.LogWarning("MAIN MAP SPRITE :" + sprite.GetAtlasSprite().width + " " + sprite.GetAtlasSprite().height);
 				}
 			}
 		}
 		// Lerp clamps the fraction to 0..1, so an item can never be placed outside the parent.
-		Vector2 vector3 = UiMapItem.Lerp2D(a, vector, vector2);
-		base.transform.localPosition = vector3;
+		Vector2 localPosition = UiMapItem.Lerp2D(pivotCorner, oppositeCorner, ratio);
+		base.transform.localPosition = localPosition;
 		// Stored sizes let Update skip the work until the parent size changes.
 		this.parentSizeWidth = this.uiParent.width;
 		this.parentSizeHeight = this.uiParent.height;
@@ -132,48 +131,47 @@ public class UiMapItem : MonoBehaviour
 	public void SetToCurrent()
 	{
 		this.Init();
-		Vector3[] corners = this.uiParent.localCorners;
-		Vector3 a = corners[1];
-		Vector2 vector = this.uiParent.localCorners[3];
+		Vector3 pivotCorner = this.uiParent.localCorners[1];
+		Vector2 oppositeCorner = this.uiParent.localCorners[3];
 		switch (this.pivot)
 		{
 		case UiMapItem.pivotPoint.topLeft:
-			a = this.uiParent.localCorners[1];
-			vector = this.uiParent.localCorners[3];
+			pivotCorner = this.uiParent.localCorners[1];
+			oppositeCorner = this.uiParent.localCorners[3];
 			break;
 		case UiMapItem.pivotPoint.topRight:
-			a = this.uiParent.localCorners[2];
-			vector = this.uiParent.localCorners[0];
+			pivotCorner = this.uiParent.localCorners[2];
+			oppositeCorner = this.uiParent.localCorners[0];
 			break;
 		case UiMapItem.pivotPoint.bottomLeft:
-			a = this.uiParent.localCorners[0];
-			vector = this.uiParent.localCorners[2];
+			pivotCorner = this.uiParent.localCorners[0];
+			oppositeCorner = this.uiParent.localCorners[2];
 			break;
 		case UiMapItem.pivotPoint.bottomRight:
-			a = this.uiParent.localCorners[3];
-			vector = this.uiParent.localCorners[1];
+			pivotCorner = this.uiParent.localCorners[3];
+			oppositeCorner = this.uiParent.localCorners[1];
 			break;
 		}
 		// Reverse of UpdatePosition: the current local position becomes a fraction between the
 		// pivot corner and the opposite corner.
-		Vector2 vector2 = new Vector2(Mathf.InverseLerp(a.x, vector.x, base.transform.localPosition.x), Mathf.InverseLerp(a.y, vector.y, base.transform.localPosition.y));
-		this.position = vector2;
+		Vector2 ratio = new Vector2(Mathf.InverseLerp(pivotCorner.x, oppositeCorner.x, base.transform.localPosition.x), Mathf.InverseLerp(pivotCorner.y, oppositeCorner.y, base.transform.localPosition.y));
+		this.position = ratio;
 		// Converts with the same size UpdatePosition divides by: the texture or sprite when there
 		// is one, else the parent widget.
 		if (this.unitType == UiMapItem.posistionType.PIXELS)
 		{
-			this.position = new Vector2(vector2.x * (float)this.uiParent.width, vector2.y * (float)this.uiParent.height);
-			UITexture component = this.uiParent.GetComponent<UITexture>();
-			if (component != null && component.mainTexture != null)
+			this.position = new Vector2(ratio.x * this.uiParent.width, ratio.y * this.uiParent.height);
+			UITexture texture = this.uiParent.GetComponent<UITexture>();
+			if (texture != null && texture.mainTexture != null)
 			{
-				this.position = new Vector2(vector2.x * (float)component.mainTexture.width, vector2.y * (float)component.mainTexture.height);
+				this.position = new Vector2(ratio.x * texture.mainTexture.width, ratio.y * texture.mainTexture.height);
 			}
 			else
 			{
-				UISprite component2 = this.uiParent.GetComponent<UISprite>();
-				if (component2 != null)
+				UISprite sprite = this.uiParent.GetComponent<UISprite>();
+				if (sprite != null)
 				{
-					this.position = new Vector2(vector2.x * (float)component2.GetAtlasSprite().width, vector2.y * (float)component2.GetAtlasSprite().height);
+					this.position = new Vector2(ratio.x * sprite.GetAtlasSprite().width, ratio.y * sprite.GetAtlasSprite().height);
 				}
 			}
 		}
@@ -212,11 +210,9 @@ public class UiMapItem : MonoBehaviour
 	/// </summary>
 	public void OnClick()
 	{
-		SendMessageObject[] array = this.messages;
-		for (int i = 0; i < array.Length; i++)
+		foreach (SendMessageObject message in this.messages)
 		{
-			SendMessageObject sendMessageObject = array[i];
-			sendMessageObject.Send();
+			message.Send();
 		}
 		if (this.onClickDelegate != null)
 		{
