@@ -63,22 +63,22 @@ public class UiTextureRatio : MonoBehaviour
 
 	private void WidgetTargetChange()
 	{
-		Rect rect = new Rect(0f, 0f, (float)this.uiParent.width, (float)this.uiParent.height);
-		Rect rect2 = new Rect(0f, 0f, (float)this.uiTex.width, (float)this.uiTex.height);
-		Rect rect3;
+		Rect parentRect = new Rect(0f, 0f, this.uiParent.width, this.uiParent.height);
+		Rect textureRect = new Rect(0f, 0f, this.uiTex.width, this.uiTex.height);
+		Rect targetRect;
 		if (this.aspect == UiTextureRatio.TextureAspectRatio.FillParent)
 		{
-			rect3 = TelletiaUiRect.getFillRect(rect2, rect);
+			targetRect = TelletiaUiRect.getFillRect(textureRect, parentRect);
 		}
 		else
 		{
-			rect3 = TelletiaUiRect.getFitRect(rect2, rect);
+			targetRect = TelletiaUiRect.getFitRect(textureRect, parentRect);
 		}
 		// Dimensions are set only when the rounded size differs, which avoids setting the same
 		// size again and firing onChange in a loop.
-		if (this.uiTex.width != Mathf.RoundToInt(rect3.width) || this.uiTex.height != Mathf.RoundToInt(rect3.height))
+		if (this.uiTex.width != Mathf.RoundToInt(targetRect.width) || this.uiTex.height != Mathf.RoundToInt(targetRect.height))
 		{
-			this.uiTex.SetDimensions(Mathf.RoundToInt(rect3.width), Mathf.RoundToInt(rect3.height));
+			this.uiTex.SetDimensions(Mathf.RoundToInt(targetRect.width), Mathf.RoundToInt(targetRect.height));
 		}
 		this.parentSizeWidth = this.uiParent.width;
 		this.parentSizeHeight = this.uiParent.height;
