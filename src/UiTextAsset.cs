@@ -14,11 +14,11 @@ public class UiTextAsset : MonoBehaviour
 	[ContextMenu("Load Text Asset")]
 	public void LoadTextAsset()
 	{
-		UILabel component = base.GetComponent<UILabel>();
+		UILabel label = base.GetComponent<UILabel>();
 		TextAsset textAsset = (Application.platform == RuntimePlatform.IPhonePlayer) ? this.txt_iOS : this.txt_Android;
-		if (component != null && textAsset != null)
+		if (label != null && textAsset != null)
 		{
-			component.text = textAsset.text;
+			label.text = textAsset.text;
 		}
 	}
 }
