@@ -292,17 +292,17 @@ public class PELSADEX_GameBehaviour_ART : MonoBehaviour {
 	{
 		// Turning isTrigger off stops these colliders from raising trigger events, so zone state
 		// changes and trigger effects stop.
-		foreach (BoxCollider dem in m_Trigger) 
+		foreach (BoxCollider trigger in m_Trigger) 
 		{
-			dem.isTrigger = false;
+			trigger.isTrigger = false;
 		}
 	}
 
 	public void OnEnableTrigger()
 	{
-		foreach (BoxCollider dem in m_Trigger) 
+		foreach (BoxCollider trigger in m_Trigger) 
 		{
-			dem.isTrigger = true;
+			trigger.isTrigger = true;
 		}
 	}
 
