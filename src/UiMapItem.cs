@@ -121,8 +121,7 @@ public class UiMapItem : MonoBehaviour
 			}
 		}
 		// Lerp clamps the fraction to 0..1, so an item can never be placed outside the parent.
-		Vector2 localPosition = UiMapItem.Lerp2D(pivotCorner, oppositeCorner, ratio);
-		base.transform.localPosition = localPosition;
+		base.transform.localPosition = UiMapItem.Lerp2D(pivotCorner, oppositeCorner, ratio);
 		// Stored sizes let Update skip the work until the parent size changes.
 		this.parentSizeWidth = this.uiParent.width;
 		this.parentSizeHeight = this.uiParent.height;
